@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class FD_rotateValvula : Activable
+{
+    /// <summary>
+    /// Plays the valve rotation animation when the activable is triggered.
+    /// </summary>
+    public override void Activate()
+    {
+        base.GetComponent<Animation>().Play("rotateValvula");
+    }
+
+}

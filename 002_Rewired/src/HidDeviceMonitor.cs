@@ -1,0 +1,248 @@
+using Rewired.Utils.Attributes;
+using System;
+
+/// <summary>
+/// Owns an IOKit HID manager that matches three device classes by usage page 1 (usages 4, 5 and 8)
+/// and forwards attach and detach notifications to a JoystickManager.
+/// </summary>
+internal sealed class HidDeviceMonitor : IDisposable
+{
+    private const int kCFNumberIntType = 9;
+    private static bool __s_updateAsync;
+    private bool __initialized;
+    private JoystickManager __dataSource;
+    private bool __useCustomDrivers;
+    private readonly uint __instanceId;
+    private DeviceMatchedCallback __inputValueMatchingCallback;
+    private DeviceRemovedCallback __inputValueRemovalCallback;
+    private bool __isDisposed;
+    public static bool AsyncUpdateEnabled { get { return __s_updateAsync; } }
+    public static bool Is64BitProcess { get { return IntPtr.Size == 8; } }
+    private nint __hidManager = IntPtr.Zero;
+    private nint __runLoop = IntPtr.Zero;
+    public HidDeviceMonitor(bool updateAsync, bool useCustomDrivers, ElementValueChangedHandler elementChangedCallback, UpdateCallback attachedCallback, DetachedCallback detachedCallback)
+    {
+        __instanceId = Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.Register(this);
+        __useCustomDrivers = useCustomDrivers;
+        // This is static, so the most recently constructed monitor sets the mode for every
+        // instance.
+        __s_updateAsync = updateAsync;
+        __dataSource = new JoystickManager(__useCustomDrivers, elementChangedCallback, attachedCallback, detachedCallback);
+        __Initialize();
+    }
+    public void Dispose()
+    {
+        __Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+    private void __Dispose(bool disposing)
+    {
+        if (__isDisposed) return;
+        // The tracker is unregistered only on explicit Dispose, not from the finalizer.
+        if (disposing)
+        {
+            Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.Unregister(__instanceId);
+        }
+        // The data source is disposed before the native manager, and it is nulled so
+        // GetDeviceCount returns 0 afterwards.
+        if (__dataSource != null)
+        {
+            __dataSource.Dispose();
+            __dataSource = null;
+        }
+        __DisposeCore();
+        __isDisposed = true;
+    }
+    ~HidDeviceMonitor()
+    {
+        __Dispose(false);
+    }
+    public int RefreshDeviceCount()
+    {
+        __dataSource.RefreshJoysticks();
+        return GetDeviceCount();
+    }
+    public int GetDeviceCount()
+    {
+        if (__dataSource == null) return 0;
+        return __dataSource.JoystickCount;
+    }
+    public HidDevice[] GetDevices()
+    {
+        // Callers always receive an array; a null list becomes an empty one.
+        return __dataSource.Joysticks ?? new HidDevice[0];
+    }
+    public void PollDevices()
+    {
+        // When async updating is enabled this does nothing. Values are refreshed only on the
+        // synchronous path.
+        if (!AsyncUpdateEnabled) ForceRefresh();
+    }
+    public void ForceRefresh()
+    {
+        __dataSource.UpdateAllValues();
+    }
+    private void __Initialize()
+    {
+        // Calling this again after a successful run does nothing.
+        if (__initialized) return;
+        nint multiple = IntPtr.Zero, dictionary = IntPtr.Zero;
+        __hidManager = IOKitHidApi.IOHIDManagerCreate(CoreFoundationNative2.kCFAllocatorDefault, 0u);
+        multiple = CoreFoundationNative2.CFArrayCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative2.kCFTypeArrayCallBacks);
+        if (multiple != IntPtr.Zero)
+        {
+            dictionary = __CreateHIDValueMatcherDictionary(1u, 4u);
+            if (dictionary != IntPtr.Zero)
+            {
+                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
+                // The array was created with kCFTypeArrayCallBacks, so it retains the dictionary.
+                // This release drops only the local ownership from the create call.
+                CoreFoundationNative2.CFRelease(dictionary);
+            }
+            else
+            {
+                Rewired.Logger.LogError("Failed to create joystick dictionary.");
+            }
+            dictionary = __CreateHIDValueMatcherDictionary(1u, 5u);
+            if (dictionary != IntPtr.Zero)
+            {
+                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
+                CoreFoundationNative2.CFRelease(dictionary);
+            }
+            else
+            {
+                Rewired.Logger.LogError("Failed to create gamepad dictionary.");
+            }
+            dictionary = __CreateHIDValueMatcherDictionary(1u, 8u);
+            if (dictionary != IntPtr.Zero)
+            {
+                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
+                CoreFoundationNative2.CFRelease(dictionary);
+            }
+            else
+            {
+                Rewired.Logger.LogError("Failed to create multi-axis controller dictionary.");
+            }
+            GC.KeepAlive(dictionary);
+        }
+        else
+        {
+            Rewired.Logger.LogError("Failed to create array.");
+        }
+        // If the array could not be created this passes IntPtr.Zero, and the manager is still
+        // scheduled and opened.
+        IOKitHidApi.IOHIDManagerSetDeviceMatchingMultiple(__hidManager, multiple);
+        GC.KeepAlive(multiple);
+        CoreFoundationNative2.CFRelease(multiple);
+        // The delegates are kept in fields because native code keeps only the function pointers.
+        // If they were locals, the GC could collect them and a later callback would jump into
+        // freed code.
+        __inputValueMatchingCallback = __HandleInputValueMatchingCallback;
+        __inputValueRemovalCallback = __HandleInputValueRemovalCallback;
+        // The context passed to native code is the tracker id, not a GC handle or object pointer.
+        // The static callbacks use it to find this instance, so it must stay registered while
+        // callbacks can fire.
+        IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__inputValueMatchingCallback), new IntPtr((int)__instanceId));
+        IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__inputValueRemovalCallback), new IntPtr((int)__instanceId));
+        // The current thread's run loop is retained so the reference stays valid until it is
+        // released in __DisposeCore. Callbacks arrive only on this thread, and only while its run
+        // loop runs in the default mode.
+        __runLoop = CoreFoundationNative2.CFRetain(CoreFoundationNative2.CFRunLoopGetCurrent());
+        IOKitHidApi.IOHIDManagerScheduleWithRunLoop(__hidManager, __runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+        IOKitHidApi.IOHIDManagerOpen(__hidManager, 0u);
+        __initialized = true;
+    }
+    private void __DisposeCore()
+    {
+        if (!__initialized) return;
+        // The manager is closed and both callbacks are cleared before unscheduling and releasing.
+        // This way no callback arrives while the manager or data source is being torn down.
+        IOKitHidApi.IOHIDManagerClose(__hidManager, 0u);
+        IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
+        IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
+        IOKitHidApi.IOHIDManagerUnscheduleFromRunLoop(__hidManager, __runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+        CoreFoundationNative2.CFRelease(__runLoop);
+        CoreFoundationNative2.CFRelease(__hidManager);
+        __hidManager = IntPtr.Zero;
+        // Resetting this flag makes a second __DisposeCore call a no-op.
+        __initialized = false;
+    }
+    [MonoPInvokeCallback(typeof(DeviceMatchedCallback))]
+    private static void __HandleInputValueMatchingCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
+    {
+        HidDeviceMonitor instance;
+        // An id that is no longer registered (for example after Dispose) makes the notification a
+        // no-op rather than touching a dead instance.
+        if (!Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.TryGetInstance<HidDeviceMonitor>((uint)inContext.ToInt32(), out instance))
+        {
+            return;
+        }
+        instance.__dataSource.InvokeAttached();
+    }
+    [MonoPInvokeCallback(typeof(DeviceRemovedCallback))]
+    private static void __HandleInputValueRemovalCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
+    {
+        HidDeviceMonitor instance;
+        if (!Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.TryGetInstance<HidDeviceMonitor>((uint)inContext.ToInt32(), out instance))
+        {
+            return;
+        }
+        instance.__dataSource.InvokeDetached();
+    }
+    private nint __CreateHIDValueMatcherDictionary(uint usagePage, uint usage)
+    {
+        nint usagePageValue = IntPtr.Zero, usageValue = IntPtr.Zero;
+        nint ret = CoreFoundationNative2.CFDictionaryCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative2.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative2.kCFTypeDictionaryValueCallBacks);
+        var pinnedUsagePage = System.Runtime.InteropServices.GCHandle.Alloc(usagePage, System.Runtime.InteropServices.GCHandleType.Pinned);
+        var pinnedUsage = System.Runtime.InteropServices.GCHandle.Alloc(usage, System.Runtime.InteropServices.GCHandleType.Pinned);
+        nint usagePagePtr = pinnedUsagePage.AddrOfPinnedObject();
+        nint usagePtr = pinnedUsage.AddrOfPinnedObject();
+        if (ret != IntPtr.Zero)
+        {
+            // A usage page of 0 leaves the dictionary empty. A usage of 0 gives a page-only match.
+            if (usagePage > 0)
+            {
+                usagePageValue = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, usagePagePtr);
+                if (usagePageValue != IntPtr.Zero)
+                {
+                    CoreFoundationNative2.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsagePage, usagePageValue);
+                    // The dictionary's value callbacks retain the number, so the create reference
+                    // is released right away.
+                    CoreFoundationNative2.CFRelease(usagePageValue);
+                    if (usage > 0)
+                    {
+                        usageValue = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, usagePtr);
+                        if (usageValue != IntPtr.Zero)
+                        {
+                            CoreFoundationNative2.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsage, usageValue);
+                            CoreFoundationNative2.CFRelease(usageValue);
+                        }
+                        else
+                        {
+                            Rewired.Logger.LogError("CFNumberCreate(usage) failed.");
+                        }
+                    }
+                }
+                else
+                {
+                    Rewired.Logger.LogError("CFNumberCreate(usage page) failed.");
+                }
+            }
+        }
+        else
+        {
+            Rewired.Logger.LogError("CFDictionaryCreateMutable failed.");
+        }
+        pinnedUsagePage.Free();
+        pinnedUsage.Free();
+        GC.KeepAlive(usagePagePtr);
+        GC.KeepAlive(usagePtr);
+        usagePagePtr = IntPtr.Zero;
+        usagePtr = IntPtr.Zero;
+        return ret;
+    }
+    [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    private delegate void DeviceRemovedCallback(nint inContext, int inResult, nint inSender, nint inIOHIDDeviceRef);
+    [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    private delegate void DeviceMatchedCallback(nint inContext, int inResult, nint inSender, nint inIOHIDDeviceRef);
+}

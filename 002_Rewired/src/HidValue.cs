@@ -1,0 +1,62 @@
+using System;
+
+/// <summary>
+/// Holds a native value reference together with the cookie of its element. The struct is copied by
+/// value, so Release on one copy does not clear the others.
+/// </summary>
+internal struct HidValue {
+    private IntPtr element;
+
+    private UInt32 cookie;
+
+    public void SetElement(IntPtr elementRefPtr) {
+        element = elementRefPtr;
+        // The cookie is reset first, so a null reference or a failed lookup leaves it 0.
+        cookie = 0;
+        if (element == IntPtr.Zero)
+            return;
+        IntPtr ptr = this.ElementRef;
+        if (ptr != IntPtr.Zero) {
+            try {
+                cookie = (uint)IOKitHidApi.ncoXhjfOWlGKaWMZPZepeJZrFKqH(ptr);
+            } catch { }
+        }
+    }
+
+    public void Release() {
+        if (element != IntPtr.Zero) {
+            try {
+                CoreFoundationNative2.CFRelease(element);
+            } catch { }
+            // Cleared after release so a second call does nothing.
+            element = IntPtr.Zero;
+        }
+    }
+
+    public UInt32 Cookie {
+        get {
+            return cookie;
+        }
+    }
+
+    public int IntegerValue {
+        get {
+            try {
+                // A native failure yields 0, which looks the same as a real zero reading.
+                return (int)IOKitHidApi.IOHIDValueGetIntegerValue(element);
+            } catch {
+                return 0;
+            }
+        }
+    }
+
+    public IntPtr ElementRef {
+        get {
+            try {
+                return IOKitHidApi.IOHIDValueGetElement(element);
+            } catch {
+                return IntPtr.Zero;
+            }
+        }
+    }
+}

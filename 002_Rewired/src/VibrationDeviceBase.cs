@@ -1,0 +1,59 @@
+using System;
+
+abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
+    protected IntPtr DeviceHandle;
+    protected HidDeviceDescriptor Capabilities;
+    protected IntPtr ffEffect;
+    protected float[] Data;
+    protected bool IsDirty;
+    bool disposed;
+    protected bool HasDevice {
+        get { return this.DeviceHandle != IntPtr.Zero; }
+    }
+    protected bool HasContext {
+        get { return this.ffEffect != IntPtr.Zero; }
+    }
+    public int Length {
+        get { return (int)Capabilities.Count; }
+    }
+    public VibrationDeviceBase(IntPtr deviceRef, HidDeviceDescriptor capabilities) {
+        this.DeviceHandle = deviceRef;
+        this.Capabilities = capabilities;
+        // One vibration level per motor, indexed by motor.
+        this.Data = new float[(int)capabilities.Count];
+    }
+    public virtual void Update() {
+        // Commit runs only when a change is pending.
+        if(IsDirty) Commit();
+    }
+    protected virtual void Commit() {
+        IsDirty = false;
+    }
+    protected virtual bool ReleaseFFDevice() {
+        try {
+            return ForceFeedbackApi.FFReleaseDevice(this.DeviceHandle) == EffectResult.NO_ERROR;
+        } 
+        catch {
+          // ignore
+        }
+        finally {
+            // Cleared even when the release throws or fails, so the same handle is never passed to
+            // FFReleaseDevice twice.
+            this.DeviceHandle = IntPtr.Zero;
+        }
+        return false;
+    }
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+    ~VibrationDeviceBase() {
+        Dispose(false);
+    }
+    protected virtual void Dispose(bool disposing) {
+        // Repeated Dispose calls return here, so the device is released once.
+        if(this.disposed) return;
+        ReleaseFFDevice();
+        this.disposed = true;
+    }
+}
