@@ -1,0 +1,180 @@
+// Stands in for the Rewired core's HID driver types. It holds no driver: FindDriverId finds none for any device, so a plug-in's driver path compiles but is not taken.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Rewired.HID
+{
+	public enum DeviceConnectionType
+	{
+		None,
+		Usb,
+		Bluetooth
+	}
+
+	// An output report in native memory; its first byte is the report id.
+	public struct OutputReport
+	{
+		public byte reportId;
+		public IntPtr buffer;
+		public int reportLength;
+
+		public bool IsValid { get { return buffer != IntPtr.Zero && reportLength > 0; } }
+	}
+
+	/// <summary>
+	/// Writes output reports given as bytes through a device's report writer.
+	/// </summary>
+	public sealed class HidOutputReportHandler : IDisposable
+	{
+		private Func<OutputReport, bool> writer;
+		private IntPtr buffer;
+		private int bufferLength;
+
+		public HidOutputReportHandler(Func<OutputReport, bool> writer)
+		{
+			this.writer = writer;
+		}
+
+		public bool WriteReport(byte[] report)
+		{
+			if (writer == null || report == null || report.Length == 0) return false;
+			if (bufferLength < report.Length)
+			{
+				Marshal.FreeHGlobal(buffer);
+				buffer = Marshal.AllocHGlobal(report.Length);
+				bufferLength = report.Length;
+			}
+			Marshal.Copy(report, 0, buffer, report.Length);
+			OutputReport output;
+			output.reportId = report[0];
+			output.buffer = buffer;
+			output.reportLength = report.Length;
+			return writer(output);
+		}
+
+		public void Dispose()
+		{
+			writer = null;
+			Marshal.FreeHGlobal(buffer);
+			buffer = IntPtr.Zero;
+			bufferLength = 0;
+		}
+	}
+
+	// Where a driver found an element in its reports.
+	public sealed class HIDElementInfo
+	{
+		public ushort usagePage;
+		public ushort usage;
+		public int dataIndex;
+		public int bitSize;
+		public int logicalMin;
+		public int logicalMax;
+		public int physicalMin;
+		public int physicalMax;
+		public int units;
+		public int unitsExp;
+	}
+
+	public sealed class HIDButton
+	{
+		public bool rawValue;
+		public double timestamp;
+	}
+
+	public sealed class HIDAxis
+	{
+		public int reportId;
+		public int rawValue;
+		public HIDElementInfo hidInfo;
+	}
+
+	public sealed class HIDHat
+	{
+		public int reportId;
+		public int rawValue;
+		public HIDElementInfo hidInfo;
+	}
+
+	public abstract class HIDAccelerometer
+	{
+	}
+
+	public abstract class HIDGyroscope
+	{
+		public abstract void Update(UpdateLoopType updateLoop);
+	}
+
+	public abstract class HIDTouchpad
+	{
+	}
+}
+
+namespace Rewired.HID.Drivers
+{
+	/// <summary>
+	/// A driver that parses one device model's input reports into buttons, axes and hats.
+	/// </summary>
+	public abstract class HIDDeviceDriver : IDisposable
+	{
+		public HIDButton[] buttons = new HIDButton[0];
+		public HIDAxis[] axes = new HIDAxis[0];
+		public HIDHat[] hats = new HIDHat[0];
+		public HIDAccelerometer[] accelerometers = new HIDAccelerometer[0];
+		public HIDGyroscope[] gyroscopes = new HIDGyroscope[0];
+		public HIDTouchpad[] touchpads = new HIDTouchpad[0];
+
+		public int ButtonCount { get { return buttons.Length; } }
+		public int AxisCount { get { return axes.Length; } }
+		public int HatCount { get { return hats.Length; } }
+		public int AccelerometerCount { get { return accelerometers.Length; } }
+		public int GyroscopeCount { get { return gyroscopes.Length; } }
+		public int TouchpadCount { get { return touchpads.Length; } }
+		public abstract int VibrationMotorCount { get; }
+
+		public abstract Controller.Extension CreateControllerExtension();
+		public abstract void ParseInputReport(IntPtr report, int length, double timestamp);
+		public abstract void Update(UpdateLoopType updateLoop);
+		public abstract void Dispose();
+
+		// The id of the driver for a device model, or -1: this stand-in has no drivers.
+		public static int FindDriverId(int vendorId, int productId)
+		{
+			return -1;
+		}
+
+		// The driver with this id, or null: this stand-in has no drivers.
+		public static HIDDeviceDriver GetDriver(int driverId, InitArgs args)
+		{
+			return null;
+		}
+
+		public sealed class InitArgs
+		{
+			public readonly UpdateLoopType updateLoop;
+			public readonly DeviceConnectionType connectionType;
+			public readonly int axisMax;
+			public readonly int axisMin;
+			public readonly int hatCentered;
+			public readonly int hatStep;
+			public readonly int maxInputReportSize;
+			public readonly int maxOutputReportSize;
+			public readonly Func<OutputReport, bool> writeOutputReport;
+			public readonly Func<byte[], bool> writeReport;
+
+			public InitArgs(UpdateLoopType updateLoop, DeviceConnectionType connectionType, int axisMax, int axisMin, int hatCentered, int hatStep, int maxInputReportSize, int maxOutputReportSize, Func<OutputReport, bool> writeOutputReport, Func<byte[], bool> writeReport)
+			{
+				this.updateLoop = updateLoop;
+				this.connectionType = connectionType;
+				this.axisMax = axisMax;
+				this.axisMin = axisMin;
+				this.hatCentered = hatCentered;
+				this.hatStep = hatStep;
+				this.maxInputReportSize = maxInputReportSize;
+				this.maxOutputReportSize = maxOutputReportSize;
+				this.writeOutputReport = writeOutputReport;
+				this.writeReport = writeReport;
+			}
+		}
+	}
+}
