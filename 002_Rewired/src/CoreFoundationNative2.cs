@@ -1,0 +1,252 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The CoreFoundation calls the plug-in makes, with the framework's data symbols. CFIndex is
+/// CoreFoundationIndex and CFTypeID is HidElementRef.
+/// </summary>
+internal static class CoreFoundationNative2
+{
+	public const string CoreFoundationLibrary = "/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation";
+
+	private const int kCFNumberSInt32Type = 3;
+	private const int kCFNumberSInt64Type = 4;
+
+	// The default allocator is NULL; the plug-in's files name it three ways.
+	public static readonly IntPtr kCFAllocatorDefault = IntPtr.Zero;
+	public static readonly IntPtr DefaultAllocator = kCFAllocatorDefault;
+	public static readonly IntPtr rwRNRdrpVvrshIhyQyiNVMBHZdD = kCFAllocatorDefault;
+
+	// kCFRunLoopDefaultMode is an exported CFStringRef variable; the callback tables are exported structs.
+	public static IntPtr kCFRunLoopDefaultMode { get { return Marshal.ReadIntPtr(GetExport("kCFRunLoopDefaultMode")); } }
+	public static IntPtr DefaultRunLoopMode { get { return kCFRunLoopDefaultMode; } }
+	public static IntPtr kCFTypeArrayCallBacks { get { return GetExport("kCFTypeArrayCallBacks"); } }
+	public static IntPtr kCFTypeDictionaryKeyCallBacks { get { return GetExport("kCFTypeDictionaryKeyCallBacks"); } }
+	public static IntPtr kCFTypeDictionaryValueCallBacks { get { return GetExport("kCFTypeDictionaryValueCallBacks"); } }
+
+	/// <summary>
+	/// The library is loaded by its path for this assembly, so the DllImport resolver set on the
+	/// assembly applies here as it does to the imports.
+	/// </summary>
+	private static IntPtr GetExport(string name)
+	{
+		return NativeLibrary.GetExport(NativeLibrary.Load(CoreFoundationLibrary, typeof(CoreFoundationNative2).Assembly, null), name);
+	}
+
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern HidElementRef CFGetTypeID(IntPtr cf);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFRetain(IntPtr cf);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern void CFRelease(IntPtr cf);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFRunLoopGetCurrent();
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFArrayCreateMutable(IntPtr allocator, CoreFoundationIndex capacity, IntPtr callBacks);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern void CFArrayAppendValue(IntPtr theArray, IntPtr value);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern CoreFoundationIndex CFArrayGetCount(IntPtr theArray);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFArrayGetValueAtIndex(IntPtr theArray, CoreFoundationIndex idx);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFDictionaryCreateMutable(IntPtr allocator, CoreFoundationIndex capacity, IntPtr keyCallBacks, IntPtr valueCallBacks);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern void CFDictionarySetValue(IntPtr theDict, IntPtr key, IntPtr value);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFDictionaryGetValue(IntPtr theDict, IntPtr key);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	public static extern bool CFDictionaryContainsKey(IntPtr theDict, IntPtr key);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern HidElementRef CFNumberGetTypeID();
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern HidElementRef CFBooleanGetTypeID();
+	// CFNumberType is a CFIndex.
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern IntPtr CFNumberCreate(IntPtr allocator, nint theType, IntPtr valuePtr);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern CoreFoundationIndex CFNumberGetByteSize(IntPtr number);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	public static extern bool CFNumberGetValue(IntPtr number, nint theType, IntPtr valuePtr);
+
+	public static unsafe int CFNumberGetInt32(IntPtr number)
+	{
+		int value = 0;
+		CFNumberGetValue(number, kCFNumberSInt32Type, (IntPtr)(&value));
+		return value;
+	}
+
+	public static unsafe long CFNumberGetInt64(IntPtr number)
+	{
+		long value = 0;
+		CFNumberGetValue(number, kCFNumberSInt64Type, (IntPtr)(&value));
+		return value;
+	}
+
+	public static uint CFNumberGetUInt32(IntPtr number)
+	{
+		return (uint)CFNumberGetInt32(number);
+	}
+
+	public static int NobBxbwsyCenFFeJJhjATlhKxNir(IntPtr number)
+	{
+		return CFNumberGetInt32(number);
+	}
+
+	public static long OdwMlCXzEOkPXoiutouSTnlOBKm(IntPtr number)
+	{
+		return CFNumberGetInt64(number);
+	}
+}
+
+/// <summary>
+/// A CFString made from a managed string, released by Dispose. It converts to its CFStringRef.
+/// </summary>
+internal sealed class CfStringKey : IDisposable
+{
+	private const uint kCFStringEncodingUTF8 = 0x08000100;
+
+	private IntPtr handle;
+	private readonly string value;
+
+	public CfStringKey(string value)
+	{
+		this.value = value;
+		handle = CFStringCreateWithCString(CoreFoundationNative2.kCFAllocatorDefault, value, kCFStringEncodingUTF8);
+	}
+
+	public IntPtr Handle { get { return handle; } }
+
+	public string Value { get { return value; } }
+
+	public void Dispose()
+	{
+		if (handle == IntPtr.Zero) return;
+		CoreFoundationNative2.CFRelease(handle);
+		handle = IntPtr.Zero;
+	}
+
+	public static implicit operator IntPtr(CfStringKey key)
+	{
+		return key.handle;
+	}
+
+	public static int vnGKdbHAduRLDFllorbqbPNZMTB()
+	{
+		return (int)CFStringGetTypeID();
+	}
+
+	/// <summary>
+	/// The characters of a CFString; a NULL string gives an empty one.
+	/// </summary>
+	public static unsafe string ToManagedString(IntPtr str)
+	{
+		if (str == IntPtr.Zero) return string.Empty;
+		char[] chars = new char[(long)CFStringGetLength(str)];
+		fixed (char* buffer = chars)
+		{
+			CFStringGetCharacters(str, new CFRange(0, chars.Length), (IntPtr)buffer);
+		}
+		return new string(chars);
+	}
+
+	public static string JyFmKDIsmmhYhelmvxyyjKERtNYQ(IntPtr str)
+	{
+		return ToManagedString(str);
+	}
+
+	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern HidElementRef CFStringGetTypeID();
+	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	private static extern IntPtr CFStringCreateWithCString(IntPtr allocator, [MarshalAs(UnmanagedType.LPUTF8Str)] string cStr, uint encoding);
+	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	private static extern CoreFoundationIndex CFStringGetLength(IntPtr theString);
+	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	private static extern void CFStringGetCharacters(IntPtr theString, CFRange range, IntPtr buffer);
+
+	private struct CFRange
+	{
+		public nint location;
+		public nint length;
+
+		public CFRange(nint location, nint length)
+		{
+			this.location = location;
+			this.length = length;
+		}
+	}
+}
+
+/// <summary>
+/// A CFIndex (a signed 64-bit count or index).
+/// </summary>
+internal struct CoreFoundationIndex
+{
+	private long value;
+
+	public long nXbuBUslURygdAmZaQRKzSrbbDK { get { return value; } }
+
+	public static explicit operator CoreFoundationIndex(long value)
+	{
+		CoreFoundationIndex index;
+		index.value = value;
+		return index;
+	}
+
+	public static explicit operator long(CoreFoundationIndex index)
+	{
+		return index.value;
+	}
+
+	public static explicit operator int(CoreFoundationIndex index)
+	{
+		return (int)index.value;
+	}
+}
+
+/// <summary>
+/// A CFTypeID, as CFGetTypeID and the ...GetTypeID functions return it.
+/// </summary>
+internal struct HidElementRef
+{
+	private nuint value;
+
+	public static explicit operator int(HidElementRef typeId)
+	{
+		return (int)typeId.value;
+	}
+
+	public static bool operator ==(HidElementRef a, HidElementRef b)
+	{
+		return a.value == b.value;
+	}
+
+	public static bool operator !=(HidElementRef a, HidElementRef b)
+	{
+		return a.value != b.value;
+	}
+
+	public override bool Equals(object obj)
+	{
+		return obj is HidElementRef && ((HidElementRef)obj).value == value;
+	}
+
+	public override int GetHashCode()
+	{
+		return value.GetHashCode();
+	}
+}
+
+internal static class CoreFoundationTypeIds
+{
+	// The type id of CFArray, as an int.
+	public static int vnGKdbHAduRLDFllorbqbPNZMTB()
+	{
+		return (int)CFArrayGetTypeID();
+	}
+
+	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	private static extern HidElementRef CFArrayGetTypeID();
+}
