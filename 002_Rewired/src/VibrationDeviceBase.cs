@@ -16,6 +16,14 @@ abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
     public int Length {
         get { return (int)Capabilities.Count; }
     }
+    // ForceFeedbackDevice reads the members above under these names.
+    protected int motorCount { get { return Length; } }
+    protected float[] motorValues { get { return Data; } }
+    protected bool isDirty { get { return IsDirty; } set { IsDirty = value; } }
+    protected IntPtr ffDeviceRef { get { return DeviceHandle; } }
+    protected ref IntPtr effectRef { get { return ref ffEffect; } }
+    protected bool isForceFeedbackSupported { get { return HasDevice; } }
+    protected bool isForceFeedbackDeviceOpen { get { return HasContext; } }
     public VibrationDeviceBase(IntPtr deviceRef, HidDeviceDescriptor capabilities) {
         this.DeviceHandle = deviceRef;
         this.Capabilities = capabilities;
