@@ -57,9 +57,9 @@ internal static class HidDeviceInfo
                     Dictionary<string, object> dictionary = new Dictionary<string, object>();
                     dictionary.Add("UsagePage", usagePage);
                     dictionary.Add("Usage", usage);
-                    dictionary.Add("ElementCookie", IOKitHidApi.ncoXhjfOWlGKaWMZPZepeJZrFKqH(intPtr).BLsUaKxciKNDooJYsYUEhUdrLuG);
+                    dictionary.Add("ElementCookie", IOKitHidApi.GetCookieWrapper(intPtr).Value);
                     dictionary.Add("ElementRefPtr", intPtr);
-                    dictionary.Add("Name", NativeDictionaryBridge.otoBsIExVsitfIHczemsgyLrhdIy(IOKitHidApi.IOHIDElementGetName(intPtr)));
+                    dictionary.Add("Name", NativeDictionaryBridge.ToManagedString(IOKitHidApi.IOHIDElementGetName(intPtr)));
                     dictionary.Add("HasNullState", IOKitHidApi.IOHIDElementHasNullState(intPtr));
                     dictionary.Add("IsArray", IOKitHidApi.IOHIDElementIsArray(intPtr));
                     dictionary.Add("IsRelative", IOKitHidApi.IOHIDElementIsRelative(intPtr));
@@ -70,9 +70,9 @@ internal static class HidDeviceInfo
                     // Collection elements get an "Elements" list of their children. The recursion
                     // passes false, but each child array holds only direct children, so every
                     // level of nesting is still walked.
-                    if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.bVJFPbJJeHMCFUEriAkBmuSjgLKd.JcphWzReVfbczpqqNGabPqDkRec)
+                    if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.ElementType.JcphWzReVfbczpqqNGabPqDkRec)
                     {
-                        IntPtr[] elementRefArray2 = NativeDictionaryBridge.rsueWKpKiwEsTikHUziNBWOFLep(IOKitHidApi.IOHIDElementGetChildren(intPtr));
+                        IntPtr[] elementRefArray2 = NativeDictionaryBridge.ToPointerArray(IOKitHidApi.IOHIDElementGetChildren(intPtr));
                         List<object> list2 = BuildElementList(elementRefArray2, false);
                         // If the children array comes back null, the collection is still added,
                         // just without an "Elements" key.

@@ -117,8 +117,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         uint usagePage;
         for(int i = 0; i < rootElements.Count; i++) {
             element = rootElements[i];
-            usagePage = element.Usage.Page;
-            usage = element.Usage.Id;
+            usagePage = element.Usage.UsagePage;
+            usage = element.Usage.UsageId;
 
             // only Generic Desktop joystick, gamepad and multi-axis controller collections
             if(usagePage != 1) continue;
@@ -142,8 +142,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         List<HidElement> children;
         for(int i = 0; i < inputElements.Count; i++) {
             element = inputElements[i];
-            usagePage = element.Usage.Page;
-            usage = element.Usage.Id;
+            usagePage = element.Usage.UsagePage;
+            usage = element.Usage.UsageId;
             children = element.Children;
 
             // Elements with children are never added themselves. Only leaf elements become stick
@@ -324,8 +324,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         output += "Button Count = " + ButtonCount + "\n";
         for(int i = 0; i < _buttonsList.Count; i++) {
             output += "Button " + i +
-                      "\n    usagePage = " + _buttonsList[i].Usage.Page + " (0x" + _buttonsList[i].Usage.Page.ToString("x") +
-                      ")\n    usage = " + _buttonsList[i].Usage.Id + " (0x" + _buttonsList[i].Usage.Id.ToString("x") +
+                      "\n    usagePage = " + _buttonsList[i].Usage.UsagePage + " (0x" + _buttonsList[i].Usage.UsagePage.ToString("x") +
+                      ")\n    usage = " + _buttonsList[i].Usage.UsageId + " (0x" + _buttonsList[i].Usage.UsageId.ToString("x") +
                       ")\n    cookie = " + _buttonsList[i].Cookie +
                       "\n";
         }

@@ -281,7 +281,7 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
             for(int i = 0; i < deviceRef.ElementCount; i++) {
 
                 HidElement element = deviceRef.RootElements[i];
-                if(element.Usage.Page == usagePage && element.Usage.Id == usage) {
+                if(element.Usage.UsagePage == usagePage && element.Usage.UsageId == usage) {
                     // Each root collection with the requested usage becomes its own logical
                     // device. For example, a unit with two Game Pad collections at root indices 0
                     // and 2 yields refs (svc, 0) and (svc, 2).
@@ -360,7 +360,7 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
                     );
                     if(driver != null) {
                         // Built-in driver exists
-                        JoystickDriver joystick = JoystickDriver.TryCreate(deviceRef, driver, outputReportHandler);
+                        JoystickDriver joystick = JoystickDriver.Create(deviceRef, driver, outputReportHandler);
                         // Throwing jumps to the catch, so a failed driver joystick falls through
                         // to the generic factory below.
                         if(joystick == null) throw new Exception();
@@ -375,8 +375,8 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
 
         }
 
-        if(deviceRef.Mode != IoKitHidDevice.DeviceMode.None) deviceRef.Mode = IoKitHidDevice.DeviceMode.InputMode;
-        return JoystickFactory.TryCreate(deviceRef);
+        if(deviceRef.Mode != IoKitHidDevice.DeviceMode.InputMode) deviceRef.Mode = IoKitHidDevice.DeviceMode.InputMode;
+        return JoystickFactory.Create(deviceRef);
     }
 
     /// <summary>

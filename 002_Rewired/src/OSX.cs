@@ -300,7 +300,7 @@ internal sealed class HidQueue : IDisposable
             queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative2.DefaultAllocator, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
             if (queueRef != IntPtr.Zero)
             {
-                IOKitHidApi.AttachQueue(hidDeviceRef, queueRef);
+                IOKitHidApi.SetElementProperty(hidDeviceRef, queueRef);
             }
         }
         catch

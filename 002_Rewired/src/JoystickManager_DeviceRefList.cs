@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed partial class JoystickManager
+{
+	private const int kCFNumberIntType = 9;
+
+	/// <summary>
+	/// Gets the device refs of the connected IOHIDDevice services whose usage page and usage match.
+	/// </summary>
+	private unsafe List<IoKitHidDevice> GetDeviceRefList(uint usagePage, uint usage, bool requireLocationId)
+	{
+		IntPtr matching = IOKitApi.IOServiceMatching("IOHIDDevice");
+		if (matching == IntPtr.Zero) return new List<IoKitHidDevice>();
+		IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usagePage));
+		CoreFoundationNative2.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsagePage, number);
+		CoreFoundationNative2.CFRelease(number);
+		number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usage));
+		CoreFoundationNative2.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsage, number);
+		CoreFoundationNative2.CFRelease(number);
+		// IOServiceGetMatchingServices takes over the dictionary.
+		return GetDeviceRefList(matching, usagePage, usage, requireLocationId);
+	}
+}
