@@ -1561,13 +1561,13 @@ internal class JoystickInputManager : PlatformInputManager
             if (driver == null)
                 return;
             for (int i = 0; i < hardwareAxisCount; i++) {
-                hardwareAxisValues[i] = driver.GetAxis(i);
+                hardwareAxisValues[i] = driver.GetAxisValue(i);
             }
             for (int i = 0; i < hardwareButtonCount; i++) {
-                buttons[i].SetValue(driver.GetButton(i) ? 1 : 0, 0d, false);
+                buttons[i].SetValue(driver.GetButtonValue(i) ? 1 : 0, 0d, false);
             }
             for (int i = 0; i < hatValues.Length; i++) {
-                hatValues[i] = driver.GetHat(i);
+                hatValues[i] = driver.GetHatValue(i);
             }
         }
 

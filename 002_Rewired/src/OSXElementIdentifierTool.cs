@@ -109,7 +109,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         } else if (current.Joystick.Group == ElementGroup.Driver) {
             for (int m = 0; m < current.Joystick.AxisCount; m++) {
                 string prefix3 = " Axis " + m + ":";
-                AddLine(prefix3, ((JoystickDriver)current.Joystick).GetAxisValue(m) + " (" + ((JoystickDriver)current.Joystick).GetAxisRawValue(m) + ")");
+                AddLine(prefix3, ((JoystickDriver)current.Joystick).GetAxisValue(m) + " (" + ((JoystickDriver)current.Joystick).GetAxisValueRaw(m) + ")");
             }
             for (int n = 0; n < current.Joystick.PovCount; n++) {
                 AddLine(" Hat " + n + ":", ((JoystickDriver)current.Joystick).GetHatValue(n));

@@ -38,7 +38,7 @@ namespace Rewired.InputManagers
 		public override IElementIdentifierTool CreateTool(string inputSourceString)
 		{
 			// The input source string is ignored; every call returns a new tool.
-			return new global::ElementIdentifierTool();
+			return new global::OSXElementIdentifierTool();
 		}
 	}
 }
