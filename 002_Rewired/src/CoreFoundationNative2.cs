@@ -25,8 +25,8 @@ internal static class CoreFoundationNative2
 	public static IntPtr kCFTypeDictionaryValueCallBacks { get { return GetExport("kCFTypeDictionaryValueCallBacks"); } }
 
 	/// <summary>
-	/// The library is loaded by its path for this assembly, so the DllImport resolver set on the
-	/// assembly applies here as it does to the imports.
+	/// The library is loaded by its path for this assembly. Where that path does not load, the
+	/// assembly's load context raises ResolvingUnmanagedDll; the DllImport resolver is not asked.
 	/// </summary>
 	private static IntPtr GetExport(string name)
 	{
