@@ -1,4 +1,6 @@
-// Stand-in for Unity's UnityEngine.Application: the host sets the platform the game runs as.
+// Stand-in for Unity's UnityEngine.Application: the platform the game runs as, the data folder, scene loading and Quit.
+using System;
+
 namespace UnityEngine
 {
     public enum RuntimePlatform
@@ -9,5 +11,17 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+        public static int targetFrameRate = -1;
+
+        /// <summary>Set by the host; PlayerPrefs and other saved files live here.</summary>
+        public static string persistentDataPath = Environment.CurrentDirectory;
+
+        [Obsolete("Use SceneManager.LoadScene")]
+        public static void LoadLevel(string name) { Host.RequestLoad(name); }
+
+        [Obsolete("Use SceneManager.LoadSceneAsync")]
+        public static AsyncOperation LoadLevelAsync(string name) { return Host.RequestLoadAsync(name); }
+
+        public static void Quit() { Host.quit = true; }
     }
 }

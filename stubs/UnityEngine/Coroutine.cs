@@ -1,0 +1,69 @@
+// Stand-in for Unity's coroutines: Coroutine, YieldInstruction and WaitForSeconds, stepped by UnityEngine.Host each frame.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        readonly MonoBehaviour owner;
+        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        readonly IEnumerator first;
+        object waiting;
+        float resumeAt;
+        int steppedFrame;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            first = routine;
+            stack.Push(routine);
+        }
+
+        internal bool Runs(IEnumerator routine) { return first == routine; }
+
+        internal void Stop()
+        {
+            done = true;
+            owner.coroutines.Remove(this);
+        }
+
+        internal bool Ready()
+        {
+            if (done || steppedFrame == Time.frameCount) return false;
+            if (waiting is WaitForSeconds) return Time.time >= resumeAt;
+            if (waiting is Coroutine c) return c.done;
+            if (waiting is AsyncOperation op) return op.isDone;
+            return true;
+        }
+
+        internal void Step()
+        {
+            steppedFrame = Time.frameCount;
+            while (!done)
+            {
+                IEnumerator top = stack.Peek();
+                if (!top.MoveNext())
+                {
+                    stack.Pop();
+                    if (stack.Count == 0) { Stop(); return; }
+                    continue;
+                }
+                object current = top.Current;
+                if (current is IEnumerator nested) { stack.Push(nested); continue; }
+                waiting = current;
+                if (current is WaitForSeconds w) resumeAt = Time.time + w.seconds;
+                return;
+            }
+        }
+    }
+}
