@@ -79,7 +79,7 @@ public class InventoryMaster : MonoBehaviour {
   }
 
   void Update() {
-    if (GameMaster.gameState == GameMaster.GameState.PLAY) {
+    if (GameMaster.gameState == GameMaster.GameState.RUNNING) {
       if (open) {
         if (InputMaster.targetInput == InputMaster.TargetInput.INVENTORY) {
           if (InputMaster.DownKeyInventory && !animating) {

@@ -102,14 +102,14 @@ public class InventoryObject : MonoBehaviour {
     string returnString = id;
     for (int i = 0; i < listOfInputText.Length; i ++) {
       if (listOfInputText[i] == id) {
-        if (InputMaster.ctrlType != InputMaster.CtrlType.KEY) {
+        if (InputMaster.ctrlType != InputMaster.CtrlType.KEYBOARD) {
           if (InputMaster.ctrlType == InputMaster.CtrlType.PS) {
             returnString += "_ps";
           } else if (InputMaster.ctrlType == InputMaster.CtrlType.XBOX) {
             returnString += "_xbox";
           }
         }
-      } else if (InputMaster.ctrlType == InputMaster.CtrlType.KEY) {
+      } else if (InputMaster.ctrlType == InputMaster.CtrlType.KEYBOARD) {
         string psString = listOfInputText[i] + "_ps";
         string xboxString = listOfInputText[i] + "_xbox";
         if (id == psString || id == xboxString) {

@@ -355,9 +355,9 @@ public class PlayerAnimations : MonoBehaviour
 
     void PlayRandomAnimation()
     {
-        // Idle animations play only when the player is in no state and has control; the next
+        // Idle animations play only when the player is standing and has control; the next
         // attempt is queued either way.
-        if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.NONE && PlayerMovement.controlsEnabled)
+        if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled)
         {
             // The int overload of Random.Range excludes its maximum, so this picks
             // 1..numRandomAnimations; 0 means no random animation.

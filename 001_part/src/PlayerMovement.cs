@@ -81,7 +81,7 @@ public class PlayerMovement : MonoBehaviour {
         if (controlsEnabled) {
             // Input is cleared rather than kept when another target owns input, so the hero stops
             // instead of holding the last direction.
-            if (InputMaster.targetInput == InputMaster.InputTarget.ANY) {
+            if (InputMaster.targetInput == InputMaster.TargetInput.GAME) {
                 inputLeft = InputMaster.HoldKeyLeft;
                 inputRight = InputMaster.HoldKeyRight;
                 inputUp = InputMaster.HoldKeyUp;

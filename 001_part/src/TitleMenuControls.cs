@@ -189,7 +189,7 @@ public class TitleMenuControls : MonoBehaviour
     private void Update()
     {
         // Menu input is read only while InputMaster targets the player.
-        if (InputMaster.targetInput == InputMaster.TargetInput.PLAYER)
+        if (InputMaster.targetInput == InputMaster.TargetInput.GAME)
         {
             if (controlsEnabled)
             {

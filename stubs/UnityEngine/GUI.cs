@@ -27,3 +27,8 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour { }
+}

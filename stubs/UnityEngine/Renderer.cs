@@ -50,3 +50,8 @@ namespace UnityEngine
         public string text { get { return content; } }
     }
 }
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+}
