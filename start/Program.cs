@@ -27,7 +27,7 @@ public static class Program
 
         Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
         Stopwatch clock = Stopwatch.StartNew();
-        string shown = null;
+        string shown = null, scene = null;
         for (long frame = 0; !Host.quit; frame++)
         {
             while (!Console.IsInputRedirected && Console.KeyAvailable)
@@ -41,6 +41,8 @@ public static class Program
                 if (--held[key] < 0) { held.Remove(key); Host.Release(key); }
 
             Host.Frame();
+            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != scene)
+                Console.WriteLine("scene: " + (scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name));
             string screen = TitleScene.Screen();
             if (screen != shown) Console.WriteLine("screen: " + (shown = screen));
 

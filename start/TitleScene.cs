@@ -40,6 +40,9 @@ public static class TitleScene
         for (int i = 0; i < languages.Length; i++)
             textDisplay.languageFiles[i] = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Languages", languages[i] + ".txt")));
         master.AddComponent<InputMaster>();
+        // Unity leaves the Update order of objects open. Here the menu's object comes before the quit
+        // dialog's, so the press that closes the dialog is not read again by the menu.
+        GameObject menu = new GameObject("TitleMenu");
 
         GameObject quit = Child("QuitDialog", master.transform);
         quit.AddComponent<Renderer>().material.color = new Color(0f, 0f, 0f, 0f);
@@ -59,16 +62,15 @@ public static class TitleScene
 
         // SteamManager and SteamStatsAndAchievements go here, with the Steamworks stand-in.
 
-        BuildMenu();
+        BuildMenu(menu);
     }
 
-    static void BuildMenu()
+    static void BuildMenu(GameObject menu)
     {
         GameObject music = new GameObject("MenuMusic");
         music.AddComponent<AudioSource>();
         AudioVolumeControl menuMusic = music.AddComponent<AudioVolumeControl>();
 
-        GameObject menu = new GameObject("TitleMenu");
         TitleMenuControls controls = menu.AddComponent<TitleMenuControls>();
         controls.audioSource = menu.AddComponent<AudioSource>();
         controls.menuMusic = menuMusic;
@@ -175,7 +177,8 @@ public static class TitleScene
         return mesh;
     }
 
-    /// <summary>What the screen would show: the fade overlay, if any, and each visible text mesh's text with its alpha.</summary>
+    /// <summary>What the screen would show: the fade overlay, if any, and each visible text mesh's text with its alpha
+    /// (and "simple" when it is in the simple font).</summary>
     public static string Screen()
     {
         List<string> parts = new List<string>();
@@ -183,7 +186,7 @@ public static class TitleScene
             if (d.Value.a >= 0.05f) parts.Add(string.Format(CultureInfo.InvariantCulture, "[fade {0:0.0}]", d.Value.a));
         foreach (tk2dTextMesh t in Object.FindObjectsOfType<tk2dTextMesh>())
             if (t.color.a >= 0.05f && !string.IsNullOrEmpty(t.text))
-                parts.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.0}", t.text, t.color.a));
+                parts.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.0}{2}", t.text, t.color.a, t.font == simpleFont ? " simple" : ""));
         return string.Join(" | ", parts);
     }
 }

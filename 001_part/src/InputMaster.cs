@@ -214,11 +214,13 @@ public class InputMaster : MonoBehaviour
         DownKeyEsc = playerInput.GetButtonDown("Escape");
         DownKeyInventory = playerInput.GetButtonDown("Inventory");
 
-            // Held state is only tracked for the four direction keys.
+            // Held state is tracked for the four direction keys and for Activate, whose release the
+            // title menu's key rebinding waits for.
             HoldKeyUp = playerInput.GetButton("Up");
             HoldKeyDown = playerInput.GetButton("Down");
             HoldKeyLeft = playerInput.GetButton("Left");
             HoldKeyRight = playerInput.GetButton("Right");
+            HoldKeyActivate = playerInput.GetButton("Activate");
     }
 
     /// <summary>

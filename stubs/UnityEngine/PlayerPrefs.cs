@@ -43,7 +43,7 @@ namespace UnityEngine
                 sb.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(Escape(text)).Append('\n');
             }
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
+            File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
         }
 
         static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n"); }
