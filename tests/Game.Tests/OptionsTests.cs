@@ -26,7 +26,12 @@ public class OptionsTests : Scene
         Assert.Equal(0f, QualitySettings.shadowDistance);
         Assert.True(InputMaster.vibrateIsOn);
         Assert.Same(TitleScene.simpleFont, Mesh("TitleMenu/OptionsGroup/Shadows").font);
+        InventoryObject item = new GameObject("Item").AddComponent<InventoryObject>();
+        item.gameObject.AddComponent<tk2dSprite>();
+        item.inventoryDescription1ID = "m_inventoryempty";
+        item.inventoryDescription2ID = item.inventoryDescription3ID = item.inventoryDescription4ID = item.inventoryDescription5ID = "";
         Tap(KeyCode.DownArrow, KeyCode.RightArrow);
+        Assert.Equal("Nada aqui ainda.", item.inventoryDescription1);
         Assert.Equal("Português", Mesh("TitleMenu/OptionsGroup/LanguageValue").text);
         Assert.Equal("Sombras", Mesh("TitleMenu/OptionsGroup/Shadows").text);
         Assert.Equal("Ligado", Mesh("TitleMenu/OptionsGroup/VibrateValue").text);
