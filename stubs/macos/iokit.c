@@ -1,4 +1,6 @@
 /* Stand-in of the IOKit framework (registry, HID manager, devices, elements, queues, values, power assertions) and of OSServices' UpdateSystemActivity for this project, over virtual HID devices, with the stub_ control functions that attach and drive them. */
+#define _GNU_SOURCE
+#include <pthread.h>
 #include <stdlib.h>
 #include <string.h>
 #include "macos.h"
@@ -51,6 +53,11 @@ static int nassertions;
 static uint32_t last_assertion;
 static int activity_count;
 
+/* The plug-in also releases objects from finalizer and worker threads, so the registry and the
+   lists are kept under one lock. It is recursive, and held while callbacks run. */
+static pthread_mutex_t mu = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
+#define LOCKED(stmt) do { pthread_mutex_lock(&mu); stmt; pthread_mutex_unlock(&mu); } while (0)
+
 /* Registry */
 
 static io_object_t io_add(ioobj *o, int kind)
@@ -70,7 +77,7 @@ vdev *io_service(io_object_t id)
     return o && o->kind == IO_SERVICE ? (vdev *)o : NULL;
 }
 
-EXPORT kern_return_t IOObjectRetain(io_object_t object)
+static kern_return_t io_retain(io_object_t object)
 {
     ioobj *o = io_get(object);
     if (!o) return KERN_INVALID_ARGUMENT;
@@ -78,7 +85,7 @@ EXPORT kern_return_t IOObjectRetain(io_object_t object)
     return KERN_SUCCESS;
 }
 
-EXPORT kern_return_t IOObjectRelease(io_object_t object)
+static kern_return_t io_release(io_object_t object)
 {
     ioobj *o = io_get(object);
     if (!o) return KERN_INVALID_ARGUMENT;
@@ -89,11 +96,25 @@ EXPORT kern_return_t IOObjectRelease(io_object_t object)
         CFRelease(((vdev *)o)->elements);
     } else {
         ioiter *it = (ioiter *)o;
-        for (int i = 0; i < it->n; i++) IOObjectRelease(it->ids[i]);
+        for (int i = 0; i < it->n; i++) io_release(it->ids[i]);
         free(it->ids);
     }
     free(o);
     return KERN_SUCCESS;
+}
+
+EXPORT kern_return_t IOObjectRetain(io_object_t object)
+{
+    kern_return_t r;
+    LOCKED(r = io_retain(object));
+    return r;
+}
+
+EXPORT kern_return_t IOObjectRelease(io_object_t object)
+{
+    kern_return_t r;
+    LOCKED(r = io_release(object));
+    return r;
 }
 
 static int conforms(const vdev *d, const char *name)
@@ -156,6 +177,7 @@ EXPORT kern_return_t IOServiceGetMatchingServices(uint32_t mainPort, const void 
 {
     (void)mainPort;
     ioiter *it = calloc(1, sizeof *it);
+    pthread_mutex_lock(&mu);
     for (io_object_t id = 1; id <= nobjs; id++) {
         vdev *d = io_service(id);
         if (!d || !d->attached || !matches(d, matching)) continue;
@@ -165,15 +187,18 @@ EXPORT kern_return_t IOServiceGetMatchingServices(uint32_t mainPort, const void 
     }
     CFRelease(matching);
     *existing = io_add(&it->o, IO_ITERATOR);
+    pthread_mutex_unlock(&mu);
     return KERN_SUCCESS;
 }
 
 EXPORT io_object_t IOIteratorNext(io_object_t iterator)
 {
+    io_object_t id = 0;
+    pthread_mutex_lock(&mu);
     ioiter *it = (ioiter *)io_get(iterator);
-    if (it->pos >= it->n) return 0;
-    IOObjectRetain(it->ids[it->pos]);
-    return it->ids[it->pos++];
+    if (it->pos < it->n) io_retain(id = it->ids[it->pos++]);
+    pthread_mutex_unlock(&mu);
+    return id;
 }
 
 /* CF objects of IOKit */
@@ -192,13 +217,14 @@ static void manager_unlink(manager *m)
 
 void iokit_free(cfobj *o)
 {
+    pthread_mutex_lock(&mu);
     if (o->type == T_MANAGER) {
         manager *m = (manager *)o;
         manager_unlink(m);
         if (m->matching) CFRelease(m->matching);
         CFRelease(m->devices);
     } else if (o->type == T_DEVICE) {
-        IOObjectRelease(((hiddevice *)o)->dev->id);
+        io_release(((hiddevice *)o)->dev->id);
     } else if (o->type == T_ELEMENT) {
         if (((element *)o)->children) CFRelease(((element *)o)->children);
     } else if (o->type == T_QUEUE) {
@@ -211,6 +237,7 @@ void iokit_free(cfobj *o)
     } else if (o->type == T_VALUE) {
         CFRelease(((hidvalue *)o)->elem);
     }
+    pthread_mutex_unlock(&mu);
 }
 
 /* IOHIDDevice */
@@ -228,8 +255,12 @@ static hiddevice *device_ref(vdev *d)
 EXPORT void *IOHIDDeviceCreate(CFAllocatorRef allocator, io_object_t service)
 {
     (void)allocator;
+    hiddevice *h = NULL;
+    pthread_mutex_lock(&mu);
     vdev *d = io_service(service);
-    return d && d->attached ? device_ref(d) : NULL;
+    if (d && d->attached) h = device_ref(d);
+    pthread_mutex_unlock(&mu);
+    return h;
 }
 
 EXPORT IOReturn IOHIDDeviceOpen(void *device, IOOptionBits options)
@@ -306,8 +337,7 @@ EXPORT void *IOHIDQueueCreate(CFAllocatorRef allocator, void *device, CFIndex de
     q->depth = depth;
     q->values = calloc(depth, sizeof *q->values);
     q->elements = CFArrayCreateMutable(NULL, 0, &kCFTypeArrayCallBacks);
-    q->next = queues;
-    queues = q;
+    LOCKED(q->next = queues; queues = q);
     return q;
 }
 
@@ -354,8 +384,7 @@ EXPORT void *IOHIDManagerCreate(CFAllocatorRef allocator, IOOptionBits options)
     (void)options;
     manager *m = cf_new(T_MANAGER, sizeof *m);
     m->devices = CFArrayCreateMutable(NULL, 0, &kCFTypeArrayCallBacks);
-    m->next = managers;
-    managers = m;
+    LOCKED(m->next = managers; managers = m);
     return m;
 }
 
@@ -410,8 +439,10 @@ static void withdraw(manager *m, vdev *d)
 
 static void offer_all(manager *m)
 {
+    pthread_mutex_lock(&mu);
     for (io_object_t id = 1; id <= nobjs; id++)
         if (io_service(id)) offer(m, io_service(id));
+    pthread_mutex_unlock(&mu);
 }
 
 /* Calls fn on every live manager; a manager may be released from inside a callback. */
@@ -519,6 +550,7 @@ EXPORT io_object_t stub_attach(int vendor_id, int product_id, const char *manufa
     const char *transport, int usage, int axes, int hat, int buttons, int motors)
 {
     vdev *d = calloc(1, sizeof *d);
+    pthread_mutex_lock(&mu);
     d->id = io_add(&d->o, IO_SERVICE);   /* this reference is the registry's, dropped on detach */
     d->attached = 1;
     d->motors = motors;
@@ -543,6 +575,7 @@ EXPORT io_object_t stub_attach(int vendor_id, int product_id, const char *manufa
     set_number(d->props, "MaxInputReportSize", (axes * 16 + (hat ? 4 : 0) + buttons + 7) / 8);
     set_number(d->props, "MaxOutputReportSize", 0);
     each_manager(offer, d);
+    pthread_mutex_unlock(&mu);
     return d->id;
 }
 
@@ -551,16 +584,16 @@ EXPORT io_object_t stub_attach(int vendor_id, int product_id, const char *manufa
    got it, or -1 when there is no such device or element. */
 EXPORT int stub_set_value(io_object_t device, int usage_page, int usage, long value)
 {
+    pthread_mutex_lock(&mu);
     vdev *d = io_service(device);
     element *e = NULL;
     for (CFIndex i = 0; d && d->attached && i < d->elements->n && !e; i++) {
         element *x = (element *)d->elements->v[i];
         if (x->type != 513 && x->page == (uint32_t)usage_page && x->usage == (uint32_t)usage) e = x;
     }
-    if (!e) return -1;
     queue **got = NULL;
-    int n = 0;
-    for (queue *q = queues; q; q = q->next) {
+    int n = e ? 0 : -1;
+    for (queue *q = queues; e && q; q = q->next) {
         if (!q->started || !q->dev->open || q->dev->dev != d || !holds(q->elements, e)) continue;
         if (q->count < q->depth) {
             hidvalue *v = cf_new(T_VALUE, sizeof *v);
@@ -576,17 +609,21 @@ EXPORT int stub_set_value(io_object_t device, int usage_page, int usage, long va
         CFRelease(got[i]);
     }
     free(got);
+    pthread_mutex_unlock(&mu);
     return n;
 }
 
 /* Detaches the device: managers that held it hear of its removal. */
 EXPORT void stub_detach(io_object_t device)
 {
+    pthread_mutex_lock(&mu);
     vdev *d = io_service(device);
-    if (!d || !d->attached) return;
-    d->attached = 0;
-    each_manager(withdraw, d);
-    IOObjectRelease(device);
+    if (d && d->attached) {
+        d->attached = 0;
+        each_manager(withdraw, d);
+        io_release(device);
+    }
+    pthread_mutex_unlock(&mu);
 }
 
 /* The last motor levels (0..255) the 360Controller driver took for the device; returns 0 once the
@@ -607,15 +644,17 @@ EXPORT int stub_activity_count(void) { return activity_count; }
    stay valid until released), the power assertions and the activity count. */
 EXPORT void stub_reset(void)
 {
+    pthread_mutex_lock(&mu);
     managers = NULL;
     queues = NULL;
     for (io_object_t id = 1; id <= nobjs; id++) {
         vdev *d = io_service(id);
         if (d && d->attached) {
             d->attached = 0;
-            IOObjectRelease(id);
+            io_release(id);
         }
     }
     nassertions = 0;
     activity_count = 0;
+    pthread_mutex_unlock(&mu);
 }
