@@ -3,7 +3,6 @@
 #include <string.h>
 #include "macos.h"
 
-#define kCFStringEncodingASCII 0x0600
 #define kCFStringEncodingUTF8 0x08000100
 
 static const void *type_retain(CFAllocatorRef allocator, const void *value) { (void)allocator; return CFRetain(value); }
@@ -83,7 +82,7 @@ EXPORT CFTypeID CFStringGetTypeID(void) { return T_STRING; }
 EXPORT const void *CFStringCreateWithCString(CFAllocatorRef alloc, const char *cStr, CFStringEncoding encoding)
 {
     (void)alloc;
-    if (encoding != kCFStringEncodingUTF8 && encoding != kCFStringEncodingASCII) return NULL;
+    if (encoding != kCFStringEncodingUTF8) return NULL;
     cfstring *s = cf_new(T_STRING, sizeof *s);
     s->s = strdup(cStr);
     return s;
@@ -124,25 +123,6 @@ EXPORT void CFStringGetCharacters(const void *theString, CFRange range, UniChar 
     utf16(s, all);
     memcpy(buffer, all + range.location, range.length * sizeof *all);
     free(all);
-}
-
-EXPORT int CFStringGetCString(const void *theString, char *buffer, CFIndex bufferSize, CFStringEncoding encoding)
-{
-    const char *s = ((const cfstring *)theString)->s;
-    size_t n = strlen(s) + 1;
-    if ((CFIndex)n > bufferSize) return 0;
-    if (encoding == kCFStringEncodingASCII) {
-        for (const char *p = s; *p; p++) if ((unsigned char)*p >= 0x80) return 0;
-    } else if (encoding != kCFStringEncodingUTF8) {
-        return 0;
-    }
-    memcpy(buffer, s, n);
-    return 1;
-}
-
-EXPORT CFIndex CFStringGetMaximumSizeForEncoding(CFIndex length, CFStringEncoding encoding)
-{
-    return encoding == kCFStringEncodingUTF8 ? length * 3 : length;
 }
 
 /* Numbers: types 3 (SInt32) and 9 (int) are kept in 4 bytes, type 4 (SInt64) in 8. */
