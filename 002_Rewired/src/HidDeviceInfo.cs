@@ -67,13 +67,13 @@ internal static class HidDeviceInfo
                     dictionary.Add("ReportSize", IOKitHidApi.IOHIDElementGetReportSize(intPtr));
                     dictionary.Add("Max", IOKitHidApi.IOHIDElementGetLogicalMax(intPtr).nXbuBUslURygdAmZaQRKzSrbbDK);
                     dictionary.Add("Min", IOKitHidApi.IOHIDElementGetLogicalMin(intPtr).nXbuBUslURygdAmZaQRKzSrbbDK);
-                    // Collection elements get an "Elements" list of their children. The recursion
-                    // passes false, but each child array holds only direct children, so every
-                    // level of nesting is still walked.
+                    // Collection elements get an "Elements" list of their children. Each child
+                    // has a parent, so the recursion passes true; each child array holds only
+                    // direct children, so nothing is listed twice.
                     if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.ElementType.JcphWzReVfbczpqqNGabPqDkRec)
                     {
                         IntPtr[] elementRefArray2 = NativeDictionaryBridge.ToPointerArray(IOKitHidApi.IOHIDElementGetChildren(intPtr));
-                        List<object> list2 = BuildElementList(elementRefArray2, false);
+                        List<object> list2 = BuildElementList(elementRefArray2, true);
                         // If the children array comes back null, the collection is still added,
                         // just without an "Elements" key.
                         if (list2 != null)

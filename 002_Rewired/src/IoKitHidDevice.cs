@@ -508,7 +508,7 @@ for(int i = 0; i < (int)count; i++) {
   elementRefs[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(elements, (CoreFoundationIndex)i);
 }
 CoreFoundationNative2.CFRelease(elements);
-List<object> elementList = HidDeviceInfo.BuildElementList(elementRefs, true);
+List<object> elementList = HidDeviceInfo.BuildElementList(elementRefs, false);
 if(elementList == null) {
   throw new Exception("No elements found in device.");
 }

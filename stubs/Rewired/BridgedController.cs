@@ -5,6 +5,14 @@ using Rewired.Interfaces;
 
 namespace Rewired
 {
+	public partial class Controller
+	{
+		// What a HID driver adds to its controller.
+		public class Extension
+		{
+		}
+	}
+
 	// A joystick's hardware, as the platform reads it.
 	public class BridgedControllerHWInfo
 	{
