@@ -446,8 +446,8 @@ internal class JoystickInputManager : PlatformInputManager
     }
 
     /// <summary>
-    /// Gives unassigned joysticks the ids stored for a matching registry record. The first joystick
-    /// with no available record ends the pass for the rest of the list.
+    /// Gives unassigned joysticks the ids stored for a matching registry record. A joystick with no
+    /// available record is passed over, so a new device does not keep a returning one from its ids.
     /// </summary>
     private void ApplyRegistryRecords(int count, List<Joystick> list, JoystickRegistry.MatchMode matchMode) {
         for (int i = 0; i < count; ++i) {
@@ -457,7 +457,7 @@ internal class JoystickInputManager : PlatformInputManager
             }
 
             var record = FindAvailableRecord(joystick, list, matchMode);
-            if (record == null) return;
+            if (record == null) continue;
 
             int id = record.inputManagerId2;
             if (id < 0) continue;

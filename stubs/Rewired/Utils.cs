@@ -14,17 +14,17 @@ namespace Rewired
 	{
 		public static void Log(string message)
 		{
-			Console.WriteLine("Rewired: " + message);
+			Debug.Log("Rewired: " + message);
 		}
 
 		public static void LogWarning(string message)
 		{
-			Console.WriteLine("Rewired: warning: " + message);
+			Debug.LogWarning("Rewired: " + message);
 		}
 
 		public static void LogError(string message)
 		{
-			Console.WriteLine("Rewired: error: " + message);
+			Debug.LogError("Rewired: " + message);
 		}
 	}
 
