@@ -19,6 +19,11 @@ public class TextDisplay : MonoBehaviour
     [HideInInspector]
     public Hashtable textDictionary;
 
+    [Tooltip("Screen text that DisplayText shows; it fades the way a WorldTextMesh fades its own.")]
+    public WorldTextMesh screenText;
+    [Tooltip("Renderer of the bar behind the screen text.")]
+    public Renderer blackBar;
+
     private void Awake()
     {
         GameMaster.textDisplay = this;
@@ -52,5 +57,39 @@ public class TextDisplay : MonoBehaviour
                 textDictionary[line.Substring(0, separator)] = line.Substring(separator + 1).TrimEnd('\r');
             }
         }
+    }
+
+    /// <summary>
+    /// Shows the text of identifier on the screen text: fade in, hold for clearDuration, fade out.
+    /// </summary>
+    public void DisplayText(string identifier, float fadeInDuration, float fadeOutDuration, float clearDuration)
+    {
+        screenText.DisplayText(identifier, fadeInDuration, fadeOutDuration, clearDuration);
+    }
+
+    /// <summary>
+    /// Fades the bar in over duration seconds; a later bar call takes over from the current alpha.
+    /// </summary>
+    public void DisplayBlackBar(float duration)
+    {
+        StopAllCoroutines();
+        StartCoroutine(FadeBar(1, duration));
+    }
+
+    public void HideBlackBar(float duration)
+    {
+        StopAllCoroutines();
+        StartCoroutine(FadeBar(0, duration));
+    }
+
+    IEnumerator FadeBar(float target, float duration)
+    {
+        float start = blackBar.material.color.a;
+        for (float time = 0; time < duration; time += Time.deltaTime)
+        {
+            blackBar.material.color = new Color(0, 0, 0, Mathf.Lerp(start, target, time / duration));
+            yield return null;
+        }
+        blackBar.material.color = new Color(0, 0, 0, target);
     }
 }

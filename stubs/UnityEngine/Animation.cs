@@ -15,11 +15,21 @@ namespace UnityEngine
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
+
+        /// <summary>Nothing is animated, and no caller reads the state back.</summary>
+        public void Play(string stateName, int layer) { }
     }
 
     public class AnimationState
     {
+        /// <summary>A placeholder: clips hold no keys here.</summary>
+        public float length = 1f;
         public float speed = 1f;
+        public float time;
+        /// <summary>True while this clip is the one playing.</summary>
+        public bool enabled;
+
+        public float normalizedTime { get { return time / length; } set { time = value * length; } }
     }
 
     public class Animation : Behaviour
@@ -35,5 +45,18 @@ namespace UnityEngine
                 return s;
             }
         }
+
+        /// <summary>The clip becomes the one playing and the others stop.</summary>
+        public bool Play(string animation)
+        {
+            foreach (AnimationState s in states.Values) s.enabled = false;
+            this[animation].enabled = true;
+            return true;
+        }
+
+        /// <summary>Nothing is blended, so a cross-fade plays the clip at once.</summary>
+        public void CrossFade(string animation) { Play(animation); }
+
+        public void CrossFade(string animation, float fadeLength) { Play(animation); }
     }
 }

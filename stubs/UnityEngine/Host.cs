@@ -74,6 +74,7 @@ namespace UnityEngine
             QualitySettings.Reset();
             AudioListener.volume = 1f;
             AudioListener.pause = false;
+            RenderSettings.ambientLight = RenderSettings.Default;
             Cursor.visible = true;
             Application.targetFrameRate = -1;
         }

@@ -21,6 +21,18 @@ namespace UnityEngine
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+    }
+
+    public class MeshCollider : Collider
+    {
+        public bool convex;
+        public Mesh sharedMesh;
+    }
+
     public class CharacterController : Collider
     {
         public Vector3 center;
@@ -41,8 +53,20 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public Vector3 velocity;
+        public Vector3 angularVelocity;
 
-        public void AddForce(float x, float y, float z) { velocity += new Vector3(x, y, z) * Time.fixedDeltaTime; }
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+
+        /// <summary>A force on a body of mass 1 over one fixed step.</summary>
+        public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
+        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+        public void AddTorque(Vector3 torque) { angularVelocity += torque * Time.fixedDeltaTime; }
+
+        public void AddForceAtPosition(Vector3 force, Vector3 position)
+        {
+            AddForce(force);
+            AddTorque(Vector3.Cross(position - this.position, force));
+        }
     }
 
     public struct RaycastHit
