@@ -1,5 +1,6 @@
 // The game's first scene, built as Unity would load it: the persistent GameMaster object, the Rewired
-// InputManager and the title menu. The start runs it, and the tests reuse it.
+// InputManager, Steam's manager with the game's stats and achievements, and the title menu. The start
+// runs it, and the tests reuse it.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -60,7 +61,11 @@ public static class TitleScene
         gameMaster.simpleFontAsset = simpleFont;
         gameMaster.textMeshesArray = quit.GetComponentsInChildren<tk2dTextMesh>(true);
 
-        // SteamManager and SteamStatsAndAchievements go here, with the Steamworks stand-in.
+        // Steam's manager wakes first, so the stats object finds Steam initialised. A copy of the pair
+        // in a later load of this scene goes away with the manager's own copy.
+        GameObject steam = new GameObject("SteamManager");
+        steam.AddComponent<SteamManager>();
+        steam.AddComponent<SteamStatsAndAchievements>();
 
         BuildMenu(menu);
     }

@@ -21,7 +21,7 @@ public class SteamManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         initialized = SteamAPI.Init();
-        if (!initialized) Debug.LogError("SteamAPI.Init failed: no Steam client knows this app. Stats and achievements stay local.");
+        if (!initialized) Debug.LogError("SteamAPI.Init failed: no Steam client knows this app id, so stats and achievements are not sent.");
     }
 
     void Update()
