@@ -17,6 +17,8 @@ public abstract class Scene : IDisposable
         Host.Reset();
         Host.log = log.Add;
         Application.persistentDataPath = data;
+        // Steam is there only for a test that names its app id.
+        Environment.SetEnvironmentVariable("SteamAppId", null);
         TitleScene.Register();
     }
 
