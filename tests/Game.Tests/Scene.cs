@@ -32,6 +32,38 @@ public abstract class Scene : IDisposable
         Boot();
     }
 
+    /// <summary>Loads a level that this builder makes, after the boot scene's persistent objects.</summary>
+    protected static void LoadLevel(Action build)
+    {
+        Host.scenes["level"] = build;
+        Host.LoadScene("level");
+    }
+
+    /// <summary>The hero as a level holds it (call it inside a level's builder): CharacterController,
+    /// PlayerMovement and PlayerAnimations, with the Animator on its model.</summary>
+    protected static PlayerMovement Hero()
+    {
+        GameObject hero = new GameObject("Player");
+        hero.tag = "Player";
+        hero.AddComponent<CharacterController>();
+        PlayerMovement movement = hero.AddComponent<PlayerMovement>();
+        movement.speed = 3f;
+        movement.acceleration = 10f;
+        movement.gravity = 20f;
+        movement.climbSpeed = 2f;
+        PlayerAnimations animations = hero.AddComponent<PlayerAnimations>();
+        PlayerAnimations.FootstepGroup[] surfaces = { new PlayerAnimations.FootstepGroup { name = "ground", footsteps = new AudioClip[0] } };
+        animations.footstepGroups = animations.crouchFootsteps = animations.fallFootsteps = surfaces;
+        animations.direction = PlayerAnimations.TurnDirection.RIGHT;
+        animations.turnRate = 4f;
+        animations.minRandomAnimationTime = animations.maxRandomAnimationTime = 5f;
+        animations.numRandomAnimations = 1;
+        GameObject model = new GameObject("Model");
+        model.transform.parent = hero.transform;
+        model.AddComponent<Animator>();
+        return movement;
+    }
+
     protected static tk2dTextMesh Mesh(string path) { return GameObject.Find(path).GetComponent<tk2dTextMesh>(); }
 
     protected static void Tap(params KeyCode[] keys) { foreach (KeyCode k in keys) Host.Tap(k); }

@@ -9,13 +9,12 @@ public class SteamTests : Scene
     /// <summary>Loads a level holding a cutscene of these lines, runs it and lets two frames pass.</summary>
     void RunCutscene(params string[] lines)
     {
-        Host.scenes["level"] = () =>
+        LoadLevel(() =>
         {
             CutsceneTrigger cutscene = new GameObject("Cutscene").AddComponent<CutsceneTrigger>();
             cutscene.repeatable = true;
             cutscene.cutsceneData = new TextAsset(string.Join("\n", lines)) { name = "unlocks" };
-        };
-        Host.LoadScene("level");
+        });
         Object.FindObjectOfType<CutsceneTrigger>().Run();
         Host.RunFrames(2);
     }
