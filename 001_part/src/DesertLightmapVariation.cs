@@ -12,6 +12,7 @@ public class DesertLightmapVariation : MonoBehaviour {
     public float maxIntensity; //the highest intensity
     public float frequency; //the period 
     public float randomize; //intensifies the randomness of cycles
+    private bool master; //whether this instance is the one running the clock
 
 	/// <summary>
 	/// All fields here are static, so every instance shares one clock and the lights pulse in step.
@@ -20,17 +21,18 @@ public class DesertLightmapVariation : MonoBehaviour {
 
     private static float progress; //a variable for lerping towards min or max intensity
     private static float progressTime; //a variable that makes time pass at a variable pace
-    private static bool activated; //whether or not it's the "master" behaviour, which lasts until/unless the game is reset
+    private static bool activated; //whether or not a "master" behaviour runs the clock, which lasts until the master is destroyed
 
     void Awake()
 	{
 		progress = 0f;
 		progressTime = 0f;
 		// Only the first instance runs the clock; later instances only read the shared progress.
-		// The flag stays set for the rest of the run.
+		// The flag stays set while the master lives.
 		if (!activated)
 		{
 			activated = true;
+			master = true;
 			StartCoroutine(Flicker());
 		}
 	}
@@ -57,5 +59,8 @@ public class DesertLightmapVariation : MonoBehaviour {
 	private void OnDestroy()
 	{
 		StopAllCoroutines();
+		// The master goes with its scene, so the first instance of the next load takes over.
+		if (master)
+			activated = false;
 	}
 }
