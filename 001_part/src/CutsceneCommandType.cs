@@ -1,5 +1,5 @@
 /// <summary>
-/// The action of a CutsceneCommand, one per text action that Convert() knows. Scenes store the
+/// The action of a CutsceneCommand, in the order RunCutsceneV2 checks them. Scenes store the
 /// number, so new members go at the end.
 /// </summary>
 public enum CutsceneCommandType

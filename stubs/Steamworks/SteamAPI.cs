@@ -1,5 +1,4 @@
-// Stand-in for Steamworks.NET's SteamAPI, SteamUtils, SteamUserStats, callbacks and their types: a local Steam client
-// that keeps the user's stats and achievements in a file under Application.persistentDataPath and delivers callbacks on RunCallbacks.
+// Stand-in for Steamworks.NET's SteamAPI, SteamUtils, SteamUserStats and callbacks: a local Steam client keeping stats and achievements in a file under Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
