@@ -37,6 +37,7 @@ public class InventoryMaster : MonoBehaviour {
       // Re-lays out every item after sorting, so each sits at its sorted index times gap; with gap
       // 2, the third item lands at x = 4.
       inv.transform.localPosition = new Vector3 (i * instance.gap, -0.8f, 0);
+      inv.targetScale = instance.smallScale;
       // Focuses the newly added item so the scroll target and description lines follow what was
       // just picked up.
       if (inv == item) {

@@ -94,8 +94,8 @@ public class InventoryObject : MonoBehaviour {
   }
 
   /// <summary>
-  /// For a base ID listed in listOfInputText, appends "_ps" or "_xbox" for gamepads. On keyboard,
-  /// strips a listed base's suffix back to the base ID. Otherwise the ID is returned unchanged, for
+  /// For a base ID listed in listOfInputText, appends "_ps" or "_xbox" for gamepads. A listed base's
+  /// suffixed ID is first taken back to the base ID. Otherwise the ID is returned unchanged, for
   /// example "x" becomes "x_ps" on a PS pad.
   /// </summary>
   string InputSpecificText (string id) {
@@ -109,11 +109,11 @@ public class InventoryObject : MonoBehaviour {
             returnString += "_xbox";
           }
         }
-      } else if (InputMaster.ctrlType == InputMaster.CtrlType.KEYBOARD) {
+      } else {
         string psString = listOfInputText[i] + "_ps";
         string xboxString = listOfInputText[i] + "_xbox";
         if (id == psString || id == xboxString) {
-          returnString = listOfInputText[i];
+          returnString = InputSpecificText (listOfInputText[i]);
         }
       }
     }
