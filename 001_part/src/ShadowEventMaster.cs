@@ -38,6 +38,7 @@ public class ShadowEventMaster : Activable {
 	
 	void Awake(){
 		state = ShadowState.NONE;
+		arePursuing = isHiding = false;
 	}
 
 	void Update(){

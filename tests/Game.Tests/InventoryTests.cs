@@ -90,5 +90,7 @@ public class InventoryTests : OsxScene
         Host.Frame();
         Press(pad, 7);
         Assert.Equal("I_USE_XBOX", inventory.textMeshes[4].text);
+        Press(pad, 7);
+        Assert.False(InventoryMaster.open);
     }
 }

@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+using Shadow = ShadowEventMaster.ShadowState;
+
+public class ShadowTests : PuzzleScene
+{
+    [Fact]
+    public void J26_ShadowsRiseWhileUnhiddenFallWhileHiddenAndDeathRespawns()
+    {
+        Boot();
+        PlayerMovement hero = null;
+        ShadowEventMaster master = null;
+        ShadowEventHiding cover = null;
+        ShadowEventParticles shadow = null;
+        CameraControl cam = null;
+        System.Action build = () =>
+        {
+            hero = Hero();
+            hero.gravity = 0f;
+            cam = new GameObject("Main Camera").AddComponent<CameraControl>();
+            shadow = new GameObject("Shadows").AddComponent<ShadowEventParticles>();
+            shadow.death = new GameObject("Death");
+            shadow.particles1 = new GameObject("P1", typeof(ParticleSystem));
+            shadow.particles2 = new GameObject("P2");
+            shadow.particles3 = new GameObject("P3", typeof(ParticleSystem));
+            shadow.particles4 = new GameObject("P4", typeof(ParticleSystem));
+            shadow.particles5 = new GameObject("P5", typeof(ParticleSystem));
+            shadow.particles6 = new GameObject("P6");
+            shadow.musicLow = new GameObject("Low").AddComponent<AudioSource>();
+            shadow.musicMedium = new GameObject("Medium").AddComponent<AudioSource>();
+            shadow.musicHigh = new GameObject("High").AddComponent<AudioSource>();
+            foreach (AudioSource music in new[] { shadow.musicLow, shadow.musicMedium, shadow.musicHigh }) music.clip = new AudioClip();
+            master = new GameObject("ShadowEvent", typeof(BoxCollider)).AddComponent<ShadowEventMaster>();
+            master.shadowTreshholdLow = 1f;
+            master.shadowTreshholdMedium = 2f;
+            master.shadowTreshholdHigh = 3f;
+            master.shadowTreshholdDeath = 4f;
+            master.hideRecoverTime = 0.5f;
+            master.respawnPosition = new GameObject("Respawn");
+            master.respawnPosition.transform.position = new Vector3(-5f, 0f, 0f);
+            master.shadowEventParticles = shadow;
+            cover = new GameObject("Cover", typeof(BoxCollider)).AddComponent<ShadowEventHiding>();
+        };
+        LoadLevel(build);
+
+        Enter(master);
+        Host.RunSeconds(1.1f);
+        Assert.Equal(Shadow.LOW, ShadowEventMaster.state);
+        Assert.True(shadow.particles1.activeSelf && shadow.musicLow.isPlaying);
+        Assert.Equal(0.015f, cam.shakeIntensity);
+        Host.RunSeconds(2f);
+        Assert.Equal(Shadow.HIGH, ShadowEventMaster.state);
+        Assert.True(shadow.particles6.activeSelf && shadow.musicHigh.isPlaying);
+        Assert.Equal(0.1f, cam.shakeIntensity);
+
+        // Hidden for longer than the recover time, the shadows fall back level by level.
+        Enter(cover, "OnTriggerStay");
+        Host.RunSeconds(0.4f);
+        Assert.Equal(Shadow.HIGH, ShadowEventMaster.state);
+        Host.RunSeconds(0.2f);
+        Assert.Equal(Shadow.NONE, ShadowEventMaster.state);
+        Assert.False(shadow.particles1.activeSelf || shadow.musicLow.isPlaying);
+        Assert.Equal(0f, cam.shakeIntensity);
+
+        Enter(cover, "OnTriggerExit");
+        Host.RunSeconds(4.1f);
+        Assert.Equal(Shadow.DYING, ShadowEventMaster.state);
+        Assert.False(PlayerMovement.controlsEnabled);
+        Assert.True(shadow.death.activeSelf);
+        Host.RunSeconds(2f);
+        Assert.Equal(Shadow.NONE, ShadowEventMaster.state);
+        Assert.Equal(new Vector3(-5f, 0f, 0f), hero.transform.position);
+        Assert.True(PlayerMovement.controlsEnabled);
+
+        // A level loaded again starts with no pursuit, and its trigger starts one.
+        LoadLevel(build);
+        Enter(master);
+        Host.RunSeconds(1.1f);
+        Assert.Equal(Shadow.LOW, ShadowEventMaster.state);
+    }
+}
