@@ -52,4 +52,45 @@ public class MovementTests : Level
         Assert.Equal(PlayerMovement.PlayerState.STANDING, hero.playerState);
         Assert.True(hero.transform.position.x > x + 0.5f);
     }
+
+    [Fact]
+    public void J07_UpClimbsTheLadderAndItsTopLetsGo()
+    {
+        Boot();
+        PlayerMovement hero = null;
+        LoadLevel(() =>
+        {
+            hero = HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            Box("Platform", -1f, 3f, 6f, 4f);
+            LadderActivation ladder = Trigger<LadderActivation>(-1f, 0f, 1f, 5.5f);
+            ladder.GetComponent<BoxCollider>().size = new Vector3(2f, 5.5f, 8f);
+            ladder.zOffset = 3f;
+            foreach (float y in new[] { 4f, 0.1f })
+            {
+                Transform end = new GameObject("End").transform;
+                end.parent = ladder.transform;
+                end.position = new Vector3(0f, y, 0f);
+                Transform grab = new GameObject("Grab").transform;
+                grab.parent = end;
+                grab.position = new Vector3(0f, y + 0.2f, 0f);
+            }
+        });
+
+        Host.Press(KeyCode.UpArrow);
+        Host.RunSeconds(0.5f);
+        Assert.Equal(PlayerMovement.PlayerState.CLIMBING_LADDER_START, hero.playerState);
+        Assert.Equal(new Vector3(0f, 1.3f, 3f), hero.transform.position);
+
+        // The end of the grab clip calls this through its animation event.
+        hero.LadderRecover();
+        Host.RunSeconds(1f);
+        Assert.Equal(PlayerMovement.PlayerState.CLIMBING_LADDER_MID, hero.playerState);
+        Assert.InRange(hero.transform.position.y, 2.9f, 3.5f);
+
+        // Past the top the ladder lets go, and the hero stands on the platform.
+        Host.RunSeconds(1.5f);
+        Assert.Equal(PlayerMovement.PlayerState.STANDING, hero.playerState);
+        Assert.Equal(new Vector3(0f, 5f, 0f), hero.transform.position);
+    }
 }
