@@ -58,7 +58,7 @@ namespace UnityEngine
         public override Bounds bounds { get { return sharedMesh == null ? base.bounds : WorldBox(sharedMesh.bounds.center, sharedMesh.bounds.size); } }
     }
 
-    /// <summary>The capsule is taken as its upright box: 2 radius wide and deep, height tall.</summary>
+    /// <summary>The capsule is taken as its upright box, 2 radius wide and deep and height tall; it does not turn with the object.</summary>
     public class CharacterController : Collider
     {
         public Vector3 center;
@@ -73,7 +73,7 @@ namespace UnityEngine
             {
                 Vector3 s = transform.lossyScale;
                 float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
-                return new Bounds(transform.TransformPoint(center), new Vector3(2f * r, Mathf.Max(height * Mathf.Abs(s.y), 2f * r), 2f * r));
+                return new Bounds(transform.position + Vector3.Scale(center, s), new Vector3(2f * r, Mathf.Max(height * Mathf.Abs(s.y), 2f * r), 2f * r));
             }
         }
 
@@ -215,7 +215,7 @@ namespace UnityEngine
 
         /// <summary>
         /// How far a box moves toward motion, one axis after another, before it touches a solid collider
-        /// that is not part of self and that it does not already overlap. blocked gets a bit per stopped
+        /// that is not part of self and that its centre is not already inside. blocked gets a bit per stopped
         /// side (axis * 2, +1 for the positive side; Below is y going down); hits gets the colliders touched.
         /// </summary>
         internal static Vector3 Sweep(Transform self, int layer, Bounds box, Vector3 motion, out int blocked, List<Collider> hits)
@@ -235,15 +235,15 @@ namespace UnityEngine
                 {
                     Bounds b = s.Value;
                     if (!Overlap(box, b, axis)) continue;
-                    if (d > 0f && b.min[axis] >= box.max[axis] - skin && b.min[axis] - box.max[axis] < d) { d = Mathf.Max(0f, b.min[axis] - box.max[axis]); first = s.Key; }
-                    else if (d < 0f && b.max[axis] <= box.min[axis] + skin && b.max[axis] - box.min[axis] > d) { d = Mathf.Min(0f, b.max[axis] - box.min[axis]); first = s.Key; }
+                    float gap = Gap(box, b, axis, d);
+                    if (d > 0f ? gap < d : gap > d) { d = gap; first = s.Key; }
                 }
                 if (first != null)
                 {
                     blocked |= 1 << (axis * 2 + (motion[axis] > 0f ? 1 : 0));
                     if (hits != null)
                         foreach (KeyValuePair<Collider, Bounds> s in solids)
-                            if (Overlap(box, s.Value, axis) && Mathf.Abs((motion[axis] > 0f ? s.Value.min[axis] - box.max[axis] : s.Value.max[axis] - box.min[axis]) - d) <= skin) hits.Add(s.Key);
+                            if (Overlap(box, s.Value, axis) && Mathf.Abs(Gap(box, s.Value, axis, d) - d) <= skin) hits.Add(s.Key);
                 }
                 moved[axis] = d;
                 Vector3 c2 = box.center;
@@ -251,6 +251,14 @@ namespace UnityEngine
                 box.center = c2;
             }
             return moved;
+        }
+
+        /// <summary>How far the box may go along the axis toward the sign of d before it meets b, if b lies
+        /// that way from the box's centre; the box never moves back out of b. Infinity if b is not that way.</summary>
+        static float Gap(Bounds box, Bounds b, int axis, float d)
+        {
+            if (d > 0f) return box.center[axis] <= b.min[axis] ? Mathf.Max(0f, b.min[axis] - box.max[axis]) : float.PositiveInfinity;
+            return box.center[axis] >= b.max[axis] ? Mathf.Min(0f, b.max[axis] - box.min[axis]) : float.NegativeInfinity;
         }
 
         /// <summary>One physics step: bodies fall and collide, then trigger overlaps send their messages.</summary>
