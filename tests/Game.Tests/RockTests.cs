@@ -69,4 +69,81 @@ public class RockTests : Level
         Assert.Equal(0f, rock.pushRock.volume);
         Assert.True(hero.transform.position.x < 6f);
     }
+
+    [Fact]
+    public void J09_PullingTheDoorRockPastItsDistanceRunsItsCutscene()
+    {
+        Boot();
+        PlayerMovement hero = null;
+        RuinPullDoorActivation rock = null;
+        LoadLevel(() =>
+        {
+            hero = HeroAt(1.8f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            rock = Rock<RuinPullDoorActivation>(3f);
+            rock.direction = RuinPullDoorActivation.Direction.LEFT;
+            rock.gravity = 20f;
+            rock.pushRock = rock.GetComponentInParent<AudioSource>();
+            rock.activationDistance = 1.5f;
+            rock.cutscene = new GameObject("Door cutscene");
+            rock.cutscene.SetActive(false);
+        });
+
+        Host.RunSeconds(0.1f);
+        Tap(KeyCode.Space);
+        Host.RunSeconds(1f);
+        Host.Press(KeyCode.LeftArrow);
+        Host.RunSeconds(1f);
+        Assert.Equal(PlayerMovement.PlayerState.PUSH_PULL, hero.playerState);
+        Assert.False(rock.cutscene.activeSelf);
+        Assert.Equal(rock.transform.position.x - 1f, hero.transform.position.x, 3);
+
+        Host.RunSeconds(1.5f);
+        Host.Release(KeyCode.LeftArrow);
+        Assert.True(rock.cutscene.activeSelf);
+        Assert.InRange(rock.transform.position.x, 1.4f, 1.5f);
+        Host.RunSeconds(1f);
+        Assert.Equal(PlayerMovement.PlayerState.STANDING, hero.playerState);
+
+        // The rock is done: Activate grabs it no more.
+        Tap(KeyCode.Space);
+        Assert.Equal(PlayerMovement.PlayerState.STANDING, hero.playerState);
+    }
+
+    [Fact]
+    public void J10_MountainRockTravelsItsTrackAndEnablesTheCutsceneAtItsEnd()
+    {
+        Boot();
+        PlayerMovement hero = null;
+        MountainPullBlock rock = null;
+        LoadLevel(() =>
+        {
+            hero = HeroAt(1.8f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            rock = Rock<MountainPullBlock>(3f);
+            rock.startingPosition = MountainPullBlock.BlockPosition.LEFT;
+            rock.gravity = 20f;
+            rock.pushRock = rock.GetComponentInParent<AudioSource>();
+            rock.activationDistance = 2f;
+            rock.leftCutscene = Box("Left cutscene", 0f, 0f, 1f, 2f);
+            rock.rightCutscene = Box("Right cutscene", 6f, 0f, 7f, 2f);
+            foreach (GameObject cutscene in new[] { rock.leftCutscene, rock.rightCutscene })
+            {
+                cutscene.GetComponent<Collider>().isTrigger = true;
+                cutscene.GetComponent<Collider>().enabled = false;
+            }
+        });
+
+        Host.RunSeconds(0.1f);
+        Tap(KeyCode.Space);
+        Host.RunSeconds(1f);
+        Host.Press(KeyCode.RightArrow);
+        Host.RunSeconds(3f);
+        Host.Release(KeyCode.RightArrow);
+        Assert.Equal(5f, rock.transform.position.x, 4);
+        Assert.True(rock.rightCutscene.GetComponent<Collider>().enabled);
+        Assert.False(rock.leftCutscene.GetComponent<Collider>().enabled);
+        Host.RunSeconds(1f);
+        Assert.Equal(PlayerMovement.PlayerState.STANDING, hero.playerState);
+    }
 }
