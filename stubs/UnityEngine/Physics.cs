@@ -126,7 +126,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Rays and moves see only solid colliders (queries do not hit triggers), and rays skip the
-    /// Ignore Raycast layer (2) and any box they start inside. Rotation of falling bodies is not simulated.
+    /// Ignore Raycast layer (2) and any box they start inside. Bodies have mass 1 and no friction,
+    /// and they do not turn. A Collision's relativeVelocity is the other body's velocity less this one's.
     /// </summary>
     public static class Physics
     {
@@ -264,22 +265,21 @@ namespace UnityEngine
         /// <summary>One physics step: bodies fall and collide, then trigger overlaps send their messages.</summary>
         static void Step()
         {
-            float dt = Time.fixedDeltaTime * Time.timeScale;
+            float dt = Time.deltaTime;
             HashSet<long> nowContacts = new HashSet<long>();
             foreach (GameObject go in Host.Objects())
             {
                 Rigidbody rb = go.GetComponent<Rigidbody>();
                 if (rb == null || rb.isKinematic || !go.activeInHierarchy) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
-                Bounds? box = null;
-                foreach (Collider c in Live())
-                    if (!c.isTrigger && Body(c) == rb)
-                        box = box == null ? c.bounds : Union(box.Value, c.bounds);
-                if (box == null) { rb.transform.position += rb.velocity * dt; continue; }
+                List<Collider> own = Live().FindAll(c => !c.isTrigger && Body(c) == rb);
+                if (own.Count == 0) { rb.transform.position += rb.velocity * dt; continue; }
+                Bounds box = own[0].bounds;
+                foreach (Collider c in own) box = Union(box, c.bounds);
                 List<Collider> hits = new List<Collider>();
                 int blocked;
                 Vector3 before = rb.velocity;
-                rb.transform.position += Sweep(rb.transform, go.layer, box.Value, before * dt, out blocked, hits);
+                rb.transform.position += Sweep(rb.transform, go.layer, box, before * dt, out blocked, hits);
                 for (int axis = 0; axis < 3; axis++)
                     if ((blocked & (3 << (axis * 2))) != 0) { Vector3 v = rb.velocity; v[axis] = 0f; rb.velocity = v; }
                 foreach (Collider other in hits)
@@ -288,10 +288,8 @@ namespace UnityEngine
                     if (!nowContacts.Add(key) || contacts.Contains(key)) continue;
                     Rigidbody ob = Body(other);
                     Vector3 relative = (ob != null && !ob.isKinematic ? ob.velocity : Vector3.zero) - before;
-                    Collider mine = null;
-                    foreach (Collider c in Live()) if (!c.isTrigger && Body(c) == rb) { mine = c; break; }
                     Send(go, "OnCollisionEnter", new Collision { collider = other, relativeVelocity = relative });
-                    Send((ob != null ? ob.gameObject : other.gameObject), "OnCollisionEnter", new Collision { collider = mine, relativeVelocity = -relative });
+                    Send(ob != null ? ob.gameObject : other.gameObject, "OnCollisionEnter", new Collision { collider = own[0], relativeVelocity = -relative });
                 }
             }
             contacts = nowContacts;
