@@ -10,12 +10,11 @@ public class DiscPuzzleTests : PuzzleScene
         CavePuzzle cave = null;
         ClockPuzzle clock = null;
         DesertPuzzle desert = null;
-        CameraControl cam = null;
         LoadLevel(() =>
         {
-            Hero().gravity = 0f;
-            cam = new GameObject("Main Camera").AddComponent<CameraControl>();
-            cave = Puzzle<CavePuzzle>("CavePuzzle", 0f);
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 30f, 0f);
+            cave = Puzzle<CavePuzzle>(3f);
             cave.puzzlePiece = new[] {
                 new CavePuzzle.CavePuzzlePiece { piece = Disc("Months"), numberOfPositions = 12, solutionPosition = 1 },
                 new CavePuzzle.CavePuzzlePiece { piece = Disc("Days"), numberOfPositions = 4, solutionPosition = 3 },
@@ -26,7 +25,7 @@ public class DiscPuzzleTests : PuzzleScene
             cave.turnRate = 2f;
             cave.selectSound = cave.turnSound = new AudioClip[0];
             cave.cutscene = Cutscene("cave");
-            clock = Puzzle<ClockPuzzle>("ClockPuzzle", 10f);
+            clock = Puzzle<ClockPuzzle>(9f);
             clock.puzzlePiece = new[] {
                 new ClockPuzzle.ClockPuzzlePiece { piece = Disc("Minutes"), numberOfPositions = 12, solutionPosition = 11 },
                 new ClockPuzzle.ClockPuzzlePiece { piece = Disc("Hours"), numberOfPositions = 12 } };
@@ -35,20 +34,20 @@ public class DiscPuzzleTests : PuzzleScene
             clock.turnRate = 2f;
             clock.selectSound = clock.turnSound = new AudioClip[0];
             clock.cutscene = Cutscene("clock");
-            desert = Puzzle<DesertPuzzle>("DesertPuzzle", 20f);
+            desert = Puzzle<DesertPuzzle>(15f);
             desert.puzzlePiece = new[] {
                 new DesertPuzzle.DesertPuzzlePiece { piece = Disc("Bottom"), numberOfPositions = 8 },
                 new DesertPuzzle.DesertPuzzlePiece { piece = Disc("Middle"), numberOfPositions = 8 },
                 new DesertPuzzle.DesertPuzzlePiece { piece = Disc("Top"), numberOfPositions = 8, solutionPosition = 1 } };
             desert.cameraFocus = new GameObject("Focus");
-            desert.cameraFocus.transform.position = new Vector3(20f, 5f, -10f);
+            desert.cameraFocus.transform.position = new Vector3(30f, 5f, -10f);
             desert.turnRate = 2f;
             desert.selectSound = desert.turnSound = new AudioClip[0];
             desert.cutscene = Cutscene("desert");
         });
 
         // Cave: Right turns the months disc a step, Up selects the days disc, Left turns it back past 0.
-        Open(cave);
+        Open(3f);
         Assert.Equal(1f, cave.gear.GetComponent<tk2dSprite>().color.a);
         Solve(cave, "cave", KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.LeftArrow);
         Assert.Equal(30f, cave.puzzlePiece[0].piece.transform.eulerAngles.z, 2);
@@ -57,13 +56,13 @@ public class DiscPuzzleTests : PuzzleScene
         Assert.True(cave.gear.transform.eulerAngles.z > 0f);
 
         // Clock: Right turns the other way.
-        Open(clock);
+        Open(9f);
         Solve(clock, "clock", KeyCode.RightArrow);
         Assert.Equal(330f, clock.puzzlePiece[0].piece.transform.eulerAngles.z, 2);
 
         // Desert: the camera overviews it, and only the selected disc is lit.
-        Open(desert);
-        Assert.InRange(cam.transform.position.x, 10f, 20f);
+        Open(15f);
+        Assert.InRange(GameMaster.mainCamera.transform.position.x, 22f, 30f);
         Assert.Equal(new[] { 0.7f, 1f, 0.7f }, System.Array.ConvertAll(desert.puzzlePiece, p => p.piece.GetComponent<Renderer>().material.color.r));
         Solve(desert, "desert", KeyCode.UpArrow, KeyCode.RightArrow);
         Assert.Equal(45f, desert.puzzlePiece[2].piece.transform.localEulerAngles.y, 2);

@@ -29,8 +29,9 @@ public class ForestTests : PuzzleScene
         ForestPuzzle map = null;
         LoadLevel(() =>
         {
-            Hero().gravity = 0f;
-            map = Puzzle<ForestPuzzle>("ForestPuzzle", 0f);
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            map = Puzzle<ForestPuzzle>(3f);
             map.eyes = new[] { Eye(0, false), Eye(1, false), Eye(2, true) };
             map.staticPieces = new[] { Disc("Map") };
             GameObject mist = new GameObject("Mist", typeof(ParticleSystem), typeof(Renderer));
@@ -40,7 +41,7 @@ public class ForestTests : PuzzleScene
         });
         ForestPuzzle.ForestPuzzleEyes[] eyes = map.eyes;
 
-        Open(map);
+        Open(3f);
         Assert.Equal(1f, map.staticPieces[0].GetComponent<tk2dSprite>().color.a);
         Assert.Equal(0.5f, map.mapParticles[0].GetComponent<Renderer>().material.GetColor("_TintColor").a, 3);
         // Up opens the first eye: its campfire lights, its shadow and wall go, its plants grow.
@@ -70,11 +71,11 @@ public class ForestTests : PuzzleScene
     public void J22_APressurePlateLowersFlipsItsObjectsAndRunsItsCutscene()
     {
         Boot();
-        ForestButtonActivation plate = null;
         ForestButtonBehaviour button = null;
         LoadLevel(() =>
         {
-            Hero().gravity = 0f;
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
             button = new GameObject("Button").AddComponent<ForestButtonBehaviour>();
             button.campfires = new[] { Thing("Campfire", false) };
             button.shadows = new[] { Thing("Shadow", true) };
@@ -83,28 +84,28 @@ public class ForestTests : PuzzleScene
             button.particles[0].GetComponent<ParticleSystem>().emissionRate = 0f;
             button.particleEmissionRate = 20f;
             button.particleInterval = 0.5f;
-            button.cutscene = Cutscene("plate");
-            plate = new GameObject("Plate", typeof(BoxCollider)).AddComponent<ForestButtonActivation>();
-            plate.GetComponent<Collider>().isTrigger = true;
-            plate.button = button;
+            button.cutscene = Cutscene("plate", "ACTION_PLAYER_SET_STATE Standing");
+            Trigger<ForestButtonActivation>(2f, 0f, 3f, 0.2f).button = button;
         });
 
-        Enter(plate);
-        Host.RunSeconds(0.5f);
+        WalkTo(5f);
+        Assert.InRange(GameMaster.player.transform.position.x, 1.4f, 1.6f);
         Assert.False(PlayerMovement.controlsEnabled);
+        Host.RunSeconds(0.5f);
         Assert.Equal(-0.05f, button.transform.position.y, 2);
         Assert.False(Ran("plate"));
         Host.RunSeconds(0.55f);
         Assert.Equal(-0.1f, button.transform.position.y, 3);
         Assert.True(Ran("plate"));
+        Assert.True(PlayerMovement.controlsEnabled);
         Assert.True(button.campfires[0].activeSelf);
         Assert.False(button.shadows[0].activeSelf || button.walls[0].activeSelf);
         Assert.Equal(0f, button.particles[0].GetComponent<ParticleSystem>().emissionRate);
         Host.RunSeconds(0.5f);
         Assert.Equal(20f, button.particles[0].GetComponent<ParticleSystem>().emissionRate);
 
-        Enter(plate, "OnTriggerExit");
-        Host.RunSeconds(1.05f);
+        WalkTo(5f);
+        Host.RunSeconds(1f);
         Assert.Equal(0f, button.transform.position.y, 3);
     }
 }

@@ -35,7 +35,9 @@ public class InventoryTests : OsxScene
         InventoryObject key1 = null, lamp = null, map = null;
         Host.scenes["level"] = () =>
         {
-            Hero();
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            Trigger<InventoryTutorialCheck>(2f, 0f, 4f, 2f).invisWall = Box("InvisibleWall", 4f, 0f, 4.2f, 2f);
             GameObject overlay = new GameObject("Inventory");
             inventory = overlay.AddComponent<InventoryMaster>();
             inventory.hierarchyGroup = new GameObject("Items");
@@ -51,7 +53,18 @@ public class InventoryTests : OsxScene
         };
         GameMaster.LoadLevel("level", Color.black, 0f, 0f);
         Host.RunFrames(2);
+
+        // The tutorial's wall holds the hero until the Inventory key opens the empty inventory.
+        WalkTo(5f);
+        Assert.InRange(GameMaster.player.transform.position.x, 3.4f, 3.6f);
+        Tap(KeyCode.I);
+        Host.RunSeconds(1f);
+        Assert.Null(GameObject.Find("InvisibleWall"));
         Assert.Equal("Nothing here yet.", inventory.textMeshes[1].text);
+        Assert.Equal(1f, inventory.textMeshes[1].color.a);
+        Tap(KeyCode.I);
+        Host.RunSeconds(1f);
+        WalkTo(5f);
 
         InventoryMaster.AddItem(map);
         InventoryMaster.AddItem(key1);

@@ -30,4 +30,12 @@ public abstract class Level : Scene
         camera.AddComponent<CameraControl>();
         return hero;
     }
+
+    /// <summary>The hero walks right until it passes x or its controls are locked.</summary>
+    protected static void WalkTo(float x)
+    {
+        Host.Press(KeyCode.RightArrow);
+        for (int i = 0; i < 600 && GameMaster.player.transform.position.x < x && PlayerMovement.controlsEnabled; i++) Host.Frame();
+        Host.Release(KeyCode.RightArrow);
+    }
 }

@@ -1,39 +1,36 @@
-using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Levels with the hero and the cutscene objects that puzzles and props run.</summary>
-public abstract class PuzzleScene : Scene
+/// <summary>Levels with the hero, the puzzles it walks into and the cutscene objects they run.</summary>
+public abstract class PuzzleScene : Level
 {
-    /// <summary>A cutscene object as a level holds it, with a one-line script named after it.</summary>
-    protected static CutsceneTrigger Cutscene(string name)
+    /// <summary>A cutscene object as a level holds it, with a short script; its runner logs the script's name.</summary>
+    protected static CutsceneTrigger Cutscene(string name, string script = "ACTION_WAIT 0")
     {
         GameObject go = new GameObject(name);
         go.AddComponent<BoxCollider>().isTrigger = true;
         CutsceneTrigger cutscene = go.AddComponent<CutsceneTrigger>();
-        cutscene.cutsceneData = new TextAsset("ACTION_WAIT 0") { name = name };
+        cutscene.cutsceneData = new TextAsset(script) { name = name };
         return cutscene;
     }
 
     /// <summary>Whether the cutscene's runner has started its script.</summary>
     protected bool Ran(string name) { return log.Exists(l => l.StartsWith("Cutscene " + name + "\n")); }
 
-    /// <summary>The puzzle's object as a level holds it: a trigger, the turn loop's AudioSource and the script.</summary>
-    protected static T Puzzle<T>(string name, float x) where T : MonoBehaviour
+    /// <summary>A puzzle's trigger volume around x, with the turn or slide loop's AudioSource.</summary>
+    protected static T Puzzle<T>(float x) where T : MonoBehaviour
     {
-        GameObject go = new GameObject(name, typeof(AudioSource));
-        go.transform.position = new Vector3(x, 0f, 0f);
-        go.AddComponent<BoxCollider>().isTrigger = true;
-        return go.AddComponent<T>();
+        T puzzle = Trigger<T>(x - 1f, 0f, x + 1f, 2f);
+        puzzle.gameObject.AddComponent<AudioSource>();
+        return puzzle;
     }
 
     protected static GameObject Disc(string name) { return new GameObject(name, typeof(tk2dSprite), typeof(Renderer)); }
 
-    /// <summary>The player comes to the puzzle and opens it with Activate.</summary>
-    protected static void Open(MonoBehaviour puzzle)
+    /// <summary>The hero walks to the puzzle at x and opens it with Activate.</summary>
+    protected static void Open(float x)
     {
-        Enter(puzzle);
+        WalkTo(x);
         Tap(KeyCode.Space);
         Host.RunSeconds(1.1f);
         Assert.False(PlayerMovement.controlsEnabled);
@@ -52,12 +49,5 @@ public abstract class PuzzleScene : Scene
         Assert.True(Ran(cutscene));
         Assert.True(PlayerMovement.controlsEnabled);
         Assert.False(puzzle.GetComponent<Collider>().enabled);
-    }
-
-    // TEMPORARY until the physics stand-in sends trigger messages.
-    protected static void Enter(Component target, string message = "OnTriggerEnter")
-    {
-        MethodInfo m = target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-        m.Invoke(target, new object[] { GameMaster.player.GetComponent<Collider>() });
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Runs the title scene as macOS, with virtual HID devices in the C stand-in of the frameworks.</summary>
-public abstract class OsxScene : Scene, IDisposable
+public abstract class OsxScene : Level, IDisposable
 {
     [DllImport("macos_stub")] protected static extern uint stub_attach(int vendor, int product, string manufacturer, string name, string transport, int usage, int axes, int hat, int buttons, int motors);
     [DllImport("macos_stub")] protected static extern int stub_set_value(uint device, int page, int usage, long value);

@@ -9,15 +9,11 @@ public class ShadowTests : PuzzleScene
     {
         Boot();
         PlayerMovement hero = null;
-        ShadowEventMaster master = null;
-        ShadowEventHiding cover = null;
         ShadowEventParticles shadow = null;
-        CameraControl cam = null;
         System.Action build = () =>
         {
-            hero = Hero();
-            hero.gravity = 0f;
-            cam = new GameObject("Main Camera").AddComponent<CameraControl>();
+            hero = HeroAt(0f);
+            Box("Floor", -10f, -1f, 20f, 0f);
             shadow = new GameObject("Shadows").AddComponent<ShadowEventParticles>();
             shadow.death = new GameObject("Death");
             shadow.particles1 = new GameObject("P1", typeof(ParticleSystem));
@@ -30,20 +26,21 @@ public class ShadowTests : PuzzleScene
             shadow.musicMedium = new GameObject("Medium").AddComponent<AudioSource>();
             shadow.musicHigh = new GameObject("High").AddComponent<AudioSource>();
             foreach (AudioSource music in new[] { shadow.musicLow, shadow.musicMedium, shadow.musicHigh }) music.clip = new AudioClip();
-            master = new GameObject("ShadowEvent", typeof(BoxCollider)).AddComponent<ShadowEventMaster>();
+            ShadowEventMaster master = Trigger<ShadowEventMaster>(2f, 0f, 3f, 2f);
             master.shadowTreshholdLow = 1f;
             master.shadowTreshholdMedium = 2f;
             master.shadowTreshholdHigh = 3f;
-            master.shadowTreshholdDeath = 4f;
+            master.shadowTreshholdDeath = 6f;
             master.hideRecoverTime = 0.5f;
             master.respawnPosition = new GameObject("Respawn");
-            master.respawnPosition.transform.position = new Vector3(-5f, 0f, 0f);
+            master.respawnPosition.transform.position = new Vector3(-5f, 1f, 0f);
             master.shadowEventParticles = shadow;
-            cover = new GameObject("Cover", typeof(BoxCollider)).AddComponent<ShadowEventHiding>();
+            Trigger<ShadowEventHiding>(4f, 0f, 6f, 2f);
         };
         LoadLevel(build);
+        CameraControl cam = GameMaster.mainCamera.GetComponent<CameraControl>();
 
-        Enter(master);
+        WalkTo(2.5f);
         Host.RunSeconds(1.1f);
         Assert.Equal(Shadow.LOW, ShadowEventMaster.state);
         Assert.True(shadow.particles1.activeSelf && shadow.musicLow.isPlaying);
@@ -54,27 +51,25 @@ public class ShadowTests : PuzzleScene
         Assert.Equal(0.1f, cam.shakeIntensity);
 
         // Hidden for longer than the recover time, the shadows fall back level by level.
-        Enter(cover, "OnTriggerStay");
-        Host.RunSeconds(0.4f);
-        Assert.Equal(Shadow.HIGH, ShadowEventMaster.state);
-        Host.RunSeconds(0.2f);
+        WalkTo(5f);
+        Host.RunSeconds(0.6f);
         Assert.Equal(Shadow.NONE, ShadowEventMaster.state);
         Assert.False(shadow.particles1.activeSelf || shadow.musicLow.isPlaying);
         Assert.Equal(0f, cam.shakeIntensity);
 
-        Enter(cover, "OnTriggerExit");
-        Host.RunSeconds(4.1f);
+        WalkTo(8f);
+        Host.RunSeconds(6.1f);
         Assert.Equal(Shadow.DYING, ShadowEventMaster.state);
         Assert.False(PlayerMovement.controlsEnabled);
         Assert.True(shadow.death.activeSelf);
         Host.RunSeconds(2f);
         Assert.Equal(Shadow.NONE, ShadowEventMaster.state);
-        Assert.Equal(new Vector3(-5f, 0f, 0f), hero.transform.position);
+        Assert.Equal(-5f, hero.transform.position.x);
         Assert.True(PlayerMovement.controlsEnabled);
 
         // A level loaded again starts with no pursuit, and its trigger starts one.
         LoadLevel(build);
-        Enter(master);
+        WalkTo(2.5f);
         Host.RunSeconds(1.1f);
         Assert.Equal(Shadow.LOW, ShadowEventMaster.state);
     }

@@ -11,8 +11,9 @@ public class SliderPuzzleTests : PuzzleScene
         MusicPuzzle music = null;
         LoadLevel(() =>
         {
-            Hero().gravity = 0f;
-            ruin = Puzzle<RuinPuzzle>("RuinPuzzle", 0f);
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 30f, 0f);
+            ruin = Puzzle<RuinPuzzle>(3f);
             ruin.pieces = new RuinPuzzle.RuinPuzzlePiece[6];
             for (int i = 0; i < 6; i++) ruin.pieces[i] = new RuinPuzzle.RuinPuzzlePiece { piece = Disc("Piece" + i), gadgetPiece = Disc("Gadget" + i), solutionPosition = i == 1 ? 1 : 0 };
             ruin.staticPieces = new GameObject[0];
@@ -20,7 +21,7 @@ public class SliderPuzzleTests : PuzzleScene
             ruin.moveRange = 1f;
             ruin.selectSound = ruin.moveSound = new AudioClip[0];
             ruin.cutscene = Cutscene("ruin");
-            music = Puzzle<MusicPuzzle>("MusicPuzzle", 10f);
+            music = Puzzle<MusicPuzzle>(9f);
             music.pieces = new MusicPuzzle.RuinPuzzlePiece[8];
             for (int i = 0; i < 8; i++) music.pieces[i] = new MusicPuzzle.RuinPuzzlePiece { piece = Disc("Bar" + i), gadgetPiece = Disc("Note" + i), solutionPosition = i == 7 ? 2 : 0 };
             music.staticPieces = new GameObject[0];
@@ -31,7 +32,7 @@ public class SliderPuzzleTests : PuzzleScene
         });
 
         // Ruin: Right selects the second piece, Up is bounded at the top, Down slides it.
-        Open(ruin);
+        Open(3f);
         Tap(KeyCode.RightArrow);
         Assert.Equal(new[] { 0.5f, 1f }, new[] { ruin.pieces[0].piece.GetComponent<tk2dSprite>().color.r, ruin.pieces[1].piece.GetComponent<tk2dSprite>().color.r });
         Solve(ruin, "ruin", KeyCode.UpArrow, KeyCode.DownArrow);
@@ -39,7 +40,7 @@ public class SliderPuzzleTests : PuzzleScene
         Assert.Equal(-0.1f, ruin.pieces[1].gadgetPiece.transform.position.y, 3);
 
         // Music: the selection stops at the eighth piece, which slides down twice.
-        Open(music);
+        Open(9f);
         for (int i = 0; i < 8; i++) Tap(KeyCode.RightArrow);
         Solve(music, "music", KeyCode.DownArrow, KeyCode.DownArrow);
         Assert.Equal(-2f, music.pieces[7].piece.transform.position.y, 3);

@@ -9,21 +9,18 @@ public class SongTests : PuzzleScene
     {
         Boot();
         PlayerMovement hero = null;
-        SongListener listener = null;
         BirdStatueAnimation statue = null;
         LoadLevel(() =>
         {
-            hero = Hero();
-            hero.gravity = 0f;
+            hero = HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
             statue = new GameObject("Statue", typeof(Animation), typeof(AudioSource)).AddComponent<BirdStatueAnimation>();
             statue.birdOpen = new AudioClip();
             statue.birdClose = new AudioClip();
-            GameObject place = new GameObject("SongListener");
-            place.AddComponent<BoxCollider>().isTrigger = true;
-            listener = place.AddComponent<SongListener>();
+            SongListener listener = Trigger<SongListener>(2f, 0f, 4f, 2f);
             listener.songStatue = statue;
             listener.songOneAction = Cutscene("song1").gameObject;
-            listener.songTwoAction = Cutscene("song2").gameObject;
+            listener.songTwoAction = Cutscene("song2", "ACTION_WAIT 0.5\nACTION_PLAYER_SET_STATE Standing").gameObject;
             listener.songThreeAction = Cutscene("song3").gameObject;
         });
         GameMaster.GiveSong(1);
@@ -31,8 +28,8 @@ public class SongTests : PuzzleScene
         AnimationState open = statue.GetComponent<Animation>()["passaro_metal_open"];
         AudioSource sound = statue.GetComponent<AudioSource>();
 
-        Enter(listener);
-        Host.Frame();
+        WalkTo(3f);
+        Host.RunSeconds(0.5f);
         Assert.Equal(1f, open.speed);
         Assert.Same(statue.birdOpen, sound.clip);
         Tap(KeyCode.Space);
@@ -49,7 +46,8 @@ public class SongTests : PuzzleScene
         Assert.True(Ran("song2"));
         Assert.False(PlayerMovement.controlsEnabled);
 
-        Enter(listener, "OnTriggerExit");
+        Host.RunSeconds(0.5f);
+        WalkTo(6f);
         Host.RunSeconds(1f);
         Assert.Equal(-1f, open.speed);
         Assert.Same(statue.birdClose, sound.clip);

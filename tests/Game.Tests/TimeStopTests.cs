@@ -12,15 +12,19 @@ public class TimeStopTests : PuzzleScene
         AnimateSand sand = null;
         LoadLevel(() =>
         {
-            Hero().gravity = 0f;
+            HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            Trigger<ForestWaterfallTrigger>(2f, 0f, 4f, 2f);
             source = new GameObject("TimeStop").AddComponent<TimeStopActivate>();
             rock = new GameObject("Rock", typeof(BoxCollider), typeof(ParticleSystem), typeof(Animation), typeof(AudioSource), typeof(Light));
+            rock.transform.position = new Vector3(20f, 5f, 0f);
             rock.AddComponent<Rigidbody>().useGravity = false;
             LightFlicker flicker = rock.AddComponent<LightFlicker>();
             flicker.maxIntensity = flicker.variationSpeed = 5f;
             rock.AddComponent<TimeStopObject>().animationName = "roll";
             new GameObject("Stone").AddComponent<TimeStopObject>().animationName = "";
-            sand = new GameObject("Sand", typeof(Renderer), typeof(BoxCollider)).AddComponent<AnimateSand>();
+            sand = Box("Sand", 30f, 0f, 32f, 1f).AddComponent<AnimateSand>();
+            sand.gameObject.AddComponent<Renderer>();
         });
         Host.RunSeconds(0.5f);
         Light light = rock.GetComponent<Light>();
@@ -36,13 +40,13 @@ public class TimeStopTests : PuzzleScene
         Assert.Equal(0f, sand.uvAnimationRate.y);
         Assert.False(sand.GetComponent<Collider>().isTrigger);
 
-        // Where the stop is not allowed (the waterfall), Activate waits until it is.
-        TimeStopActivate.stopEnabled = false;
+        // In the waterfall the stop cannot be undone; Activate waits until the hero is out of it.
+        WalkTo(3f);
         source.Activate();
         Host.RunSeconds(1.5f);
         Assert.True(TimeStopObject.isPaused);
-        TimeStopActivate.stopEnabled = true;
-        Host.RunSeconds(0.6f);
+        WalkTo(6f);
+        Host.RunSeconds(1f);
         Assert.False(TimeStopObject.isPaused);
         Assert.False(rock.GetComponent<Collider>().isTrigger || rock.GetComponent<Rigidbody>().isKinematic);
         Assert.True(rock.GetComponent<Rigidbody>().velocity.y < 0f);
