@@ -1,6 +1,6 @@
-// The game's first scene, built as Unity would load it: the persistent GameMaster object, the Rewired
-// InputManager, Steam's manager with the game's stats and achievements, and the title menu. The start
-// runs it, and the tests reuse it.
+// The game's first scene, built as Unity would load it: the persistent GameMaster object (with the cutscenes'
+// screen text and bar), the Rewired InputManager, Steam's manager with the game's stats and achievements,
+// and the title menu. The start runs it, and the tests reuse it.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -41,6 +41,12 @@ public static class TitleScene
         for (int i = 0; i < languages.Length; i++)
             textDisplay.languageFiles[i] = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Languages", languages[i] + ".txt")));
         master.AddComponent<InputMaster>();
+        // The cutscenes' screen text, a text mesh that fades the way a world caption does, and the bar behind it.
+        tk2dTextMesh caption = Text("ScreenText", master.transform, 0f);
+        caption.gameObject.AddComponent<Renderer>().enabled = false;
+        textDisplay.screenText = caption.gameObject.AddComponent<WorldTextMesh>();
+        textDisplay.blackBar = Child("BlackBar", master.transform).AddComponent<Renderer>();
+        textDisplay.blackBar.material.color = new Color(0f, 0f, 0f, 0f);
         // Unity leaves the Update order of objects open. Here the menu's object comes before the quit
         // dialog's, so the press that closes the dialog is not read again by the menu.
         GameObject menu = new GameObject("TitleMenu");
@@ -59,7 +65,7 @@ public static class TitleScene
 
         gameMaster.defaultFontAsset = defaultFont;
         gameMaster.simpleFontAsset = simpleFont;
-        gameMaster.textMeshesArray = quit.GetComponentsInChildren<tk2dTextMesh>(true);
+        gameMaster.textMeshesArray = master.GetComponentsInChildren<tk2dTextMesh>(true);
 
         // Steam's manager wakes first, so the stats object finds Steam initialised. A copy of the pair
         // in a later load of this scene goes away with the manager's own copy.

@@ -103,9 +103,18 @@ public class CutsceneTrigger : MonoBehaviour
                 if (actionType == "ACTION_WAIT")
                 {
                     // Everything after the first space is parsed as seconds, so "ACTION_WAIT 0.5"
-                    // waits half a second. This parse sits outside any try, so bad text ends the
-                    // whole cutscene. float.Parse follows the current culture's decimal separator.
-                    float seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
+                    // waits half a second. Bad text is logged and skipped. float.Parse follows the
+                    // current culture's decimal separator.
+                    float seconds;
+                    try
+                    {
+                        seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
+                    }
+                    catch (System.FormatException)
+                    {
+                        Debug.LogError("Expected a float value.");
+                        continue;
+                    }
                     // This is the only place the text runner yields. Every action between two
                     // waits runs in the same frame.
                     yield return new WaitForSeconds(seconds);
@@ -260,10 +269,14 @@ public class CutsceneTrigger : MonoBehaviour
                         if (actionType == "ACTION_CAMERA_SETPOS")
                         {
                             // Format is "ACTION_CAMERA_SETPOS <object>". The camera jumps to that
-                            // object's world position. A missing object gives a null result and a
-                            // NullReferenceException.
+                            // object's world position.
                             string p1s = l.Split(' ')[1];
                             GameObject result = GameObject.Find(p1s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                                continue;
+                            }
                             try
                             {
                                 GameMaster.mainCamera.GetComponent<CameraControl>().SetCameraPos(result.transform.position);
@@ -283,6 +296,11 @@ public class CutsceneTrigger : MonoBehaviour
                             string[] parameters = l.Split(' ');
                             string p0s = parameters[1];
                             GameObject result = GameObject.Find(p0s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                                continue;
+                            }
                             try
                             {
                                 float p1 = float.Parse(parameters[2]);
@@ -602,7 +620,7 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             catch (System.FormatException)
                             {
-                                Debug.LogError("Expected a float value.");
+                                Debug.LogError("Expected an int value.");
                                 continue;
                             }
                         }
@@ -685,12 +703,16 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             else
                             {
-                                // These parses sit outside any inner try. Malformed numbers throw
-                                // FormatException, which none of the outer catches handle, so the
-                                // coroutine ends.
-                                float p1 = float.Parse(parameters[2]);
-                                float p2 = float.Parse(parameters[3]);
-                                result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
+                                try
+                                {
+                                    float p1 = float.Parse(parameters[2]);
+                                    float p2 = float.Parse(parameters[3]);
+                                    result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
+                                }
+                                catch (System.FormatException)
+                                {
+                                    Debug.LogError("Expected a float value.");
+                                }
                                 continue;
                             }
                         }
@@ -1101,10 +1123,8 @@ public class CutsceneTrigger : MonoBehaviour
                                 cc.floatValue1 = f1;
                                 cc.floatValue2 = f2;
                                 cc.floatValue3 = f3;
-                                cc.stringValue1 = parameters[1];
-                                // The target object is stored now, and stringValue1 keeps the
-                                // object's name rather than the text. The text token
-                                // (parameters[2]) is not stored.
+                                cc.stringValue1 = parameters[2];
+                                // The target object is stored now; stringValue1 keeps the text.
                                 GameObject result = GameObject.Find(parameters[1]);
                                 if (result == null)
                                 {
@@ -1335,7 +1355,7 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             catch (System.FormatException)
                             {
-                                Debug.LogError("Expected a float value.");
+                                Debug.LogError("Expected an int value.");
                             }
                         }
                         else if (actionType == "ACTION_PARTICLE_PAUSE")
