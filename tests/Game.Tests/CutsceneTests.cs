@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class CutsceneTests : Scene
+{
+    /// <summary>A joystick that keeps the last motor level it was sent.</summary>
+    class Pad : Rewired.Joystick
+    {
+        public float level;
+        public override void SetVibration(int motorIndex, float motorLevel, float duration) { level = motorLevel; }
+    }
+
+    /// <summary>Loads a level that build fills, with a cutscene trigger holding these lines, as a level holds it.</summary>
+    static CutsceneTrigger Level(Action build, params string[] lines)
+    {
+        CutsceneTrigger cutscene = null;
+        LoadLevel(() =>
+        {
+            build();
+            GameObject trigger = new GameObject("Cutscene");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            cutscene = trigger.AddComponent<CutsceneTrigger>();
+            cutscene.cutsceneData = new TextAsset(string.Join("\n", lines)) { name = "scene" };
+            cutscene.commandList = new List<CutsceneCommand>();
+        });
+        return cutscene;
+    }
+
+    static GameObject Prop(string name, params Type[] components) { return new GameObject(name, components); }
+
+    static T Get<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+    /// <summary>The hero with his face, a still camera, the inventory with one item, and the props the actions name.</summary>
+    static void World()
+    {
+        Hero().gravity = 0f;
+        PlayerFacialAnimations face = Prop("Face", typeof(Renderer), typeof(PlayerFacialAnimations)).GetComponent<PlayerFacialAnimations>();
+        face.facialExpressions = new[] { new PlayerFacialAnimations.FacialExpression { name = "Fear", texture = new Texture2D(1, 1) } };
+        GameObject camera = Prop("Main Camera", typeof(CameraControl));
+        camera.tag = "MainCamera";
+        camera.GetComponent<CameraControl>().baseStatic = true;
+        InventoryMaster inventory = Prop("Inventory", typeof(InventoryMaster)).GetComponent<InventoryMaster>();
+        inventory.hierarchyGroup = Prop("Items");
+        inventory.textMeshes = new tk2dTextMesh[5];
+        for (int i = 0; i < 5; i++) inventory.textMeshes[i] = Prop("Line" + i, typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+        InventoryObject key = Prop("Key", typeof(tk2dSprite), typeof(InventoryObject)).GetComponent<InventoryObject>();
+        key.inventoryDescription1ID = key.inventoryDescription2ID = key.inventoryDescription3ID = key.inventoryDescription4ID = key.inventoryDescription5ID = "";
+        Prop("Spot").transform.position = new Vector3(10f, 0f, 0f);
+        Prop("Peak").transform.position = new Vector3(0f, 8f, -10f);
+        Prop("Button", typeof(Animation), typeof(ButtonAnim));
+        Prop("Door");
+        Prop("Rock");
+        Prop("Bird").transform.parent = Prop("Cage").transform;
+        GameObject.Find("Bird").SetActive(false);
+        Prop("Caption", typeof(tk2dTextMesh), typeof(Renderer), typeof(WorldTextMesh)).GetComponent<tk2dTextMesh>().color = new Color(1f, 1f, 1f, 0f);
+        Prop("Dust", typeof(ParticleSystem), typeof(ParticleActivation));
+        Prop("Bell", typeof(AudioSource)).GetComponent<AudioSource>().clip = new AudioClip();
+        MusicBehaviour layer = Prop("Layer", typeof(AudioSource), typeof(MusicBehaviour)).GetComponent<MusicBehaviour>();
+        layer.activated = true;
+        layer.eventFadeInterval = 1.5f;
+        layer.eventFadeOutTime = layer.eventFadeInTime = 0.1f;
+        Prop("Ambience", typeof(AudioSource), typeof(AudioVolumeControl));
+    }
+
+    static readonly string[] script =
+    {
+        "ACTION_PLAYER_SET_STATE Hiding", "ACTION_PLAYER_ANIMATE Looking 1", "ACTION_PLAYER_FACIAL_EXPRESSION Fear",
+        "ACTION_PLAYER_ADD_ITEM Key", "ACTION_PLAYER_WARP Spot", "ACTION_PLAYER_GIVE_PAGE 2",
+        "ACTION_CAMERA_SETPOS Spot", "ACTION_CAMERA_SHAKE 0.3 0.5",
+        "ACTION_OBJECT_ACTIVATE Button", "ACTION_OBJECT_DISABLE Door", "ACTION_OBJECT_ENABLE Cage", "ACTION_OBJECT_DESTROY Rock",
+        "ACTION_PARTICLE_BURST Dust 5", "ACTION_PARTICLE_EMIT Dust 20 5", "ACTION_PARTICLE_PAUSE Dust",
+        "ACTION_SOUND_PLAY Bell", "ACTION_MUSIC_RESET Layer", "ACTION_MUSIC_FADETO Ambience 0 0.5",
+        "ACTION_UNLOCK_ACH 1", "ACTION_UNLOCK_TIP 1", "ACTION_VIBRATE 0.8 0.5",
+        "ACTION_TEXT m_thanks 0.5 0.5 1", "ACTION_TEXT_BAR_DISPLAY 0.5", "ACTION_WORLD_TEXT Caption m_yes 0.5 0.5 1",
+        "// the screen is white now", "", "ACTION_FADE_OUT White 0.5", "ACTION_WAIT 1",
+        "ACTION_PARTICLE_UNPAUSE Dust", "ACTION_PARTICLE_EMITSTOP Dust", "ACTION_CAMERA_FOCUS Peak 0.5 0.5",
+        "ACTION_FADE_IN White 0.5", "ACTION_TEXT_BAR_HIDE 0.5", "ACTION_WAIT 2",
+    };
+
+    [Fact]
+    public void J11_EveryActionRunsFromTheScriptAndFromItsConvertedList()
+    {
+        Boot();
+        Pad pad = new Pad();
+        Rewired.ReInput.players.GetPlayer(0).controllers.Joysticks.Add(pad);
+        InputMaster.ctrlType = InputMaster.CtrlType.XBOX;
+        InputMaster.vibrateIsOn = true;
+        List<string> lines = new List<string>(script) { "ACTION_LOAD_LEVEL next Black 0.5 0.5 true" };
+        CutsceneTrigger cutscene = Level(World, lines.ToArray());
+        Host.RunSeconds(2f);
+        AudioSource layer = Get<AudioSource>("Layer");
+        Assert.Equal(0f, layer.volume);
+
+        PlayerMovement hero = GameMaster.playerMovement;
+        CameraControl cam = GameMaster.mainCamera.GetComponent<CameraControl>();
+        ParticleSystem dust = Get<ParticleSystem>("Dust");
+        cutscene.Run();
+        Assert.False(cutscene.GetComponent<Collider>().enabled);
+        Assert.Equal(PlayerMovement.PlayerState.HIDING, hero.playerState);
+        Assert.Equal(12, hero.GetComponentInChildren<Animator>().GetInteger("PlaySpecialAnimation"));
+        Assert.NotNull(Get<Renderer>("Face").material.mainTexture);
+        Assert.Contains(Get<InventoryObject>("Key"), InventoryMaster.inventoryObjects);
+        Assert.Equal(new Vector3(10f, 0f, 0f), hero.transform.position);
+        Assert.True(GameMaster.HasPage(2));
+        Assert.Equal(new Vector3(10f, 0f, 0f), cam.transform.position);
+        Assert.Equal(0.3f, cam.shakeIntensity);
+        Assert.True(Get<Animation>("Button")["button"].enabled);
+        Assert.Null(GameObject.Find("Door"));
+        Assert.NotNull(GameObject.Find("Bird"));
+        Assert.True(dust.particleCount == 5 && dust.emissionRate == 20f && dust.isPaused);
+        Assert.True(Get<AudioSource>("Bell").isPlaying);
+        Assert.Equal(0.8f, pad.level);
+
+        Host.RunSeconds(0.9f);
+        Assert.Null(GameObject.Find("Rock"));
+        Assert.Equal(1f, layer.volume);
+        Assert.Equal(0f, Get<AudioSource>("Ambience").volume);
+        Assert.Equal("[fade 1.0] | Thank you for playing. 1.0 | Yes 1.0", TitleScene.Screen());
+        Assert.Equal(1f, GameMaster.textDisplay.blackBar.material.color.a);
+
+        Host.RunSeconds(1f);
+        Assert.True(dust.isPlaying && dust.emissionRate == 0f);
+        Assert.Equal(new Vector3(0f, 8f, -10f), cam.transform.position);
+        Host.RunSeconds(1f);
+        Assert.Equal("", TitleScene.Screen());
+        Assert.Equal(0f, GameMaster.textDisplay.blackBar.material.color.a);
+        Host.RunSeconds(1.1f);
+        Assert.Equal("next", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+        // The converted list: the five actions with no command become waits of nothing.
+        lines[lines.Count - 1] = "ACTION_LOAD_LEVEL_ASYNC later 1";
+        cutscene = Level(World, lines.ToArray());
+        cutscene.Convert();
+        Assert.Equal(33, cutscene.commandList.Count);
+        Assert.Equal(5, log.FindAll(l => l == "Error: Action does not exist.").Count);
+        cutscene.Run();
+        Host.RunFrames(4);
+        Assert.Equal(new Vector3(10f, 0f, 0f), GameMaster.player.transform.position);
+        Assert.Null(GameObject.Find("Door"));
+        Assert.Equal(0.3f, GameMaster.mainCamera.GetComponent<CameraControl>().shakeIntensity);
+        Host.RunSeconds(0.9f);
+        Assert.Equal("[fade 1.0] | Thank you for playing. 1.0 | Yes 1.0", TitleScene.Screen());
+        Host.RunSeconds(3.5f);
+        Assert.Equal("later", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+}
