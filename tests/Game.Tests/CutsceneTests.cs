@@ -145,4 +145,139 @@ public class CutsceneTests : Scene
         Host.RunSeconds(3.5f);
         Assert.Equal("later", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void HarmlessMistakesAreLoggedAndTheRunGoesOn()
+    {
+        Boot();
+        CutsceneTrigger cutscene = Level(World,
+            "ACTION_DANCE now", "ACTION_WAIT soon", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
+            "ACTION_MUSIC_FADETO Ambience loud 1", "ACTION_PARTICLE_BURST Dust 2.5", "ACTION_PLAYER_GIVE_PAGE two",
+            "ACTION_OBJECT_DISABLE Ghost", "ACTION_CAMERA_SETPOS Ghost", "ACTION_CAMERA_FOCUS Ghost 1 1",
+            "ACTION_PLAYER_WARP Ghost", "ACTION_PLAYER_ADD_ITEM Ghost", "ACTION_OBJECT_ENABLE Rock", "ACTION_OBJECT_DISABLE Door");
+        cutscene.Run();
+        Assert.Null(GameObject.Find("Door"));
+        Assert.Equal(3, log.FindAll(l => l == "Error: Expected a float value.").Count);
+        Assert.Equal(2, log.FindAll(l => l == "Error: Expected an int value.").Count);
+        foreach (string error in new[] { "Action does not exist.", "Color in action ACTION_FADE_OUT Grey 0.5 is incorrect or needs to be implemented.",
+            "Object in action ACTION_OBJECT_DISABLE Ghost does not exist or is disabled.", "Object in action ACTION_CAMERA_SETPOS Ghost does not exist or is disabled.",
+            "Object in action ACTION_CAMERA_FOCUS Ghost 1 1 does not exist or is disabled.", "Destination in action ACTION_PLAYER_WARP Ghost does not exist.",
+            "Item in action ACTION_PLAYER_ADD_ITEM Ghost does not exist.", "Error on action ACTION_OBJECT_ENABLE Rock\nTransform child out of bounds" })
+            Assert.Contains("Error: " + error, log);
+
+        // Convert logs the same mistakes and keeps a command for each line.
+        log.Clear();
+        cutscene.cutsceneData = new TextAsset("ACTION_DANCE now\nACTION_PARTICLE_BURST Dust 2.5\nACTION_WORLD_TEXT Ghost m_yes 1 1 1") { name = "scene" };
+        cutscene.Convert();
+        Assert.Equal(3, cutscene.commandList.Count);
+        Assert.Equal(new[] { "Error: Action does not exist.", "Error: Expected an int value.", "Error: Object in action ACTION_WORLD_TEXT Ghost m_yes 1 1 1 does not exist or is disabled." },
+            log.FindAll(l => l.StartsWith("Error")));
+    }
+
+    [Fact]
+    public void J12_SongsAndPagesAreGivenTakenAndShown()
+    {
+        Action room = () =>
+        {
+            Prop("Instrument", typeof(Renderer), typeof(InstrumentActivation));
+            Prop("SongGiver", typeof(SongGiverActivation)).GetComponent<SongGiverActivation>().song = 2;
+            Prop("SongTaker", typeof(SongTakerActivation)).GetComponent<SongTakerActivation>().song = 2;
+            Prop("DesertSong", typeof(DesertSongGiver));
+            GameObject page = Prop("Page", typeof(tk2dSprite), typeof(PageDisplay));
+            page.GetComponent<PageDisplay>().pageNumber = 3;
+            Prop("Background", typeof(Renderer)).transform.parent = page.transform;
+            Prop("RoomPage", typeof(RoomPageDisplay)).GetComponent<RoomPageDisplay>().pageNumber = 3;
+        };
+        Boot();
+        CutsceneTrigger cutscene = Level(room, "ACTION_OBJECT_ACTIVATE Instrument", "ACTION_OBJECT_ACTIVATE SongGiver",
+            "ACTION_OBJECT_ACTIVATE DesertSong", "ACTION_OBJECT_ACTIVATE Page", "ACTION_WAIT 2.5",
+            "ACTION_OBJECT_ACTIVATE SongTaker", "ACTION_OBJECT_ACTIVATE Page");
+        Assert.Null(GameObject.Find("RoomPage"));
+        tk2dSprite page = Get<tk2dSprite>("Page");
+        Renderer background = Get<Renderer>("Background");
+        Assert.Equal(0f, page.color.a);
+
+        cutscene.Run();
+        Host.RunSeconds(2.1f);
+        Assert.True(GameMaster.HasSong(1) && GameMaster.HasSong(2) && GameMaster.HasSong(3) && GameMaster.HasPage(3));
+        Assert.Null(GameObject.Find("Instrument"));
+        Assert.Equal(1f, page.color.a);
+        Assert.Equal(2f / 3f, background.material.color.a, 4);
+
+        Host.RunSeconds(2.5f);
+        Assert.False(GameMaster.HasSong(2));
+        Assert.Equal(0f, page.color.a);
+        Assert.Equal(0f, background.material.color.a);
+
+        Level(room);
+        Assert.NotNull(GameObject.Find("RoomPage"));
+    }
+
+    [Fact]
+    public void J29_EveryPropPlaysItsClipOrTogglesOnActivate()
+    {
+        (Type type, string clip)[] clips =
+        {
+            (typeof(ButtonAnim), "button"), (typeof(TotemGaiola), "totemCage"), (typeof(SandAnim), "areia_desaparece"),
+            (typeof(DesertDoorBehaviour), "DoorRise"), (typeof(TotemAnimation), "totem_metal"), (typeof(TotemAnimation2), "totem_metal2b"),
+            (typeof(TotemAnimation2c), "totem_metal2c"), (typeof(gaiolaCaindo), "gaiolaCaindo"), (typeof(ladderRiseAnim), "ladderRiseAnim"),
+            (typeof(ladderFallAnim), "ladderFallAnim"), (typeof(ElevatorRiseAnim), "elevatorRiseAnim"), (typeof(ElevatorFallAnim), "elevatorFallAnim"),
+            (typeof(Elevator01Animation), "elevator01_down"), (typeof(Elevator02Animation), "elevator02_down"), (typeof(Elevator03Animation), "elevator03_down"),
+            (typeof(Elevator2Animation), "l_elevador_down2"), (typeof(ElevatorAnimation), "l_elevador_down"), (typeof(DesertPuzzleAppear), "puzzle_appear"),
+            (typeof(DesertPuzzleComplete), "puzzle_end"), (typeof(PuzzleAnimation), "gears"), (typeof(FD_rotateValvula), "rotateValvula"),
+        };
+        string[] toggles = { "CaveLadder", "Corpses", "Chest", "Post", "Ways", "InstrumentBird" };
+        List<string> lines = new List<string>();
+        foreach ((Type type, string clip) p in clips) lines.Add("ACTION_OBJECT_ACTIVATE " + p.type.Name);
+        foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
+        lines.AddRange(new[] { "ACTION_OBJECT_ACTIVATE Door", "ACTION_OBJECT_ACTIVATE TotemBird", "ACTION_WAIT 4.5" });
+        foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
+        GameObject right = null, left = null, eye = null, chains = null;
+        Material doorMaterial = new Material();
+        Boot();
+        CutsceneTrigger cutscene = Level(() =>
+        {
+            foreach ((Type type, string clip) p in clips) Prop(p.type.Name, typeof(Animation), p.type);
+            Prop("CaveLadder", typeof(Animation), typeof(CaveLadderAnimation));
+            Prop("Corpses", typeof(Animation), typeof(CorpsesAnimation));
+            Prop("Chest", typeof(Animation), typeof(RuinPuzzleChestActivation)).GetComponent<RuinPuzzleChestActivation>().instrument = Prop("ChestInstrument", typeof(Animation)).GetComponent<Animation>();
+            Prop("Post", typeof(tk2dSprite), typeof(DesertDirectionPostBehaviour));
+            DesertWaySwitch ways = Prop("Ways", typeof(DesertWaySwitch)).GetComponent<DesertWaySwitch>();
+            ways.rightWays = new[] { right = Prop("Right") };
+            ways.leftWays = new[] { left = Prop("Left") };
+            DoorActivation door = Prop("Door", typeof(Animation), typeof(DoorActivation)).GetComponent<DoorActivation>();
+            door.chains = chains = Prop("Chains", typeof(tk2dSprite), typeof(tk2dSpriteAnimator));
+            door.shadow = Prop("Shadow", typeof(tk2dSprite));
+            door.eyeBalls = new[] { eye = Prop("Eye") };
+            door.material = doorMaterial;
+            Prop("InstrumentBird", typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(InstrumentBirdActivation)).GetComponent<InstrumentBirdActivation>().birdSong = new AudioClip();
+            Prop("TotemBird", typeof(tk2dSpriteAnimator), typeof(TotemBirdActivation)).GetComponent<TotemBirdActivation>().birdSong = new AudioClip();
+        }, lines.ToArray());
+        Animation chest = Get<Animation>("Chest");
+        Animation chestInstrument = Get<Animation>("ChestInstrument");
+        tk2dSprite post = Get<tk2dSprite>("Post");
+        tk2dSpriteAnimator instrumentBird = Get<tk2dSpriteAnimator>("InstrumentBird"), totemBird = Get<tk2dSpriteAnimator>("TotemBird");
+
+        cutscene.Run();
+        foreach ((Type type, string clip) p in clips) Assert.True(Get<Animation>(p.type.Name)[p.clip].enabled, p.type.Name);
+        Assert.True(Get<Animation>("CaveLadder")["ladder_up"].enabled && Get<Animation>("Corpses")["corpo_balancando_esq"].enabled && chest["bau_cylinder"].enabled);
+        Assert.Equal("des_vento_topo01", post.spriteName);
+        Assert.True(left.activeSelf && !right.activeSelf && !eye.activeSelf);
+        Assert.Equal("doorEyeClose", chains.GetComponent<tk2dSpriteAnimator>().currentClip);
+        Assert.Equal("bird_Open", totemBird.currentClip);
+
+        Host.RunSeconds(4.2f);
+        Assert.True(GameObject.Find("Door") == null && !chains.activeSelf && doorMaterial.color.a == 1f);
+        Assert.Equal("bird_Idle", totemBird.currentClip);
+        Assert.Equal("bird_Idle", instrumentBird.currentClip);
+
+        Host.RunSeconds(0.4f);
+        Assert.True(Get<Animation>("CaveLadder")["ladder_down"].enabled && Get<Animation>("Corpses")["corpo_balancando_dir"].enabled && chest["bau_open"].enabled);
+        Assert.Equal("des_vento_topo02", post.spriteName);
+        Assert.True(right.activeSelf && !left.activeSelf);
+        Assert.False(chestInstrument["bau_instrument"].enabled);
+        Host.RunSeconds(1.1f);
+        Assert.True(chestInstrument["bau_instrument"].enabled);
+        Assert.Null(GameObject.Find("InstrumentBird"));
+    }
 }
