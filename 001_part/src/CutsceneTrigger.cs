@@ -1002,8 +1002,8 @@ public class CutsceneTrigger : MonoBehaviour
                 CutsceneCommand cc = new CutsceneCommand();
                 if(actionType == "ACTION_WAIT")
                 {
-                    // Uncaught just like in the text runner. A bad wait value stops the conversion
-                    // at this line.
+                    // Uncaught here, unlike in the text runner. A bad wait value stops the
+                    // conversion at this line.
                     float seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
                     cc.commandType = CutsceneCommandType.Wait;
                     cc.floatValue1 = seconds;
