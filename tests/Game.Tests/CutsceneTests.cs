@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class CutsceneTests : Scene
+public class CutsceneTests : Level
 {
     /// <summary>A joystick that keeps the last motor level it was sent.</summary>
     class Pad : Rewired.Joystick
@@ -13,7 +13,7 @@ public class CutsceneTests : Scene
     }
 
     /// <summary>Loads a level that build fills, with a cutscene trigger holding these lines, as a level holds it.</summary>
-    static CutsceneTrigger Level(Action build, params string[] lines)
+    static CutsceneTrigger Cutscene(Action build, params string[] lines)
     {
         CutsceneTrigger cutscene = null;
         LoadLevel(() =>
@@ -88,7 +88,7 @@ public class CutsceneTests : Scene
         InputMaster.ctrlType = InputMaster.CtrlType.XBOX;
         InputMaster.vibrateIsOn = true;
         List<string> lines = new List<string>(script) { "ACTION_LOAD_LEVEL next Black 0.5 0.5 true" };
-        CutsceneTrigger cutscene = Level(World, lines.ToArray());
+        CutsceneTrigger cutscene = Cutscene(World, lines.ToArray());
         Host.RunSeconds(2f);
         AudioSource layer = Get<AudioSource>("Layer");
         Assert.Equal(0f, layer.volume);
@@ -131,7 +131,7 @@ public class CutsceneTests : Scene
 
         // The converted list: the five actions with no command become waits of nothing.
         lines[lines.Count - 1] = "ACTION_LOAD_LEVEL_ASYNC later 1";
-        cutscene = Level(World, lines.ToArray());
+        cutscene = Cutscene(World, lines.ToArray());
         cutscene.Convert();
         Assert.Equal(33, cutscene.commandList.Count);
         Assert.Equal(5, log.FindAll(l => l == "Error: Action does not exist.").Count);
@@ -150,7 +150,7 @@ public class CutsceneTests : Scene
     public void HarmlessMistakesAreLoggedAndTheRunGoesOn()
     {
         Boot();
-        CutsceneTrigger cutscene = Level(World,
+        CutsceneTrigger cutscene = Cutscene(World,
             "ACTION_DANCE now", "ACTION_WAIT soon", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
             "ACTION_MUSIC_FADETO Ambience loud 1", "ACTION_PARTICLE_BURST Dust 2.5", "ACTION_PLAYER_GIVE_PAGE two",
             "ACTION_OBJECT_DISABLE Ghost", "ACTION_CAMERA_SETPOS Ghost", "ACTION_CAMERA_FOCUS Ghost 1 1",
@@ -189,7 +189,7 @@ public class CutsceneTests : Scene
             Prop("RoomPage", typeof(RoomPageDisplay)).GetComponent<RoomPageDisplay>().pageNumber = 3;
         };
         Boot();
-        CutsceneTrigger cutscene = Level(room, "ACTION_OBJECT_ACTIVATE Instrument", "ACTION_OBJECT_ACTIVATE SongGiver",
+        CutsceneTrigger cutscene = Cutscene(room, "ACTION_OBJECT_ACTIVATE Instrument", "ACTION_OBJECT_ACTIVATE SongGiver",
             "ACTION_OBJECT_ACTIVATE DesertSong", "ACTION_OBJECT_ACTIVATE Page", "ACTION_WAIT 2.5",
             "ACTION_OBJECT_ACTIVATE SongTaker", "ACTION_OBJECT_ACTIVATE Page");
         Assert.Null(GameObject.Find("RoomPage"));
@@ -209,7 +209,7 @@ public class CutsceneTests : Scene
         Assert.Equal(0f, page.color.a);
         Assert.Equal(0f, background.material.color.a);
 
-        Level(room);
+        Cutscene(room);
         Assert.NotNull(GameObject.Find("RoomPage"));
     }
 
@@ -235,7 +235,7 @@ public class CutsceneTests : Scene
         GameObject right = null, left = null, eye = null, chains = null;
         Material doorMaterial = new Material();
         Boot();
-        CutsceneTrigger cutscene = Level(() =>
+        CutsceneTrigger cutscene = Cutscene(() =>
         {
             foreach ((Type type, string clip) p in clips) Prop(p.type.Name, typeof(Animation), p.type);
             Prop("CaveLadder", typeof(Animation), typeof(CaveLadderAnimation));
@@ -279,5 +279,27 @@ public class CutsceneTests : Scene
         Host.RunSeconds(1.1f);
         Assert.True(chestInstrument["bau_instrument"].enabled);
         Assert.Null(GameObject.Find("InstrumentBird"));
+    }
+
+    [Fact]
+    public void J11_TheHeroEnteringTheTriggerStartsTheCutscene()
+    {
+        Boot();
+        CutsceneTrigger cutscene = null;
+        LoadLevel(() =>
+        {
+            PlayerMovement hero = HeroAt(0f);
+            Box("Floor", -10f, -1f, 10f, 0f);
+            new GameObject("Door");
+            cutscene = Trigger<CutsceneTrigger>(2f, 0f, 3f, 2f);
+            cutscene.triggerer = hero.gameObject;
+            cutscene.cutsceneData = new TextAsset("ACTION_OBJECT_DISABLE Door") { name = "door" };
+        });
+        Host.RunSeconds(0.5f);
+        Assert.NotNull(GameObject.Find("Door"));
+        Host.Press(KeyCode.RightArrow);
+        for (int i = 0; i < 120 && GameObject.Find("Door") != null; i++) Host.Frame();
+        Assert.Null(GameObject.Find("Door"));
+        Assert.False(cutscene.GetComponent<Collider>().enabled);
     }
 }
