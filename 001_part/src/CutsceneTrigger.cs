@@ -103,18 +103,9 @@ public class CutsceneTrigger : MonoBehaviour
                 if (actionType == "ACTION_WAIT")
                 {
                     // Everything after the first space is parsed as seconds, so "ACTION_WAIT 0.5"
-                    // waits half a second. Bad text is logged and skipped. float.Parse follows the
-                    // current culture's decimal separator.
-                    float seconds;
-                    try
-                    {
-                        seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
-                    }
-                    catch (System.FormatException)
-                    {
-                        Debug.LogError("Expected a float value.");
-                        continue;
-                    }
+                    // waits half a second. This parse sits outside any try, so bad text ends the
+                    // whole cutscene. float.Parse follows the current culture's decimal separator.
+                    float seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
                     // This is the only place the text runner yields. Every action between two
                     // waits runs in the same frame.
                     yield return new WaitForSeconds(seconds);
@@ -269,14 +260,10 @@ public class CutsceneTrigger : MonoBehaviour
                         if (actionType == "ACTION_CAMERA_SETPOS")
                         {
                             // Format is "ACTION_CAMERA_SETPOS <object>". The camera jumps to that
-                            // object's world position.
+                            // object's world position. A missing object gives a null result and a
+                            // NullReferenceException.
                             string p1s = l.Split(' ')[1];
                             GameObject result = GameObject.Find(p1s);
-                            if (result == null)
-                            {
-                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
-                                continue;
-                            }
                             try
                             {
                                 GameMaster.mainCamera.GetComponent<CameraControl>().SetCameraPos(result.transform.position);
@@ -296,11 +283,6 @@ public class CutsceneTrigger : MonoBehaviour
                             string[] parameters = l.Split(' ');
                             string p0s = parameters[1];
                             GameObject result = GameObject.Find(p0s);
-                            if (result == null)
-                            {
-                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
-                                continue;
-                            }
                             try
                             {
                                 float p1 = float.Parse(parameters[2]);
@@ -703,16 +685,12 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             else
                             {
-                                try
-                                {
-                                    float p1 = float.Parse(parameters[2]);
-                                    float p2 = float.Parse(parameters[3]);
-                                    result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
-                                }
-                                catch (System.FormatException)
-                                {
-                                    Debug.LogError("Expected a float value.");
-                                }
+                                // These parses sit outside any inner try. Malformed numbers throw
+                                // FormatException, which none of the outer catches handle, so the
+                                // coroutine ends.
+                                float p1 = float.Parse(parameters[2]);
+                                float p2 = float.Parse(parameters[3]);
+                                result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
                                 continue;
                             }
                         }
@@ -1002,8 +980,8 @@ public class CutsceneTrigger : MonoBehaviour
                 CutsceneCommand cc = new CutsceneCommand();
                 if(actionType == "ACTION_WAIT")
                 {
-                    // Uncaught here, unlike in the text runner. A bad wait value stops the
-                    // conversion at this line.
+                    // Uncaught just like in the text runner. A bad wait value stops the conversion
+                    // at this line.
                     float seconds = float.Parse(l.Substring(l.IndexOf(' ') + 1));
                     cc.commandType = CutsceneCommandType.Wait;
                     cc.floatValue1 = seconds;

@@ -151,17 +151,14 @@ public class CutsceneTests : Level
     {
         Boot();
         CutsceneTrigger cutscene = Cutscene(World,
-            "ACTION_DANCE now", "ACTION_WAIT soon", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
-            "ACTION_MUSIC_FADETO Ambience loud 1", "ACTION_PARTICLE_BURST Dust 2.5", "ACTION_PLAYER_GIVE_PAGE two",
-            "ACTION_OBJECT_DISABLE Ghost", "ACTION_CAMERA_SETPOS Ghost", "ACTION_CAMERA_FOCUS Ghost 1 1",
-            "ACTION_PLAYER_WARP Ghost", "ACTION_PLAYER_ADD_ITEM Ghost", "ACTION_OBJECT_ENABLE Rock", "ACTION_OBJECT_DISABLE Door");
+            "ACTION_DANCE now", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
+            "ACTION_PARTICLE_BURST Dust 2.5", "ACTION_PLAYER_GIVE_PAGE two", "ACTION_OBJECT_DISABLE Ghost", "ACTION_PLAYER_WARP Ghost", "ACTION_PLAYER_ADD_ITEM Ghost", "ACTION_OBJECT_ENABLE Rock", "ACTION_OBJECT_DISABLE Door");
         cutscene.Run();
         Assert.Null(GameObject.Find("Door"));
-        Assert.Equal(3, log.FindAll(l => l == "Error: Expected a float value.").Count);
+        Assert.Single(log.FindAll(l => l == "Error: Expected a float value."));
         Assert.Equal(2, log.FindAll(l => l == "Error: Expected an int value.").Count);
         foreach (string error in new[] { "Action does not exist.", "Color in action ACTION_FADE_OUT Grey 0.5 is incorrect or needs to be implemented.",
-            "Object in action ACTION_OBJECT_DISABLE Ghost does not exist or is disabled.", "Object in action ACTION_CAMERA_SETPOS Ghost does not exist or is disabled.",
-            "Object in action ACTION_CAMERA_FOCUS Ghost 1 1 does not exist or is disabled.", "Destination in action ACTION_PLAYER_WARP Ghost does not exist.",
+            "Object in action ACTION_OBJECT_DISABLE Ghost does not exist or is disabled.", "Destination in action ACTION_PLAYER_WARP Ghost does not exist.",
             "Item in action ACTION_PLAYER_ADD_ITEM Ghost does not exist.", "Error on action ACTION_OBJECT_ENABLE Rock\nTransform child out of bounds" })
             Assert.Contains("Error: " + error, log);
 
