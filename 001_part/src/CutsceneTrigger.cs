@@ -602,7 +602,7 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             catch (System.FormatException)
                             {
-                                Debug.LogError("Expected a float value.");
+                                Debug.LogError("Expected an int value.");
                                 continue;
                             }
                         }
@@ -1101,10 +1101,8 @@ public class CutsceneTrigger : MonoBehaviour
                                 cc.floatValue1 = f1;
                                 cc.floatValue2 = f2;
                                 cc.floatValue3 = f3;
-                                cc.stringValue1 = parameters[1];
-                                // The target object is stored now, and stringValue1 keeps the
-                                // object's name rather than the text. The text token
-                                // (parameters[2]) is not stored.
+                                cc.stringValue1 = parameters[2];
+                                // The target object is stored now; stringValue1 keeps the text.
                                 GameObject result = GameObject.Find(parameters[1]);
                                 if (result == null)
                                 {
@@ -1335,7 +1333,7 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             catch (System.FormatException)
                             {
-                                Debug.LogError("Expected a float value.");
+                                Debug.LogError("Expected an int value.");
                             }
                         }
                         else if (actionType == "ACTION_PARTICLE_PAUSE")
