@@ -51,6 +51,7 @@ public class InventoryMaster : MonoBehaviour {
     if (instance == null) {
       instance = this;
       inventoryObjects = new List<InventoryObject> ();
+      currentPosition = 0;
       targetPosition = hierarchyGroup.transform.localPosition;
       foreach (tk2dTextMesh textMesh in textMeshes) {
         textMesh.color = new Color (1, 1, 1, 0);

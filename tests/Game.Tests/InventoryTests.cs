@@ -105,5 +105,11 @@ public class InventoryTests : OsxScene
         Assert.Equal("I_USE_XBOX", inventory.textMeshes[4].text);
         Press(pad, 7);
         Assert.False(InventoryMaster.open);
+
+        // A level loaded again has its own inventory, which focuses its first item.
+        GameMaster.LoadLevel("level", Color.black, 0f, 0f);
+        Host.RunFrames(2);
+        InventoryMaster.AddItem(map);
+        Assert.Equal("I_MAP", inventory.textMeshes[0].text);
     }
 }
