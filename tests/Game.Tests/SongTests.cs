@@ -20,7 +20,7 @@ public class SongTests : PuzzleScene
             SongListener listener = Trigger<SongListener>(2f, 0f, 4f, 2f);
             listener.songStatue = statue;
             listener.songOneAction = Cutscene("song1").gameObject;
-            listener.songTwoAction = Cutscene("song2", "ACTION_WAIT 0.5\nACTION_PLAYER_SET_STATE Standing").gameObject;
+            listener.songTwoAction = Cutscene("song2", "ACTION_OBJECT_ACTIVATE Statue\nACTION_WAIT 0.5\nACTION_PLAYER_SET_STATE Standing").gameObject;
             listener.songThreeAction = Cutscene("song3").gameObject;
         });
         GameMaster.GiveSong(1);
@@ -43,12 +43,15 @@ public class SongTests : PuzzleScene
         Assert.False(Ran("song3"));
         Assert.True(PlayerMovement.controlsEnabled);
         Tap(KeyCode.W);
-        Assert.True(Ran("song2"));
         Assert.False(PlayerMovement.controlsEnabled);
+        Assert.True(statue.GetComponent<Animation>()["passaro_metal_cry"].enabled);
 
+        // Leaving closes the statue once its cry is over.
         Host.RunSeconds(0.5f);
         WalkTo(6f);
         Host.RunSeconds(1f);
+        Assert.Equal(1f, open.speed);
+        Host.RunSeconds(4.5f);
         Assert.Equal(-1f, open.speed);
         Assert.Same(statue.birdClose, sound.clip);
 
