@@ -1,11 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random: a seeded pseudo-random source.
+// Stand-in for Unity's UnityEngine.Random: a pseudo-random source.
 namespace UnityEngine
 {
     public static class Random
     {
         static System.Random source = new System.Random();
-
-        public static void InitState(int seed) { source = new System.Random(seed); }
 
         public static float value { get { return (float)source.NextDouble(); } }
 
@@ -21,18 +19,6 @@ namespace UnityEngine
                 {
                     Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
                     if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.magnitude <= 1f) return v;
                 }
             }
         }
