@@ -1,12 +1,11 @@
 // Stand-in for Unity's UnityEngine.Transform: the parent/child tree with local and world position, rotation and scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum Space { World = 0, Self = 1 }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform parentValue;
         internal List<Transform> children = new List<Transform>();
@@ -22,10 +21,25 @@ namespace UnityEngine
             localScale = other.localScale;
         }
 
+        /// <summary>Setting it keeps the world position, rotation and scale.</summary>
         public Transform parent
         {
             get { return parentValue; }
-            set { SetParent(value, true); }
+            set
+            {
+                Vector3 p = position;
+                Quaternion r = rotation;
+                Vector3 s = lossyScale;
+                bool wasActive = gameObject.activeInHierarchy;
+                SetParentRaw(value);
+                position = p;
+                rotation = r;
+                Vector3 ps = parentValue == null ? Vector3.one : parentValue.lossyScale;
+                localScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
+                bool isActive = gameObject.activeInHierarchy;
+                if (wasActive && !isActive) Host.DeactivateTree(gameObject);
+                else if (!wasActive && isActive) Host.WakeTree(gameObject);
+            }
         }
 
         public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
@@ -35,27 +49,6 @@ namespace UnityEngine
         {
             if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
             return children[index];
-        }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
-        {
-            Vector3 p = position;
-            Quaternion r = rotation;
-            Vector3 s = lossyScale;
-            bool wasActive = gameObject.activeInHierarchy;
-            SetParentRaw(newParent);
-            if (worldPositionStays)
-            {
-                position = p;
-                rotation = r;
-                Vector3 ps = parentValue == null ? Vector3.one : parentValue.lossyScale;
-                localScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
-            }
-            bool isActive = gameObject.activeInHierarchy;
-            if (wasActive && !isActive) Host.DeactivateTree(gameObject);
-            else if (!wasActive && isActive) Host.WakeTree(gameObject);
         }
 
         internal void SetParentRaw(Transform newParent)
@@ -81,8 +74,6 @@ namespace UnityEngine
             return t;
         }
 
-        public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-
         public Vector3 position
         {
             get { return parentValue == null ? localPosition : parentValue.TransformPoint(localPosition); }
@@ -100,21 +91,9 @@ namespace UnityEngine
             get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -134,32 +113,14 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         }
 
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
+        public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -168,13 +129,10 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 d = worldPosition - position;
-            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
         }
 
         public bool IsChildOf(Transform other)
