@@ -11,19 +11,14 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
+        public string tag { get { return owner.tag; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         internal virtual void ResetForClone(GameObject newOwner) { owner = newOwner; destroyed = false; }
 
-        public bool CompareTag(string t) { return owner.CompareTag(t); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
     }
 

@@ -14,8 +14,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -31,7 +29,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transformValue; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
 
         public bool activeInHierarchy
@@ -53,8 +50,6 @@ namespace UnityEngine
             else if (!wasActive && activeInHierarchy) Host.WakeTree(this);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -71,13 +66,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T t && !c.destroyed) return t;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
         }
 
         public Component GetComponent(string type)
@@ -151,8 +139,6 @@ namespace UnityEngine
             GameObject[] all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

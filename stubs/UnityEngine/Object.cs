@@ -43,8 +43,6 @@ namespace UnityEngine
             Host.QueueDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -83,15 +81,6 @@ namespace UnityEngine
             copy.transform.rotation = source.transform.rotation;
             Host.WakeTree(copy);
             return (T)map[original];
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
         }
 
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
