@@ -1,5 +1,4 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour: component lookups, enabled state, Invoke and coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -70,33 +69,12 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.Runs(routine)) c.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray()) c.Stop();
             coroutines.Clear();
         }
 
-        public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { Host.CancelInvoke(this, null); }
-
-        public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
     }
 }

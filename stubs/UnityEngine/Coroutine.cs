@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        readonly IEnumerator first;
         object waiting;
         float resumeAt;
         int steppedFrame;
@@ -25,11 +24,8 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            first = routine;
             stack.Push(routine);
         }
-
-        internal bool Runs(IEnumerator routine) { return first == routine; }
 
         internal void Stop()
         {

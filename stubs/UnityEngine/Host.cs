@@ -40,7 +40,7 @@ namespace UnityEngine
         static double clock, unscaledClock, fixedClock;
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-        class Invocation { public MonoBehaviour target; public string method; public float at; public float repeat; }
+        class Invocation { public MonoBehaviour target; public string method; public float at; }
 
         // ---- setup ----
 
@@ -290,7 +290,7 @@ namespace UnityEngine
                     {
                         if (c is Behaviour b && b.awoken && !b.destroyed) Send(b, "OnDestroy");
                         c.destroyed = true;
-                        if (c is MonoBehaviour m) CancelInvoke(m, null);
+                        if (c is MonoBehaviour m) CancelInvoke(m);
                     }
                 go.transform.SetParentRaw(null);
                 foreach (Transform t in tree)
@@ -302,7 +302,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
-                if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb); }
                 if (c is Behaviour b && b.awoken && b.enabled && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
                 if (c is Behaviour b2 && b2.awoken) Send(b2, "OnDestroy");
                 c.destroyed = true;
@@ -349,19 +349,14 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new Invocation { target = target, method = method, at = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { target = target, method = method, at = Time.time + time });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
+        static void CancelInvoke(MonoBehaviour target)
         {
-            invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(i => i.target == (object)target && i.method == method);
+            invokes.RemoveAll(i => i.target == (object)target);
         }
 
         static void RunInvokes()
@@ -369,8 +364,7 @@ namespace UnityEngine
             foreach (Invocation i in invokes.ToArray())
             {
                 if (i.at > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
-                if (i.target.destroyed) { invokes.Remove(i); continue; }
+                invokes.Remove(i);
                 MethodInfo m = FindMethod(i.target.GetType(), i.method);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called."); continue; }
                 Guard(() => m.Invoke(i.target, null));
