@@ -35,7 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -43,33 +42,21 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 
-        public static bool GetButton(string buttonName) { return AnyOf(Button(buttonName), held); }
-        public static bool GetButtonDown(string buttonName) { return AnyOf(Button(buttonName), down); }
-        public static bool GetButtonUp(string buttonName) { return AnyOf(Button(buttonName), up); }
+        public static bool GetButtonDown(string buttonName)
+        {
+            if (!Host.buttons.TryGetValue(buttonName, out KeyCode[] keys))
+                throw new UnityException("Input Button " + buttonName + " is not setup.");
+            foreach (KeyCode k in keys) if (down.Contains(k)) return true;
+            return false;
+        }
 
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
-
-        public static float GetAxisRaw(string axisName)
+        /// <summary>Unsmoothed: -1, 0 or 1 from the axis's keys.</summary>
+        public static float GetAxis(string axisName)
         {
             if (!Host.axes.TryGetValue(axisName, out KeyCode[] keys))
                 throw new UnityException("Input Axis " + axisName + " is not setup.");
             return (held.Contains(keys[1]) ? 1f : 0f) - (held.Contains(keys[0]) ? 1f : 0f);
-        }
-
-        static KeyCode[] Button(string buttonName)
-        {
-            if (Host.buttons.TryGetValue(buttonName, out KeyCode[] keys)) return keys;
-            if (Host.axes.TryGetValue(buttonName, out keys)) return keys;
-            throw new UnityException("Input Button " + buttonName + " is not setup.");
-        }
-
-        static bool AnyOf(KeyCode[] keys, HashSet<KeyCode> set)
-        {
-            foreach (KeyCode k in keys) if (set.Contains(k)) return true;
-            return false;
         }
     }
 }
