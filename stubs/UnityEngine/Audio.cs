@@ -9,7 +9,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 
     public class AudioSource : Behaviour
@@ -18,12 +17,10 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool mute;
-        public bool loop;
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { }
 
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
     }

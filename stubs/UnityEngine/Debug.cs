@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Debug: each log call prints one line through UnityEngine.Host.log.
-using System;
-
 namespace UnityEngine
 {
     public static class Debug
@@ -8,9 +6,7 @@ namespace UnityEngine
         public static void Log(object message) { Host.log(Text(message)); }
         public static void LogWarning(object message) { Host.log("Warning: " + Text(message)); }
         public static void LogError(object message) { Host.log("Error: " + Text(message)); }
-        public static void LogException(Exception e) { Host.log("Exception: " + e); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }

@@ -73,7 +73,6 @@ namespace UnityEngine
             Screen.Reset();
             QualitySettings.Reset();
             AudioListener.volume = 1f;
-            AudioListener.pause = false;
             RenderSettings.ambientLight = RenderSettings.Default;
             Cursor.visible = true;
             Application.targetFrameRate = -1;
