@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public const float frameTime = 1f / 60f;
+        const float frameTime = 1f / 60f;
 
         /// <summary>Scene builders by scene name; a name with no builder loads as an empty scene.</summary>
         public static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -37,7 +37,7 @@ namespace UnityEngine
         static List<Event> frameEvents = new List<Event>();
         static string sceneToLoad;
         static List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
-        static double clock, unscaledClock, fixedClock;
+        static double clock, fixedClock;
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
         class Invocation { public MonoBehaviour target; public string method; public float at; }
@@ -65,7 +65,7 @@ namespace UnityEngine
             loading = false;
             quit = false;
             physicsStep = null;
-            clock = unscaledClock = fixedClock = 0;
+            clock = fixedClock = 0;
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
@@ -103,15 +103,12 @@ namespace UnityEngine
 
         public static void RunSeconds(float seconds) { RunFrames((int)Math.Ceiling(seconds / frameTime - 1e-4)); }
 
-        /// <summary>One 1/60 s frame: fixed steps, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, then destroys and scene loads.</summary>
+        /// <summary>One 1/60 s frame: Start, fixed steps, Update, Invoke, coroutines, LateUpdate, OnGUI, then destroys and scene loads.</summary>
         public static void Frame()
         {
             Time.frameCount++;
-            unscaledClock += frameTime;
-            clock += frameTime * Time.timeScale;
-            Time.unscaledDeltaTime = frameTime;
-            Time.frameDelta = frameTime * Time.timeScale;
-            Time.unscaledTime = (float)unscaledClock;
+            clock += frameTime;
+            Time.frameDelta = frameTime;
             Time.time = (float)clock;
 
             frameEvents.Clear();
@@ -122,10 +119,9 @@ namespace UnityEngine
                 if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
 
             Time.inFixedStep = true;
-            while (fixedClock + Time.fixedDeltaTime * Time.timeScale <= clock + 1e-9 && Time.timeScale > 0f)
+            while (fixedClock + Time.fixedDeltaTime <= clock + 1e-9)
             {
-                fixedClock += Time.fixedDeltaTime * Time.timeScale;
-                Time.fixedTime = (float)fixedClock;
+                fixedClock += Time.fixedDeltaTime;
                 foreach (Behaviour b in Live()) if (b.started && b.isActiveAndEnabled) Send(b, "FixedUpdate");
                 if (physicsStep != null) physicsStep();
             }

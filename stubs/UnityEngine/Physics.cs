@@ -65,7 +65,6 @@ namespace UnityEngine
         public float height = 2f;
         public float radius = 0.5f;
         public bool isGrounded { get; internal set; }
-        public Vector3 velocity { get; internal set; }
 
         public override Bounds bounds
         {
@@ -85,7 +84,6 @@ namespace UnityEngine
             Vector3 moved = Physics.Sweep(transform, gameObject.layer, bounds, motion, out blocked, null);
             transform.position += moved;
             isGrounded = (blocked & Physics.Below) != 0;
-            velocity = Time.deltaTime > 0f ? moved / Time.deltaTime : Vector3.zero;
         }
     }
 
