@@ -16,10 +16,9 @@ namespace UnityEngine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        object waiting;
         float resumeAt;
         int steppedFrame;
-        internal bool done;
+        bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -33,14 +32,7 @@ namespace UnityEngine
             owner.coroutines.Remove(this);
         }
 
-        internal bool Ready()
-        {
-            if (done || steppedFrame == Time.frameCount) return false;
-            if (waiting is WaitForSeconds) return Time.time >= resumeAt;
-            if (waiting is Coroutine c) return c.done;
-            if (waiting is AsyncOperation op) return op.isDone;
-            return true;
-        }
+        internal bool Ready() { return !done && steppedFrame != Time.frameCount && Time.time >= resumeAt; }
 
         internal void Step()
         {
@@ -56,8 +48,7 @@ namespace UnityEngine
                 }
                 object current = top.Current;
                 if (current is IEnumerator nested) { stack.Push(nested); continue; }
-                waiting = current;
-                if (current is WaitForSeconds w) resumeAt = Time.time + w.seconds;
+                resumeAt = current is WaitForSeconds w ? Time.time + w.seconds : 0f;
                 return;
             }
         }

@@ -148,7 +148,7 @@ namespace UnityEngine
 
             ProcessDestroys();
             foreach (AsyncOperation op in asyncLoads.ToArray())
-                if (op.allowSceneActivation) { asyncLoads.Remove(op); LoadScene(op.sceneName); op.isDone = true; op.progress = 1f; }
+                if (op.allowSceneActivation) { asyncLoads.Remove(op); LoadScene(op.sceneName); }
             if (sceneToLoad != null)
             {
                 string name = sceneToLoad;

@@ -3,18 +3,16 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -33,7 +31,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void SetLoaded(string name)
         {
-            active = new Scene { name = name, buildIndex = -1 };
+            active = new Scene { name = name };
             if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
         }
     }
@@ -48,7 +46,5 @@ namespace UnityEngine
         internal AsyncOperation(string sceneName) { this.sceneName = sceneName; }
 
         public bool allowSceneActivation = true;
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
     }
 }
