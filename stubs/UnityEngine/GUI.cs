@@ -1,7 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI: GUI, Event and EventType. Nothing is drawn; DrawTexture is recorded in Host.drawn.
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7 }
 
     public class Event
     {

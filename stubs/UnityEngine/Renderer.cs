@@ -20,7 +20,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -65,17 +64,8 @@ namespace UnityEngine
 
         public bool enabled = true;
 
-        public Material material
-        {
-            get { return materials[0]; }
-            set { materialsValue = new[] { value }; }
-        }
-
-        public Material[] materials
-        {
-            get { return materialsValue ?? (materialsValue = new[] { new Material() }); }
-            set { materialsValue = value; }
-        }
+        public Material material { get { return materials[0]; } }
+        public Material[] materials { get { return materialsValue ?? (materialsValue = new[] { new Material() }); } }
     }
 
     public static class RenderSettings
@@ -97,5 +87,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    // The scripts name only this namespace, in a using directive.
+    public enum ShadowCastingMode { }
 }

@@ -5,39 +5,32 @@ namespace UnityEngine
     {
         public int width;
         public int height;
-        public int refreshRate;
-
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
     public static class Screen
     {
         static readonly Resolution[] modes =
         {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1366, height = 768, refreshRate = 60 },
-            new Resolution { width = 1600, height = 900, refreshRate = 60 },
-            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
-            new Resolution { width = 2560, height = 1440, refreshRate = 60 },
+            new Resolution { width = 1280, height = 720 },
+            new Resolution { width = 1366, height = 768 },
+            new Resolution { width = 1600, height = 900 },
+            new Resolution { width = 1920, height = 1080 },
+            new Resolution { width = 2560, height = 1440 },
         };
 
         public static Resolution currentResolution { get; private set; }
-        public static bool fullScreen;
-        public static int width { get { return currentResolution.width; } }
-        public static int height { get { return currentResolution.height; } }
 
         public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
 
+        /// <summary>Nothing is shown, so full screen or windowed makes no difference.</summary>
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
-            fullScreen = fullscreen;
+            currentResolution = new Resolution { width = width, height = height };
         }
 
         internal static void Reset()
         {
             currentResolution = modes[3];
-            fullScreen = true;
         }
 
         static Screen() { Reset(); }
