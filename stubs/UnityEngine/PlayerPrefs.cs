@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.PlayerPrefs: ints, floats and strings kept in the file PlayerPrefs.txt under Application.persistentDataPath.
+// Stand-in for Unity's UnityEngine.PlayerPrefs: ints and strings kept in the file PlayerPrefs.txt under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -25,38 +25,23 @@ namespace UnityEngine
             {
                 string[] parts = line.Split('\t');
                 if (parts.Length < 3) continue;
-                string text = Unescape(parts[2]);
-                if (parts[1] == "int") values[Unescape(parts[0])] = int.Parse(text, CultureInfo.InvariantCulture);
-                else if (parts[1] == "float") values[Unescape(parts[0])] = float.Parse(text, CultureInfo.InvariantCulture);
-                else values[Unescape(parts[0])] = text;
+                if (parts[1] == "int") values[parts[0]] = int.Parse(parts[2], CultureInfo.InvariantCulture);
+                else values[parts[0]] = parts[2];
             }
             return values;
         }
 
-        public static void Save()
+        static void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values())
             {
-                string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
-                string text = pair.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
-                sb.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(Escape(text)).Append('\n');
+                string type = pair.Value is int ? "int" : "string";
+                string text = System.Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                sb.Append(pair.Key).Append('\t').Append(type).Append('\t').Append(text).Append('\n');
             }
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
-        }
-
-        static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n"); }
-
-        static string Unescape(string s)
-        {
-            StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < s.Length; i++)
-            {
-                if (s[i] == '\\' && i + 1 < s.Length) { i++; sb.Append(s[i] == 't' ? '\t' : s[i] == 'n' ? '\n' : s[i]); }
-                else sb.Append(s[i]);
-            }
-            return sb.ToString();
         }
 
         static void Set(string key, object value)
@@ -66,27 +51,17 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Values().TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Values().TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Values().TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+        public static string GetString(string key) { return Values().TryGetValue(key, out object v) && v is string s ? s : ""; }
 
         public static bool HasKey(string key) { return Values().ContainsKey(key); }
 
         public static void DeleteKey(string key)
         {
             if (Values().Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values().Clear();
-            Save();
         }
     }
 }
