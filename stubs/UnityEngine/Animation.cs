@@ -29,7 +29,7 @@ namespace UnityEngine
         /// <summary>True while this clip is the one playing.</summary>
         public bool enabled;
 
-        public float normalizedTime { get { return time / length; } set { time = value * length; } }
+        public float normalizedTime { set { time = value * length; } }
     }
 
     public class Animation : Behaviour

@@ -23,11 +23,7 @@ namespace UnityEngine
 
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
-            public MinMaxCurve rateOverTime
-            {
-                get { return system.emissionRate; }
-                set { system.emissionRate = value.constant; }
-            }
+            public MinMaxCurve rateOverTime { set { system.emissionRate = value.constant; } }
         }
 
         public struct MinMaxCurve

@@ -96,7 +96,7 @@ namespace UnityEngine
 
         public Rigidbody() { Physics.Hook(); }
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Vector3 position { get { return transform.position; } }
 
         /// <summary>A force on a body of mass 1 over one fixed step.</summary>
         public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
@@ -123,9 +123,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Rays and moves see only solid colliders (queries do not hit triggers), and rays skip the
-    /// Ignore Raycast layer (2) and any box they start inside. Bodies have mass 1 and no friction,
-    /// and they do not turn. A Collision's relativeVelocity is the other body's velocity less this one's.
+    /// Rays and moves see only solid colliders (queries do not hit triggers), and rays skip any box
+    /// they start inside. Bodies have mass 1 and no friction, and they do not turn. A Collision's
+    /// relativeVelocity is the other body's velocity less this one's.
     /// </summary>
     public static class Physics
     {
@@ -162,7 +162,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Live())
             {
-                if (c.isTrigger || c.gameObject.layer == 2) continue;
+                if (c.isTrigger) continue;
                 Bounds b = c.bounds;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
                 for (int i = 0; i < 3 && near <= far; i++)
