@@ -22,7 +22,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by messages and coroutines; Unity logs them and goes on.</summary>
         public static List<Exception> exceptions = new List<Exception>();
         /// <summary>Called after each fixed step's FixedUpdate, for physics.</summary>
-        public static Action physicsStep;
+        internal static Action physicsStep;
         /// <summary>Set by Application.Quit.</summary>
         public static bool quit;
         /// <summary>What GUI.DrawTexture drew in the last frame: the rectangle and its colour.</summary>
