@@ -31,7 +31,7 @@ namespace UnityEngine
         static List<GameObject> objects = new List<GameObject>();
         static bool loading;
         static List<Component> pendingWake = new List<Component>();
-        static List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static List<Object> pendingDestroy = new List<Object>();
         static List<Invocation> invokes = new List<Invocation>();
         static List<KeyValuePair<KeyCode, bool>> keyQueue = new List<KeyValuePair<KeyCode, bool>>();
         static List<Event> frameEvents = new List<Event>();
@@ -255,16 +255,14 @@ namespace UnityEngine
             return list;
         }
 
-        internal static void QueueDestroy(Object obj, float at) { pendingDestroy.Add(new KeyValuePair<Object, float>(obj, at)); }
+        internal static void QueueDestroy(Object obj) { pendingDestroy.Add(obj); }
 
+        /// <summary>Destroys what was queued before this call; what they queue while being destroyed waits for the next call.</summary>
         static void ProcessDestroys()
         {
-            foreach (KeyValuePair<Object, float> p in pendingDestroy.ToArray())
-            {
-                if (p.Value > Time.time) continue;
-                pendingDestroy.Remove(p);
-                DestroyNow(p.Key);
-            }
+            Object[] now = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (Object obj in now) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -272,14 +270,9 @@ namespace UnityEngine
             if (ReferenceEquals(obj, null) || obj.destroyed) return;
             if (obj is GameObject go)
             {
-                bool active = go.activeInHierarchy;
                 List<Transform> tree = Tree(go.transform);
-                foreach (Transform t in tree)
-                    foreach (Component c in t.gameObject.components.ToArray())
-                    {
-                        if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-                        if (active && c is Behaviour b && b.awoken && b.enabled && !b.destroyed) Send(b, "OnDisable");
-                    }
+                // An inactive tree runs no coroutines: deactivating it stopped them, and none start while it is inactive.
+                if (go.activeInHierarchy) DeactivateTree(go);
                 foreach (Transform t in tree)
                     foreach (Component c in t.gameObject.components.ToArray())
                     {
@@ -311,7 +304,7 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(target.GetType(), message);
             if (m == null) return;
-            Guard(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]));
+            Guard(() => m.Invoke(target, null));
         }
 
         internal static MethodInfo FindMethod(Type type, string name)
@@ -328,7 +321,8 @@ namespace UnityEngine
             return found;
         }
 
-        static void Guard(Action a)
+        /// <summary>Runs a script's code; an exception it throws is logged and kept, and the frame goes on.</summary>
+        internal static void Guard(Action a)
         {
             try
             {

@@ -35,12 +35,9 @@ namespace UnityEngine
 
         public override int GetHashCode() { return instanceId; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            Host.QueueDestroy(obj, Time.time + t);
+            if (!IsNull(obj)) Host.QueueDestroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -61,7 +58,6 @@ namespace UnityEngine
             foreach (GameObject go in Host.Objects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (go is T g) found.Add(g);
                 foreach (Component c in go.components)
                     if (c is T t && !c.destroyed) found.Add(t);
             }
@@ -70,8 +66,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject source = original as GameObject ?? (original as Component).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(source, null, map);
             copy.name = source.name + "(Clone)";

@@ -345,16 +345,7 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour mb) || mb.destroyed || !go.activeInHierarchy) continue;
                 MethodInfo m = Host.FindMethod(mb.GetType(), message);
-                if (m == null) continue;
-                try
-                {
-                    m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument });
-                }
-                catch (TargetInvocationException e)
-                {
-                    Host.exceptions.Add(e.InnerException);
-                    Host.log("Exception: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace);
-                }
+                if (m != null) Host.Guard(() => m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument }));
             }
         }
     }
