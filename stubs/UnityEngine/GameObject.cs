@@ -115,18 +115,17 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>A name with '/' is a path: a root object's name, then its children's.</summary>
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Host.Objects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (name.Contains("/"))
+                int cut = name.IndexOf('/');
+                if (cut >= 0)
                 {
-                    string path = name.TrimStart('/');
-                    int cut = path.IndexOf('/');
-                    if (cut < 0) { if (go.transform.parent == null && go.name == path) return go; continue; }
-                    if (go.transform.parent != null || go.name != path.Substring(0, cut)) continue;
-                    Transform found = go.transform.Find(path.Substring(cut + 1));
+                    if (go.transform.parent != null || go.name != name.Substring(0, cut)) continue;
+                    Transform found = go.transform.Find(name.Substring(cut + 1));
                     if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
                 }
                 else if (go.name == name) return go;
