@@ -92,7 +92,6 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public Vector3 velocity;
-        public Vector3 angularVelocity;
 
         public Rigidbody() { Physics.Hook(); }
 
@@ -101,13 +100,9 @@ namespace UnityEngine
         /// <summary>A force on a body of mass 1 over one fixed step.</summary>
         public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddTorque(Vector3 torque) { angularVelocity += torque * Time.fixedDeltaTime; }
-
-        public void AddForceAtPosition(Vector3 force, Vector3 position)
-        {
-            AddForce(force);
-            AddTorque(Vector3.Cross(position - this.position, force));
-        }
+        /// <summary>Bodies do not turn here, so torque changes nothing.</summary>
+        public void AddTorque(Vector3 torque) { }
+        public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
     }
 
     public struct RaycastHit
