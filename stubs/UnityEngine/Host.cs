@@ -34,7 +34,6 @@ namespace UnityEngine
         static List<Object> pendingDestroy = new List<Object>();
         static List<Invocation> invokes = new List<Invocation>();
         static List<KeyValuePair<KeyCode, bool>> keyQueue = new List<KeyValuePair<KeyCode, bool>>();
-        static List<Event> frameEvents = new List<Event>();
         static string sceneToLoad;
         static List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
         static double clock, fixedClock;
@@ -54,7 +53,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             invokes.Clear();
             keyQueue.Clear();
-            frameEvents.Clear();
             asyncLoads.Clear();
             drawn.Clear();
             exceptions.Clear();
@@ -111,7 +109,7 @@ namespace UnityEngine
             Time.frameDelta = frameTime;
             Time.time = (float)clock;
 
-            frameEvents.Clear();
+            List<Event> frameEvents = new List<Event>();
             Input.BeginFrame(keyQueue, frameEvents);
             keyQueue.Clear();
 
@@ -174,14 +172,8 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
             loading = true;
-            try
-            {
-                if (scenes.TryGetValue(name, out Action build)) build();
-            }
-            finally
-            {
-                loading = false;
-            }
+            if (scenes.TryGetValue(name, out Action build)) build();
+            loading = false;
             foreach (Component c in pendingWake.ToArray())
                 if (c is Behaviour b && !b.awoken && c.gameObject.activeInHierarchy) WakeOne(b);
             pendingWake.Clear();
