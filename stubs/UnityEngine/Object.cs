@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Object: names, destruction, cloning, lookups, and "destroyed equals null".
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
