@@ -1,17 +1,13 @@
-// Stand-in for 2D Toolkit's sprites: tk2dBaseSprite and tk2dSprite keep their colour and sprite, tk2dSpriteAnimator its clip; nothing is drawn.
+// Stand-in for 2D Toolkit's sprites: tk2dSprite keeps its colour and sprite, tk2dSpriteAnimator its clip; nothing is drawn.
 using UnityEngine;
 
-public class tk2dBaseSprite : MonoBehaviour
+public class tk2dSprite : MonoBehaviour
 {
     public Color color = Color.white;
     /// <summary>The name of the sprite shown, from the sprite collection.</summary>
     public string spriteName;
 
     public void SetSprite(string name) { spriteName = name; }
-}
-
-public class tk2dSprite : tk2dBaseSprite
-{
 }
 
 public class tk2dSpriteAnimator : MonoBehaviour
