@@ -14,8 +14,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -31,7 +29,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transformValue; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
 
         public bool activeInHierarchy
@@ -53,8 +50,6 @@ namespace UnityEngine
             else if (!wasActive && activeInHierarchy) Host.WakeTree(this);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -71,13 +66,6 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T t && !c.destroyed) return t;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
         }
 
         public Component GetComponent(string type)
@@ -127,18 +115,17 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>A name with '/' is a path: a root object's name, then its children's.</summary>
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Host.Objects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (name.Contains("/"))
+                int cut = name.IndexOf('/');
+                if (cut >= 0)
                 {
-                    string path = name.TrimStart('/');
-                    int cut = path.IndexOf('/');
-                    if (cut < 0) { if (go.transform.parent == null && go.name == path) return go; continue; }
-                    if (go.transform.parent != null || go.name != path.Substring(0, cut)) continue;
-                    Transform found = go.transform.Find(path.Substring(cut + 1));
+                    if (go.transform.parent != null || go.name != name.Substring(0, cut)) continue;
+                    Transform found = go.transform.Find(name.Substring(cut + 1));
                     if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
                 }
                 else if (go.name == name) return go;
@@ -151,8 +138,6 @@ namespace UnityEngine
             GameObject[] all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

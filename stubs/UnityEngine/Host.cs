@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public const float frameTime = 1f / 60f;
+        const float frameTime = 1f / 60f;
 
         /// <summary>Scene builders by scene name; a name with no builder loads as an empty scene.</summary>
         public static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -22,7 +22,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by messages and coroutines; Unity logs them and goes on.</summary>
         public static List<Exception> exceptions = new List<Exception>();
         /// <summary>Called after each fixed step's FixedUpdate, for physics.</summary>
-        public static Action physicsStep;
+        internal static Action physicsStep;
         /// <summary>Set by Application.Quit.</summary>
         public static bool quit;
         /// <summary>What GUI.DrawTexture drew in the last frame: the rectangle and its colour.</summary>
@@ -31,16 +31,15 @@ namespace UnityEngine
         static List<GameObject> objects = new List<GameObject>();
         static bool loading;
         static List<Component> pendingWake = new List<Component>();
-        static List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static List<Object> pendingDestroy = new List<Object>();
         static List<Invocation> invokes = new List<Invocation>();
         static List<KeyValuePair<KeyCode, bool>> keyQueue = new List<KeyValuePair<KeyCode, bool>>();
-        static List<Event> frameEvents = new List<Event>();
         static string sceneToLoad;
         static List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
-        static double clock, unscaledClock, fixedClock;
+        static double clock, fixedClock;
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-        class Invocation { public MonoBehaviour target; public string method; public float at; public float repeat; }
+        class Invocation { public MonoBehaviour target; public string method; public float at; }
 
         // ---- setup ----
 
@@ -54,7 +53,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             invokes.Clear();
             keyQueue.Clear();
-            frameEvents.Clear();
             asyncLoads.Clear();
             drawn.Clear();
             exceptions.Clear();
@@ -65,7 +63,7 @@ namespace UnityEngine
             loading = false;
             quit = false;
             physicsStep = null;
-            clock = unscaledClock = fixedClock = 0;
+            clock = fixedClock = 0;
             Time.Reset();
             Input.Reset();
             SceneManager.Reset();
@@ -73,7 +71,6 @@ namespace UnityEngine
             Screen.Reset();
             QualitySettings.Reset();
             AudioListener.volume = 1f;
-            AudioListener.pause = false;
             RenderSettings.ambientLight = RenderSettings.Default;
             Cursor.visible = true;
             Application.targetFrameRate = -1;
@@ -104,18 +101,15 @@ namespace UnityEngine
 
         public static void RunSeconds(float seconds) { RunFrames((int)Math.Ceiling(seconds / frameTime - 1e-4)); }
 
-        /// <summary>One 1/60 s frame: fixed steps, Start, Update, Invoke, coroutines, LateUpdate, OnGUI, then destroys and scene loads.</summary>
+        /// <summary>One 1/60 s frame: Start, fixed steps, Update, Invoke, coroutines, LateUpdate, OnGUI, then destroys and scene loads.</summary>
         public static void Frame()
         {
             Time.frameCount++;
-            unscaledClock += frameTime;
-            clock += frameTime * Time.timeScale;
-            Time.unscaledDeltaTime = frameTime;
-            Time.frameDelta = frameTime * Time.timeScale;
-            Time.unscaledTime = (float)unscaledClock;
+            clock += frameTime;
+            Time.frameDelta = frameTime;
             Time.time = (float)clock;
 
-            frameEvents.Clear();
+            List<Event> frameEvents = new List<Event>();
             Input.BeginFrame(keyQueue, frameEvents);
             keyQueue.Clear();
 
@@ -123,10 +117,9 @@ namespace UnityEngine
                 if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
 
             Time.inFixedStep = true;
-            while (fixedClock + Time.fixedDeltaTime * Time.timeScale <= clock + 1e-9 && Time.timeScale > 0f)
+            while (fixedClock + Time.fixedDeltaTime <= clock + 1e-9)
             {
-                fixedClock += Time.fixedDeltaTime * Time.timeScale;
-                Time.fixedTime = (float)fixedClock;
+                fixedClock += Time.fixedDeltaTime;
                 foreach (Behaviour b in Live()) if (b.started && b.isActiveAndEnabled) Send(b, "FixedUpdate");
                 if (physicsStep != null) physicsStep();
             }
@@ -153,7 +146,7 @@ namespace UnityEngine
 
             ProcessDestroys();
             foreach (AsyncOperation op in asyncLoads.ToArray())
-                if (op.allowSceneActivation) { asyncLoads.Remove(op); LoadScene(op.sceneName); op.isDone = true; op.progress = 1f; }
+                if (op.allowSceneActivation) { asyncLoads.Remove(op); LoadScene(op.sceneName); }
             if (sceneToLoad != null)
             {
                 string name = sceneToLoad;
@@ -179,14 +172,8 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (go.transform.parent == null && !go.keptOnLoad) DestroyNow(go);
             loading = true;
-            try
-            {
-                if (scenes.TryGetValue(name, out Action build)) build();
-            }
-            finally
-            {
-                loading = false;
-            }
+            if (scenes.TryGetValue(name, out Action build)) build();
+            loading = false;
             foreach (Component c in pendingWake.ToArray())
                 if (c is Behaviour b && !b.awoken && c.gameObject.activeInHierarchy) WakeOne(b);
             pendingWake.Clear();
@@ -260,16 +247,14 @@ namespace UnityEngine
             return list;
         }
 
-        internal static void QueueDestroy(Object obj, float at) { pendingDestroy.Add(new KeyValuePair<Object, float>(obj, at)); }
+        internal static void QueueDestroy(Object obj) { pendingDestroy.Add(obj); }
 
+        /// <summary>Destroys what was queued before this call; what they queue while being destroyed waits for the next call.</summary>
         static void ProcessDestroys()
         {
-            foreach (KeyValuePair<Object, float> p in pendingDestroy.ToArray())
-            {
-                if (p.Value > Time.time) continue;
-                pendingDestroy.Remove(p);
-                DestroyNow(p.Key);
-            }
+            Object[] now = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (Object obj in now) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -277,20 +262,15 @@ namespace UnityEngine
             if (ReferenceEquals(obj, null) || obj.destroyed) return;
             if (obj is GameObject go)
             {
-                bool active = go.activeInHierarchy;
                 List<Transform> tree = Tree(go.transform);
-                foreach (Transform t in tree)
-                    foreach (Component c in t.gameObject.components.ToArray())
-                    {
-                        if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-                        if (active && c is Behaviour b && b.awoken && b.enabled && !b.destroyed) Send(b, "OnDisable");
-                    }
+                // An inactive tree runs no coroutines: deactivating it stopped them, and none start while it is inactive.
+                if (go.activeInHierarchy) DeactivateTree(go);
                 foreach (Transform t in tree)
                     foreach (Component c in t.gameObject.components.ToArray())
                     {
                         if (c is Behaviour b && b.awoken && !b.destroyed) Send(b, "OnDestroy");
                         c.destroyed = true;
-                        if (c is MonoBehaviour m) CancelInvoke(m, null);
+                        if (c is MonoBehaviour m) CancelInvoke(m);
                     }
                 go.transform.SetParentRaw(null);
                 foreach (Transform t in tree)
@@ -302,7 +282,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
-                if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); CancelInvoke(mb); }
                 if (c is Behaviour b && b.awoken && b.enabled && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
                 if (c is Behaviour b2 && b2.awoken) Send(b2, "OnDestroy");
                 c.destroyed = true;
@@ -316,7 +296,7 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(target.GetType(), message);
             if (m == null) return;
-            Guard(() => m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]));
+            Guard(() => m.Invoke(target, null));
         }
 
         internal static MethodInfo FindMethod(Type type, string name)
@@ -333,7 +313,8 @@ namespace UnityEngine
             return found;
         }
 
-        static void Guard(Action a)
+        /// <summary>Runs a script's code; an exception it throws is logged and kept, and the frame goes on.</summary>
+        internal static void Guard(Action a)
         {
             try
             {
@@ -349,19 +330,14 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new Invocation { target = target, method = method, at = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { target = target, method = method, at = Time.time + time });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
+        static void CancelInvoke(MonoBehaviour target)
         {
-            invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(i => i.target == (object)target && i.method == method);
+            invokes.RemoveAll(i => i.target == (object)target);
         }
 
         static void RunInvokes()
@@ -369,8 +345,7 @@ namespace UnityEngine
             foreach (Invocation i in invokes.ToArray())
             {
                 if (i.at > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
-                if (i.target.destroyed) { invokes.Remove(i); continue; }
+                invokes.Remove(i);
                 MethodInfo m = FindMethod(i.target.GetType(), i.method);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called."); continue; }
                 Guard(() => m.Invoke(i.target, null));

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Object: names, destruction, cloning, lookups, and "destroyed equals null".
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -35,15 +34,10 @@ namespace UnityEngine
 
         public override int GetHashCode() { return instanceId; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            Host.QueueDestroy(obj, Time.time + t);
+            if (!IsNull(obj)) Host.QueueDestroy(obj);
         }
-
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -63,7 +57,6 @@ namespace UnityEngine
             foreach (GameObject go in Host.Objects())
             {
                 if (!go.activeInHierarchy) continue;
-                if (go is T g) found.Add(g);
                 foreach (Component c in go.components)
                     if (c is T t && !c.destroyed) found.Add(t);
             }
@@ -72,8 +65,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject source = original as GameObject ?? (original as Component).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(source, null, map);
             copy.name = source.name + "(Clone)";
@@ -83,15 +75,6 @@ namespace UnityEngine
             copy.transform.rotation = source.transform.rotation;
             Host.WakeTree(copy);
             return (T)map[original];
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
         }
 
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)

@@ -65,7 +65,6 @@ namespace UnityEngine
         public float height = 2f;
         public float radius = 0.5f;
         public bool isGrounded { get; internal set; }
-        public Vector3 velocity { get; internal set; }
 
         public override Bounds bounds
         {
@@ -85,7 +84,6 @@ namespace UnityEngine
             Vector3 moved = Physics.Sweep(transform, gameObject.layer, bounds, motion, out blocked, null);
             transform.position += moved;
             isGrounded = (blocked & Physics.Below) != 0;
-            velocity = Time.deltaTime > 0f ? moved / Time.deltaTime : Vector3.zero;
         }
     }
 
@@ -94,22 +92,17 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public Vector3 velocity;
-        public Vector3 angularVelocity;
 
         public Rigidbody() { Physics.Hook(); }
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Vector3 position { get { return transform.position; } }
 
         /// <summary>A force on a body of mass 1 over one fixed step.</summary>
         public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddTorque(Vector3 torque) { angularVelocity += torque * Time.fixedDeltaTime; }
-
-        public void AddForceAtPosition(Vector3 force, Vector3 position)
-        {
-            AddForce(force);
-            AddTorque(Vector3.Cross(position - this.position, force));
-        }
+        /// <summary>Bodies do not turn here, so torque changes nothing.</summary>
+        public void AddTorque(Vector3 torque) { }
+        public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
     }
 
     public struct RaycastHit
@@ -125,9 +118,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Rays and moves see only solid colliders (queries do not hit triggers), and rays skip the
-    /// Ignore Raycast layer (2) and any box they start inside. Bodies have mass 1 and no friction,
-    /// and they do not turn. A Collision's relativeVelocity is the other body's velocity less this one's.
+    /// Rays and moves see only solid colliders (queries do not hit triggers), and rays skip any box
+    /// they start inside. Bodies have mass 1 and no friction, and they do not turn. A Collision's
+    /// relativeVelocity is the other body's velocity less this one's.
     /// </summary>
     public static class Physics
     {
@@ -164,7 +157,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Live())
             {
-                if (c.isTrigger || c.gameObject.layer == 2) continue;
+                if (c.isTrigger) continue;
                 Bounds b = c.bounds;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
                 for (int i = 0; i < 3 && near <= far; i++)
@@ -347,16 +340,7 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour mb) || mb.destroyed || !go.activeInHierarchy) continue;
                 MethodInfo m = Host.FindMethod(mb.GetType(), message);
-                if (m == null) continue;
-                try
-                {
-                    m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument });
-                }
-                catch (TargetInvocationException e)
-                {
-                    Host.exceptions.Add(e.InnerException);
-                    Host.log("Exception: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace);
-                }
+                if (m != null) Host.Guard(() => m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument }));
             }
         }
     }
