@@ -230,14 +230,16 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Children that were already inactive got their OnDisable then, so they are passed over.</summary>
         internal static void DeactivateTree(GameObject go)
         {
-            foreach (Transform t in Tree(go.transform))
-                foreach (Component c in t.gameObject.components.ToArray())
-                {
-                    if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-                    if (c is Behaviour b && b.awoken && b.enabled && !b.destroyed) Send(b, "OnDisable");
-                }
+            foreach (Component c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
+                if (c is Behaviour b && b.awoken && b.enabled && !b.destroyed) Send(b, "OnDisable");
+            }
+            foreach (Transform child in go.transform.children.ToArray())
+                if (child.gameObject.activeSelf) DeactivateTree(child.gameObject);
         }
 
         static List<Transform> Tree(Transform root)
