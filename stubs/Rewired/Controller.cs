@@ -16,7 +16,7 @@ namespace Rewired
         internal virtual bool GetActionButton(int actionId) { return false; }
     }
 
-    public sealed partial class Keyboard : Controller
+    public sealed class Keyboard : Controller
     {
         internal KeyCode[] keys;
 
@@ -27,14 +27,12 @@ namespace Rewired
             this.keys = keys;
         }
 
-        public bool GetKey(KeyCode keyCode) { return Input.GetKey(keyCode); }
         public bool GetKeyDown(KeyCode keyCode) { return Input.GetKeyDown(keyCode); }
-        public bool GetKeyUp(KeyCode keyCode) { return Input.GetKeyUp(keyCode); }
 
         internal override bool GetActionButton(int actionId) { return Input.GetKey(keys[actionId]); }
     }
 
-    public partial class Joystick : Controller
+    public class Joystick : Controller
     {
         public Joystick() { type = ControllerType.Joystick; }
 

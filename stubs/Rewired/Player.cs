@@ -4,25 +4,23 @@ using UnityEngine;
 
 namespace Rewired
 {
-    public partial class Player
+    public class Player
     {
         bool[] current, previous;
         int updatedFrame = -1;
 
         public int id { get; private set; }
-        public string name { get; private set; }
         public ControllerHelper controllers { get; private set; }
 
-        internal Player(int id, string name, int actionCount)
+        internal Player(int id, int actionCount)
         {
             this.id = id;
-            this.name = name;
             current = new bool[actionCount];
             previous = new bool[actionCount];
             controllers = new ControllerHelper();
         }
 
-        /// <summary>Samples every action once a frame, so Down and Up compare with the frame before.</summary>
+        /// <summary>Samples every action once a frame, so Down compares with the frame before.</summary>
         internal void Update()
         {
             if (updatedFrame == Time.frameCount) return;
@@ -47,7 +45,6 @@ namespace Rewired
 
         public bool GetButton(string actionName) { int i = Action(actionName); return i >= 0 && current[i]; }
         public bool GetButtonDown(string actionName) { int i = Action(actionName); return i >= 0 && current[i] && !previous[i]; }
-        public bool GetButtonUp(string actionName) { int i = Action(actionName); return i >= 0 && !current[i] && previous[i]; }
 
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {

@@ -17,7 +17,7 @@ namespace Rewired
             manager = inputManager;
             controllers = new ControllerHelper(new Keyboard(inputManager.keyboardMap));
             players = new PlayerHelper();
-            players.players.Add(new Player(0, "Player0", inputManager.actions.Length));
+            players.players.Add(new Player(0, inputManager.actions.Length));
         }
 
         internal static bool IsManager(InputManager inputManager) { return manager == inputManager; }
@@ -36,8 +36,6 @@ namespace Rewired
         public sealed class PlayerHelper
         {
             internal List<Player> players = new List<Player>();
-
-            public IList<Player> Players { get { return players; } }
 
             public Player GetPlayer(int playerId)
             {
