@@ -71,13 +71,11 @@ namespace Rewired
 		}
 	}
 
+	// Nothing in this stand-in listens for controller info updates, so the joystick is not kept.
 	public sealed class UpdateControllerInfoEventArgs
 	{
-		public readonly IInputManagerJoystick joystick;
-
 		public UpdateControllerInfoEventArgs(IInputManagerJoystick joystick)
 		{
-			this.joystick = joystick;
 		}
 	}
 
@@ -91,23 +89,17 @@ namespace Rewired
 		}
 	}
 
-	// A hat of an unknown controller, shown to the core as eight buttons.
+	// A hat of an unknown controller as eight buttons. This core reads hats through its gamepad layout, so it keeps none of them.
 	public sealed class UnknownControllerHat
 	{
-		public readonly HatButtons buttons;
-
 		public UnknownControllerHat(HatButtons buttons)
 		{
-			this.buttons = buttons;
 		}
 
 		public sealed class HatButtons
 		{
-			public readonly int[] buttonIds;
-
 			public HatButtons(int[] buttonIds)
 			{
-				this.buttonIds = buttonIds;
 			}
 		}
 	}

@@ -149,31 +149,11 @@ namespace Rewired.HID.Drivers
 			return null;
 		}
 
+		// What a driver is made with; with no drivers, nothing reads it.
 		public sealed class InitArgs
 		{
-			public readonly UpdateLoopType updateLoop;
-			public readonly DeviceConnectionType connectionType;
-			public readonly int axisMax;
-			public readonly int axisMin;
-			public readonly int hatCentered;
-			public readonly int hatStep;
-			public readonly int maxInputReportSize;
-			public readonly int maxOutputReportSize;
-			public readonly Func<OutputReport, bool> writeOutputReport;
-			public readonly Func<byte[], bool> writeReport;
-
 			public InitArgs(UpdateLoopType updateLoop, DeviceConnectionType connectionType, int axisMax, int axisMin, int hatCentered, int hatStep, int maxInputReportSize, int maxOutputReportSize, Func<OutputReport, bool> writeOutputReport, Func<byte[], bool> writeReport)
 			{
-				this.updateLoop = updateLoop;
-				this.connectionType = connectionType;
-				this.axisMax = axisMax;
-				this.axisMin = axisMin;
-				this.hatCentered = hatCentered;
-				this.hatStep = hatStep;
-				this.maxInputReportSize = maxInputReportSize;
-				this.maxOutputReportSize = maxOutputReportSize;
-				this.writeOutputReport = writeOutputReport;
-				this.writeReport = writeReport;
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace Rewired.Data
 
 		public HardwareControllerMap_Game ToGameHardwareControllerMap()
 		{
-			return new HardwareControllerMap_Game(hardwareMapIdentifier.guid, controllerName, axisCount, buttonCount);
+			return new HardwareControllerMap_Game();
 		}
 
 		public static HardwareJoystickMap_InputManager ForDevice(BridgedControllerHWInfo hardwareInfo)
@@ -95,21 +95,9 @@ namespace Rewired.Data
 		}
 	}
 
-	// The game side's view of a joystick's map: its type id, name and element counts.
+	// The game side's view of a joystick's map. This core reads the joystick's type id and counts from its BridgedController instead.
 	public sealed class HardwareControllerMap_Game
 	{
-		public readonly Guid hardwareTypeGuid;
-		public readonly string controllerName;
-		public readonly int axisCount;
-		public readonly int buttonCount;
-
-		public HardwareControllerMap_Game(Guid hardwareTypeGuid, string controllerName, int axisCount, int buttonCount)
-		{
-			this.hardwareTypeGuid = hardwareTypeGuid;
-			this.controllerName = controllerName;
-			this.axisCount = axisCount;
-			this.buttonCount = buttonCount;
-		}
 	}
 }
 

@@ -13,7 +13,7 @@ namespace Rewired
 	{
 		private static int nextJoystickId;
 
-		public static ConfigVars configVars { get; internal set; } = new ConfigVars();
+		public static ConfigVars configVars { get; } = new ConfigVars();
 		public static UpdateLoopType currentUpdateLoop { get; internal set; }
 		public static uint absFrame { get; internal set; }
 		public static double realTime { get; internal set; }

@@ -55,7 +55,6 @@ namespace Rewired.Utils
 
 	public static class MathTools
 	{
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Abs(float value) { return Math.Abs(value); }
 		public static int Sign(int value) { return Math.Sign(value); }
 		public static int Min(int a, int b) { return Math.Min(a, b); }
@@ -160,13 +159,12 @@ namespace Rewired.Utils.Classes.Utility
 	{
 		private readonly Stack<T> free;
 		private readonly Func<T> create;
-		private readonly Action<T> onReturn;
 
+		// The plug-in's one pool passes no onReturn.
 		public ObjectPool(int capacity, Func<T> create, Action<T> onReturn)
 		{
 			free = new Stack<T>(capacity);
 			this.create = create;
-			this.onReturn = onReturn;
 		}
 
 		public T Get()
@@ -180,7 +178,6 @@ namespace Rewired.Utils.Classes.Utility
 
 		public void Return(T item)
 		{
-			if (onReturn != null) onReturn(item);
 			lock (free)
 			{
 				free.Push(item);
