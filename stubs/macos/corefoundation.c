@@ -10,7 +10,7 @@ static void type_release(CFAllocatorRef allocator, const void *value) { (void)al
 static unsigned char type_equal(const void *a, const void *b) { return (unsigned char)cf_equal(a, b); }
 
 EXPORT const CFArrayCallBacks kCFTypeArrayCallBacks = { 0, type_retain, type_release, NULL, type_equal };
-EXPORT const CFDictionaryKeyCallBacks kCFTypeDictionaryKeyCallBacks = { 0, type_retain, type_release, NULL, type_equal, NULL };
+EXPORT const CFDictionaryKeyCallBacks kCFTypeDictionaryKeyCallBacks = { 0, type_retain, type_release, NULL, type_equal };
 EXPORT const CFDictionaryValueCallBacks kCFTypeDictionaryValueCallBacks = { 0, type_retain, type_release, NULL, type_equal };
 static cfstring default_mode = { { T_STRING, -1 }, "kCFRunLoopDefaultMode" };
 EXPORT const void *const kCFRunLoopDefaultMode = &default_mode;

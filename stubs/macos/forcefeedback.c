@@ -7,16 +7,11 @@
 #define FFERR_UNSUPPORTED ((HRESULT)0x80000001)
 #define FFERR_INVALIDPARAM ((HRESULT)0x80000003)
 #define FFERR_NOINTERFACE ((HRESULT)0x80000004)
-#define FFCAP_ST_VIBRATION 2
-
-typedef struct { uint8_t nonRelRev, stage, minorAndBugRev, majorRev; } NumVersion;   /* little-endian order */
 
 typedef struct {
-    NumVersion ffSpecVer;
-    uint32_t supportedEffects, emulatedEffects, subType, numFfAxes;
+    uint32_t ffSpecVer, supportedEffects, emulatedEffects, subType, numFfAxes;
     uint8_t ffAxes[32];
-    uint32_t storageCapacity, playbackCapacity;
-    NumVersion firmwareVer, hardwareVer, driverVer;
+    uint32_t storageCapacity, playbackCapacity, firmwareVer, hardwareVer, driverVer;
 } FFCAPABILITIES;
 
 typedef struct {
@@ -55,17 +50,11 @@ EXPORT HRESULT FFReleaseDevice(void *deviceReference)
     return FF_OK;
 }
 
-/* A rumble pad: one force-feedback axis per motor (X, Y, Z), no effects of its own. */
+/* A rumble pad with one force-feedback axis per motor; the plug-in reads only that count. */
 EXPORT HRESULT FFDeviceGetForceFeedbackCapabilities(void *deviceReference, FFCAPABILITIES *caps)
 {
-    static const uint8_t offsets[] = { 0, 4, 8 };   /* FFJOFS_X, FFJOFS_Y, FFJOFS_Z */
-    vdev *d = ((ffdevice *)deviceReference)->dev;
     memset(caps, 0, sizeof *caps);
-    caps->ffSpecVer.majorRev = 1;
-    caps->ffSpecVer.stage = 0x80;   /* 1.0.0 final */
-    caps->subType = FFCAP_ST_VIBRATION;
-    caps->numFfAxes = (uint32_t)d->motors;
-    for (int i = 0; i < d->motors && i < 3; i++) caps->ffAxes[i] = offsets[i];
+    caps->numFfAxes = (uint32_t)((ffdevice *)deviceReference)->dev->motors;
     return FF_OK;
 }
 

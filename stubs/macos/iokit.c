@@ -117,13 +117,10 @@ EXPORT kern_return_t IOObjectRelease(io_object_t object)
     return r;
 }
 
+/* Every device is an IOHIDDevice; the plug-in asks for no other base class. */
 static int conforms(const vdev *d, const char *name)
 {
-    static const char *const bases[] = { "IOHIDDevice", "IOService", "IORegistryEntry", "OSObject" };
-    if (!strcmp(d->class_name, name)) return 1;
-    for (size_t i = 0; i < sizeof bases / sizeof *bases; i++)
-        if (!strcmp(bases[i], name)) return 1;
-    return 0;
+    return !strcmp(d->class_name, name) || !strcmp("IOHIDDevice", name);
 }
 
 EXPORT int IOObjectConformsTo(io_object_t object, const char *className)
@@ -637,7 +634,6 @@ EXPORT int stub_motor_levels(io_object_t device, int *left, int *right)
     return 1;
 }
 
-EXPORT int stub_assertion_count(void) { return nassertions; }
 EXPORT int stub_activity_count(void) { return activity_count; }
 
 /* Detaches every device without callbacks and forgets the managers and queues made so far (they

@@ -31,22 +31,15 @@ typedef uint32_t IOOptionBits;
 #define kIOReturnNotOpen ((IOReturn)0xe00002cd)
 #define kIOReturnNotFound ((IOReturn)0xe00002f0)
 
+/* The plug-in only passes the kCFType... callback tables on, so the key callbacks leave out hash:
+   keys are found with equal. */
 typedef struct {
     CFIndex version;
     const void *(*retain)(CFAllocatorRef allocator, const void *value);
     void (*release)(CFAllocatorRef allocator, const void *value);
     const void *(*copyDescription)(const void *value);
     unsigned char (*equal)(const void *value1, const void *value2);
-} CFArrayCallBacks, CFDictionaryValueCallBacks;
-
-typedef struct {
-    CFIndex version;
-    const void *(*retain)(CFAllocatorRef allocator, const void *value);
-    void (*release)(CFAllocatorRef allocator, const void *value);
-    const void *(*copyDescription)(const void *value);
-    unsigned char (*equal)(const void *value1, const void *value2);
-    unsigned long (*hash)(const void *value);
-} CFDictionaryKeyCallBacks;
+} CFArrayCallBacks, CFDictionaryKeyCallBacks, CFDictionaryValueCallBacks;
 
 /* Every CF object starts with its type id and retain count; a negative count marks a constant. */
 typedef struct { CFTypeID type; long rc; } cfobj;
