@@ -199,11 +199,6 @@ internal struct CoreFoundationIndex
 	{
 		return index.value;
 	}
-
-	public static explicit operator int(CoreFoundationIndex index)
-	{
-		return (int)index.value;
-	}
 }
 
 /// <summary>

@@ -19,7 +19,7 @@ abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
     // ForceFeedbackDevice reads the members above under these names.
     protected int motorCount { get { return Length; } }
     protected float[] motorValues { get { return Data; } }
-    protected bool isDirty { get { return IsDirty; } set { IsDirty = value; } }
+    protected bool isDirty { set { IsDirty = value; } }
     protected IntPtr ffDeviceRef { get { return DeviceHandle; } }
     protected ref IntPtr effectRef { get { return ref ffEffect; } }
     protected bool isForceFeedbackSupported { get { return HasDevice; } }
