@@ -70,7 +70,7 @@ namespace Rewired
 		/// The plug-in imports the macOS frameworks by their paths; they all resolve to the C
 		/// stand-in beside this assembly. Data symbols are loaded by path with
 		/// NativeLibrary.Load(path, assembly, null), which asks the load context rather than the
-		/// DllImport resolver, so both are hooked. Each can be set once per assembly.
+		/// DllImport resolver, so both are hooked. The resolver can be set once per assembly.
 		/// </summary>
 		private static void MapFrameworks(Assembly plugin)
 		{

@@ -8,7 +8,7 @@
 #define EXPORT __attribute__((visibility("default")))
 
 /* Apple's C types. Functions that Apple declares as returning Boolean return an int 0 or 1 here,
-   because the C# side marshals bool as 4 bytes. */
+   because the plug-in's IOKit imports read bool as 4 bytes. */
 typedef long CFIndex;
 typedef unsigned long CFTypeID;
 typedef CFIndex CFNumberType;
