@@ -27,8 +27,6 @@ namespace Rewired.HID
 	public sealed class HidOutputReportHandler : IDisposable
 	{
 		private Func<OutputReport, bool> writer;
-		private IntPtr buffer;
-		private int bufferLength;
 
 		public HidOutputReportHandler(Func<OutputReport, bool> writer)
 		{
@@ -38,26 +36,19 @@ namespace Rewired.HID
 		public bool WriteReport(byte[] report)
 		{
 			if (writer == null || report == null || report.Length == 0) return false;
-			if (bufferLength < report.Length)
-			{
-				Marshal.FreeHGlobal(buffer);
-				buffer = Marshal.AllocHGlobal(report.Length);
-				bufferLength = report.Length;
-			}
-			Marshal.Copy(report, 0, buffer, report.Length);
 			OutputReport output;
 			output.reportId = report[0];
-			output.buffer = buffer;
+			output.buffer = Marshal.AllocHGlobal(report.Length);
 			output.reportLength = report.Length;
-			return writer(output);
+			Marshal.Copy(report, 0, output.buffer, report.Length);
+			bool written = writer(output);
+			Marshal.FreeHGlobal(output.buffer);
+			return written;
 		}
 
 		public void Dispose()
 		{
 			writer = null;
-			Marshal.FreeHGlobal(buffer);
-			buffer = IntPtr.Zero;
-			bufferLength = 0;
 		}
 	}
 
