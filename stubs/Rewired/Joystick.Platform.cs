@@ -57,7 +57,6 @@ namespace Rewired
 
 		internal override bool GetActionButton(int actionId)
 		{
-			if (!isConnected) return false;
 			int axis = axisMap[actionId];
 			return GetButton(buttonMap[actionId]) || axis != 0 && GetAxis(Math.Abs(axis) - 1) * Math.Sign(axis) >= AxisThreshold;
 		}
@@ -65,7 +64,6 @@ namespace Rewired
 		/// <summary>The motor runs at the level for the duration, or until stopped when it is 0.</summary>
 		public override void SetVibration(int motorIndex, float motorLevel, float duration)
 		{
-			if (!isConnected) return;
 			source.SetVibration(motorLevel, motorIndex);
 			vibrationEnd = duration > 0f ? Time.unscaledTime + duration : -1f;
 		}
@@ -73,7 +71,7 @@ namespace Rewired
 		public void StopVibration()
 		{
 			vibrationEnd = -1f;
-			if (isConnected) source.StopVibration();
+			source.StopVibration();
 		}
 	}
 }
