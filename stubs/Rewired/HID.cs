@@ -27,8 +27,6 @@ namespace Rewired.HID
 	public sealed class HidOutputReportHandler : IDisposable
 	{
 		private Func<OutputReport, bool> writer;
-		private IntPtr buffer;
-		private int bufferLength;
 
 		public HidOutputReportHandler(Func<OutputReport, bool> writer)
 		{
@@ -38,26 +36,19 @@ namespace Rewired.HID
 		public bool WriteReport(byte[] report)
 		{
 			if (writer == null || report == null || report.Length == 0) return false;
-			if (bufferLength < report.Length)
-			{
-				Marshal.FreeHGlobal(buffer);
-				buffer = Marshal.AllocHGlobal(report.Length);
-				bufferLength = report.Length;
-			}
-			Marshal.Copy(report, 0, buffer, report.Length);
 			OutputReport output;
 			output.reportId = report[0];
-			output.buffer = buffer;
+			output.buffer = Marshal.AllocHGlobal(report.Length);
 			output.reportLength = report.Length;
-			return writer(output);
+			Marshal.Copy(report, 0, output.buffer, report.Length);
+			bool written = writer(output);
+			Marshal.FreeHGlobal(output.buffer);
+			return written;
 		}
 
 		public void Dispose()
 		{
 			writer = null;
-			Marshal.FreeHGlobal(buffer);
-			buffer = IntPtr.Zero;
-			bufferLength = 0;
 		}
 	}
 
@@ -149,31 +140,11 @@ namespace Rewired.HID.Drivers
 			return null;
 		}
 
+		// What a driver is made with; with no drivers, nothing reads it.
 		public sealed class InitArgs
 		{
-			public readonly UpdateLoopType updateLoop;
-			public readonly DeviceConnectionType connectionType;
-			public readonly int axisMax;
-			public readonly int axisMin;
-			public readonly int hatCentered;
-			public readonly int hatStep;
-			public readonly int maxInputReportSize;
-			public readonly int maxOutputReportSize;
-			public readonly Func<OutputReport, bool> writeOutputReport;
-			public readonly Func<byte[], bool> writeReport;
-
 			public InitArgs(UpdateLoopType updateLoop, DeviceConnectionType connectionType, int axisMax, int axisMin, int hatCentered, int hatStep, int maxInputReportSize, int maxOutputReportSize, Func<OutputReport, bool> writeOutputReport, Func<byte[], bool> writeReport)
 			{
-				this.updateLoop = updateLoop;
-				this.connectionType = connectionType;
-				this.axisMax = axisMax;
-				this.axisMin = axisMin;
-				this.hatCentered = hatCentered;
-				this.hatStep = hatStep;
-				this.maxInputReportSize = maxInputReportSize;
-				this.maxOutputReportSize = maxOutputReportSize;
-				this.writeOutputReport = writeOutputReport;
-				this.writeReport = writeReport;
 			}
 		}
 	}
