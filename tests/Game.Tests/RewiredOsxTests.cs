@@ -12,7 +12,6 @@ public abstract class OsxScene : Level, IDisposable
     [DllImport("macos_stub")] protected static extern int stub_set_value(uint device, int page, int usage, long value);
     [DllImport("macos_stub")] protected static extern void stub_detach(uint device);
     [DllImport("macos_stub")] protected static extern int stub_motor_levels(uint device, out int left, out int right);
-    [DllImport("macos_stub")] protected static extern int stub_assertion_count();
     [DllImport("macos_stub")] protected static extern int stub_activity_count();
     [DllImport("macos_stub")] static extern void stub_reset();
 
