@@ -26,7 +26,11 @@ public class TextDisplay : MonoBehaviour
 
     private void Awake()
     {
-        GameMaster.textDisplay = this;
+        // A copy in a reloaded title scene goes with its destroyed GameMaster, so the first one stays.
+        if (GameMaster.textDisplay == null)
+        {
+            GameMaster.textDisplay = this;
+        }
         // A missing preference reads as 0, which is English.
         gameLanguage = (Language)PlayerPrefs.GetInt("Language");
         LoadLanguage();

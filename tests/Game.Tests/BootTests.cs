@@ -26,6 +26,9 @@ public class BootTests : Scene
         Host.RunFrames(1);
         Assert.Single(Object.FindObjectsOfType<GameMaster>());
         Assert.Single(Object.FindObjectsOfType<InputManager>());
+        GameMaster.textDisplay.DisplayText("m_yes", 0.5f, 0.5f, 1f);
+        Host.RunSeconds(0.6f);
+        Assert.Equal(1f, Mesh("GameMaster/ScreenText").color.a);
     }
 
     [Fact]
