@@ -1,6 +1,7 @@
 // The plug-in's example: it does the host's part. It starts the Unity and Rewired stand-ins as macOS,
 // attaches a virtual gamepad to the C stand-in of the frameworks, moves and presses it, vibrates it and
-// detaches it, printing after each step what the player's actions and the game's InputMaster see.
+// detaches it, printing after each step what the player's actions and the game's InputMaster see, and
+// once, while the stick is pushed, the text of the plug-in's element identifier tool.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -28,9 +29,18 @@ public static class Program
         Console.WriteLine("attach an Xbox 360 pad (2 motors): 4 axes, a hat, 12 buttons");
         uint pad = stub_attach(0x045E, 0x028E, "Microsoft", "Controller", "USB", 5, 4, 1, 12, 2);
         Show();
+        // The element identifier tool, made through the platform initializer that the core loaded by name.
+        Rewired.Interfaces.IElementIdentifierTool tool = ((PlatformInitializer)Rewired.Utils.Platforms.OSX.Main.GetPlatformInitializer()).CreateTool("OSX");
+        Rewired.Internal.GUIText toolText = new Rewired.Internal.GUIText();
+        tool.Initialize(toolText);
+        tool.Start();
+        tool.Update();
         Console.WriteLine("push the left stick left");
         stub_set_value(pad, GenericDesktop, X, -32768);
         Show();
+        tool.Update();
+        Console.WriteLine("  element identifier tool:\n    " + toolText.text.TrimEnd().Replace("\n", "\n    "));
+        tool.OnDestroy();
         Console.WriteLine("let the stick go, press button 1");
         stub_set_value(pad, GenericDesktop, X, 0);
         stub_set_value(pad, Button, 1, 1);
