@@ -6,6 +6,8 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Rewired;
+using Rewired.Interfaces;
+using Rewired.Internal;
 using UnityEngine;
 
 public static class Program
@@ -30,8 +32,8 @@ public static class Program
         uint pad = stub_attach(0x045E, 0x028E, "Microsoft", "Controller", "USB", 5, 4, 1, 12, 2);
         Show();
         // The element identifier tool, made through the platform initializer that the core loaded by name.
-        Rewired.Interfaces.IElementIdentifierTool tool = ((PlatformInitializer)Rewired.Utils.Platforms.OSX.Main.GetPlatformInitializer()).CreateTool("OSX");
-        Rewired.Internal.GUIText toolText = new Rewired.Internal.GUIText();
+        IElementIdentifierTool tool = ((PlatformInitializer)Rewired.Utils.Platforms.OSX.Main.GetPlatformInitializer()).CreateTool("OSX");
+        GUIText toolText = new GUIText();
         tool.Initialize(toolText);
         tool.Start();
         tool.Update();
