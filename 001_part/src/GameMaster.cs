@@ -140,7 +140,7 @@ public class GameMaster : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt("blur") == 0)
                 {
-                    CameraControl.blurEnabled=true;
+                    CameraControl.blurEnabled=false;
                 }
                 else
                 {

@@ -14,6 +14,7 @@ public class BootTests : Scene
         PlayerPrefs.SetInt("shadows", 0);
         PlayerPrefs.SetInt("vibrate", 1);
         PlayerPrefs.SetInt("font", 1);
+        PlayerPrefs.SetInt("blur", 0);
         Boot();
         Assert.Equal(0.7f, AudioListener.volume, 4);
         Assert.Equal(1280, Screen.currentResolution.width);
@@ -21,6 +22,7 @@ public class BootTests : Scene
         Assert.True(InputMaster.vibrateIsOn);
         Assert.Same(TitleScene.simpleFont, GameMaster.GetFont());
         Assert.Same(TitleScene.simpleFont, Mesh("TitleMenu/MainGroup/Start").font);
+        Assert.False(CameraControl.blurEnabled);
 
         Host.LoadScene(TitleScene.name);
         Host.RunFrames(1);
