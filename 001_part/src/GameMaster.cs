@@ -53,14 +53,10 @@ public class GameMaster : MonoBehaviour
 
     private void Awake()
     {
-        // Subscribed before the duplicate check, so a copy that destroys itself has still
-        // registered this handler.
-        SceneManager.sceneLoaded += OnLevelFinishedLoading;
         defaultFont = defaultFontAsset;
         simpleFont = simpleFontAsset;
-        textArray = textMeshesArray;
         // Any other live object with the same tag means a copy already exists, so this one removes
-        // itself. The static font and text fields above are still overwritten by the copy first.
+        // itself. The static font fields above are still overwritten by the copy first.
         if (GameObject.FindGameObjectsWithTag(gameObject.tag).Length > 1)
         {
             Destroy(gameObject);
@@ -68,6 +64,10 @@ public class GameMaster : MonoBehaviour
         else
         {
             DontDestroyOnLoad(gameObject);
+            // Only the kept object registers its handler and text meshes, so a copy that destroys
+            // itself leaves neither behind.
+            SceneManager.sceneLoaded += OnLevelFinishedLoading;
+            textArray = textMeshesArray;
 
             instance = this;
 

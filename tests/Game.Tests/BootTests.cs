@@ -31,6 +31,12 @@ public class BootTests : Scene
         GameMaster.textDisplay.DisplayText("m_yes", 0.5f, 0.5f, 1f);
         Host.RunSeconds(0.6f);
         Assert.Equal(1f, Mesh("GameMaster/ScreenText").color.a);
+        // The font chosen after the reload reaches the kept GameMaster's own text.
+        Host.RunSeconds(1.4f);
+        Tap(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+        Host.RunSeconds(1f);
+        Tap(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.LeftArrow);
+        Assert.Same(TitleScene.defaultFont, Mesh("GameMaster/ScreenText").font);
     }
 
     [Fact]
