@@ -24,9 +24,17 @@ public class ScreenFade : MonoBehaviour
         FadeIn(2f, Color.black);
     }
 
+    /// <summary>
+    /// Covers the largest mode the display lists (Screen.resolutions runs from the smallest up), so
+    /// the overlay fills any window on it, also before a new resolution applies at the frame's end.
+    /// </summary>
     public void ResetResolution()
     {
-        screenRect = new Rect(0f, 0f, 2000, 2000f);
+        Resolution[] modes = Screen.resolutions;
+        if (modes.Length > 0)
+            screenRect = new Rect(0f, 0f, modes[modes.Length - 1].width, modes[modes.Length - 1].height);
+        else
+            screenRect = new Rect(0f, 0f, 2000, 2000f);
     }
 
     void OnGUI()

@@ -42,6 +42,8 @@ public class BootTests : Scene
     [Fact]
     public void J02_LoadLevelFadesOutLoadsAndFadesIn()
     {
+        PlayerPrefs.SetInt("ResolutionWidth", 2560);
+        PlayerPrefs.SetInt("ResolutionHeight", 1440);
         Boot();
         Host.RunSeconds(2f);
         GameMaster.LoadLevel("level1", Color.black, 1f, 1f, true);
@@ -49,6 +51,8 @@ public class BootTests : Scene
         Assert.Equal(GameMaster.GameState.LOADING, GameMaster.gameState);
         Assert.InRange(AudioListener.volume, 0.4f, 0.6f);
         Assert.InRange(Host.drawn[0].Value.a, 0.4f, 0.6f);
+        // The overlay covers the whole 2560x1440 screen.
+        Assert.True(Host.drawn[0].Key.width >= 2560 && Host.drawn[0].Key.height >= 1440);
         Host.RunSeconds(0.6f);
         Assert.Equal("level1", SceneManager.GetActiveScene().name);
         Assert.Null(Object.FindObjectOfType<TitleMenuControls>());
