@@ -19,8 +19,9 @@ public class TitleMenuControls : MonoBehaviour
     /// </summary>
     private static bool controlsEnabled;
     /// <summary>
-    /// This is an index into Screen.resolutions. The options page sets it on entry, the left and
-    /// right actions change it, and it is applied only when the options page is left.
+    /// This is an index into Screen.resolutions, or its length while the running resolution is not
+    /// listed. The options page sets it on entry, the left and right actions change it, and it is
+    /// applied only when the options page is left.
     /// </summary>
     public static int resolutionIndex;
     private Color fullColor;
@@ -866,8 +867,8 @@ public class TitleMenuControls : MonoBehaviour
                 case Implementation.OPTIONS_GROUP:
                 Activation = delegate
                 {
-                    // This finds the index of the running resolution in Screen.resolutions, or 0
-                    // if it is absent. Leaving the page without changes then reapplies nothing.
+                    // This finds the index of the running resolution in Screen.resolutions, or its
+                    // length if it is absent. Leaving the page without changes then reapplies nothing.
                     resolutionIndex = 0;
                     // All value labels are filled only when at least one resolution is reported.
                     if (Screen.resolutions.Length > 0)
@@ -885,10 +886,6 @@ public class TitleMenuControls : MonoBehaviour
                             }
 
                             resolutionIndex++;
-                        }
-                        if (resolutionIndex == Screen.resolutions.Length)
-                        {
-                            resolutionIndex = 0;
                         }
                         foreach (TitleMenuControls.TitleMenuItem resolutionItemAux in menuItems)
                         {
@@ -945,12 +942,13 @@ public class TitleMenuControls : MonoBehaviour
                         }
                     }
                 };
-                // The resolution is applied only if it differs from the current one, and it is
-                // always set fullscreen. The screen fade is reset to the new size. The resolution
-                // and volume preferences are written each time the page is left.
+                // A listed resolution is applied only if it differs from the current one, and it is
+                // always set fullscreen. The screen fade is reset to the new size. The chosen
+                // resolution and the volume are saved each time the page is left; the resolution
+                // is saved as chosen, since Unity applies it only after the frame.
                 Deactivation = delegate
                 {
-                    if (Screen.resolutions.Length > 0)
+                    if (resolutionIndex < Screen.resolutions.Length)
                     {
                         if (Screen.currentResolution.width != Screen.resolutions[resolutionIndex].width || Screen.currentResolution.height != Screen.resolutions[resolutionIndex].height)
                         {
@@ -958,8 +956,8 @@ public class TitleMenuControls : MonoBehaviour
                             GameMaster.screenFade.ResetResolution();
                         }
 
-                        PlayerPrefs.SetInt("ResolutionWidth", Screen.currentResolution.width);
-                        PlayerPrefs.SetInt("ResolutionHeight", Screen.currentResolution.height);
+                        PlayerPrefs.SetInt("ResolutionWidth", Screen.resolutions[resolutionIndex].width);
+                        PlayerPrefs.SetInt("ResolutionHeight", Screen.resolutions[resolutionIndex].height);
                     }
                     PlayerPrefs.SetInt("MasterVolume", GameMaster.gameVolume.gameMasterVolume);
                 };
