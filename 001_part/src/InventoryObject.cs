@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Each item registers itself in a static list when it wakes, so language changes reach items that
-/// are not yet in the inventory.
+/// are not yet in the inventory, and leaves it when destroyed.
 /// </summary>
 public class InventoryObject : MonoBehaviour {
 
@@ -45,6 +45,10 @@ public class InventoryObject : MonoBehaviour {
       listOfObjects = new ArrayList ();
     }
     listOfObjects.Add (this);
+  }
+
+  void OnDestroy () {
+    listOfObjects.Remove (this);
   }
 
   void Start () {
