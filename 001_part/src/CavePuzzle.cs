@@ -223,6 +223,8 @@ public class CavePuzzle : MonoBehaviour
         // The target is computed from the index rather than by adding a step, so repeated turns
         // cannot drift.
         Quaternion targetRotation = Quaternion.Euler(0, 0, 360f / puzzlePiece[(int)state].numberOfPositions * puzzlePiece[(int)state].currentPosition);
+        // Up or down in the same frame changes state while this runs, so the turn keeps its disc.
+        GameObject turned = puzzlePiece[(int)state].piece;
 
         float progress = 0.0f;
             // This AudioSource is meant as a looping turn sound, heard only while the disc
@@ -234,7 +236,7 @@ public class CavePuzzle : MonoBehaviour
             // second.
             progress += Mathf.Min(Time.deltaTime * turnRate, 1.0f - progress);
             yield return null;
-            puzzlePiece[(int)state].piece.transform.rotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
+            turned.transform.rotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
         }
         GetComponent<AudioSource>().volume = 0.0f;
         if(turnSound.Length > 0)

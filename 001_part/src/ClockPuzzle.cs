@@ -194,6 +194,8 @@ public class ClockPuzzle : MonoBehaviour
 
         Quaternion currentRotation = puzzlePiece[((int)state)].piece.transform.rotation;
         Quaternion targetRotation = Quaternion.Euler(0, 0, 360f / puzzlePiece[((int)state)].numberOfPositions * puzzlePiece[((int)state)].currentPosition);
+        // Up or down in the same frame changes state while this runs, so the turn keeps its disc.
+        var turned = puzzlePiece[((int)state)].piece;
 
         var progress = 0f;
         this.GetComponent<AudioSource>().volume = 1;
@@ -202,7 +204,7 @@ public class ClockPuzzle : MonoBehaviour
             // turnRate scales the speed; with turnRate 2 a turn takes half a second.
             progress += Mathf.Min(Time.deltaTime * turnRate, 1 - progress);
             yield return null;
-            puzzlePiece[((int)state)].piece.transform.rotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
+            turned.transform.rotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
         }
         this.GetComponent<AudioSource>().volume = 0;
         if (turnSound.Length > 0)

@@ -190,6 +190,8 @@ public class DesertPuzzle : MonoBehaviour
 		// The target is recomputed from the position index, so rotation errors do not build up
 		// over turns.
 		Quaternion targetRotation = Quaternion.Euler(0, (360 / puzzlePiece[(int)state].numberOfPositions) * puzzlePiece[(int)state].currentPosition, 0);
+		// Up or down in the same frame changes state while this runs, so the turn keeps its disc.
+		GameObject turned = puzzlePiece[(int)state].piece;
 
 		//move towards the point
 		float progress = 0;
@@ -201,7 +203,7 @@ public class DesertPuzzle : MonoBehaviour
 			yield return null;
 
 			//rotate
-			puzzlePiece[(int)state].piece.transform.localRotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
+			turned.transform.localRotation = Quaternion.Lerp(currentRotation, targetRotation, progress);
 		}
 		GetComponent<AudioSource>().volume = 0;
 		if (turnSound.Length > 0)

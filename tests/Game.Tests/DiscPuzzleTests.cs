@@ -3,6 +3,18 @@ using Xunit;
 
 public class DiscPuzzleTests : PuzzleScene
 {
+    /// <summary>Presses both keys in one frame, then gives the move time as Solve does.</summary>
+    static void Together(KeyCode a, KeyCode b)
+    {
+        Host.Press(a);
+        Host.Press(b);
+        Host.Frame();
+        Host.Release(a);
+        Host.Release(b);
+        Host.Frame();
+        Host.RunSeconds(0.6f);
+    }
+
     [Fact]
     public void J19_DiscPuzzlesOpenTurnSelectAndRunTheirCutsceneWhenSolved()
     {
@@ -55,16 +67,21 @@ public class DiscPuzzleTests : PuzzleScene
         Assert.Equal(0f, cave.gear.GetComponent<tk2dSprite>().color.a);
         Assert.True(cave.gear.transform.eulerAngles.z > 0f);
 
-        // Clock: Right turns the other way.
+        // Clock: Right turns the other way, and Up in the same frame leaves the turn on its disc.
         Open(9f);
-        Solve(clock, "clock", KeyCode.RightArrow);
+        Together(KeyCode.RightArrow, KeyCode.UpArrow);
+        Solve(clock, "clock");
         Assert.Equal(330f, clock.puzzlePiece[0].piece.transform.eulerAngles.z, 2);
+        Assert.Equal(0f, clock.puzzlePiece[1].piece.transform.eulerAngles.z, 2);
 
         // Desert: the camera overviews it, and only the selected disc is lit.
         Open(15f);
         Assert.InRange(GameMaster.mainCamera.transform.position.x, 22f, 30f);
         Assert.Equal(new[] { 0.7f, 1f, 0.7f }, System.Array.ConvertAll(desert.puzzlePiece, p => p.piece.GetComponent<Renderer>().material.color.r));
-        Solve(desert, "desert", KeyCode.UpArrow, KeyCode.RightArrow);
+        // Up selects the top disc; Right turns it even with Down in the same frame.
+        Tap(KeyCode.UpArrow);
+        Together(KeyCode.RightArrow, KeyCode.DownArrow);
+        Solve(desert, "desert");
         Assert.Equal(45f, desert.puzzlePiece[2].piece.transform.localEulerAngles.y, 2);
     }
 }
