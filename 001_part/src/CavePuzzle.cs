@@ -146,7 +146,8 @@ public class CavePuzzle : MonoBehaviour
                     puzzlePiece[(int)state].piece.GetComponent<tk2dSprite>().color = selectedColor;
                 }                
             }
-            if (InputMaster.DownKeyActivate)
+            // Not in the frame a turn starts, or the turn would clear moving before the fade ends.
+            if (!moving && InputMaster.DownKeyActivate)
             {
                 activated = false;
                 moving = true;

@@ -121,7 +121,8 @@ public class ClockPuzzle : MonoBehaviour
                 }
             }
 
-            if(InputMaster.DownKeyActivate)
+            // Not in the frame a turn starts, or the turn would clear moving before the fade ends.
+            if(!moving && InputMaster.DownKeyActivate)
             {
                 activated = false;
                 moving = true;

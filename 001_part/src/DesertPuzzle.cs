@@ -125,8 +125,8 @@ public class DesertPuzzle : MonoBehaviour
 				}
 			}
 
-			//deactivate
-			if (InputMaster.DownKeyActivate)
+			//deactivate, but not in the frame a turn starts, or the turn would run on after control is given back
+			if (!moving && InputMaster.DownKeyActivate)
 			{
 				activated = false;
 				moving = true;
