@@ -103,9 +103,9 @@ public class ForestPuzzle : MonoBehaviour {
 				}
 			}
 
-			// Pressing activate again closes the overlay; this can run in the same frame as an eye
-			// change because it is a separate check.
-			if (InputMaster.DownKeyActivate) {
+			// Pressing activate again closes the overlay, but not in the frame an eye change starts, or
+			// the eye's coroutine would clear moving before the fade ends.
+			if (!moving && InputMaster.DownKeyActivate) {
 				activated = false;
 				moving = true;
 				StartCoroutine(DeactivatePuzzle());
