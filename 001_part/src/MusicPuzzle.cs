@@ -112,7 +112,8 @@ public class MusicPuzzle : MonoBehaviour
                 }
             }
 
-            if (InputMaster.DownKeyActivate)
+            // Not in the frame a slide starts, or the slide would clear moving before the fade ends.
+            if (!moving && InputMaster.DownKeyActivate)
             {
                 activated = false;
                 moving = true;

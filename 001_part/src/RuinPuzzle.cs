@@ -124,8 +124,9 @@ public class RuinPuzzle : MonoBehaviour
             }
 
 
-            // Deactivate puzzle
-            if (InputMaster.DownKeyActivate) {
+            // Deactivate puzzle, but not in the frame a slide starts, or the slide would clear
+            // moving before the fade ends.
+            if (!moving && InputMaster.DownKeyActivate) {
                 activated = false;
                 moving = true;
                 StartCoroutine(DeactivatePuzzle());
