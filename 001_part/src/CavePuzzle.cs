@@ -123,9 +123,9 @@ public class CavePuzzle : MonoBehaviour
                 {
                     if (selectSound.Length > 0)
                     {
-                        // Random.Range with ints excludes the upper bound, so the last clip in the
-                        // array is never picked when there are two or more.
-                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length - 1)], transform.position);
+                        // Random.Range with ints excludes the upper bound, so Length lets every clip
+                        // be picked.
+                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length)], transform.position);
                     }
                     puzzlePiece[(int)state].piece.GetComponent<tk2dSprite>().color = unSelectedColor;
                     state--;
@@ -139,7 +139,7 @@ public class CavePuzzle : MonoBehaviour
                 {
                     if (selectSound.Length > 0)
                     {
-                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length - 1)], transform.position);
+                        AudioSource.PlayClipAtPoint(selectSound[Random.Range(0, selectSound.Length)], transform.position);
                     }
                     puzzlePiece[(int)state].piece.GetComponent<tk2dSprite>().color = unSelectedColor;
                     state++;
@@ -242,7 +242,7 @@ public class CavePuzzle : MonoBehaviour
         GetComponent<AudioSource>().volume = 0.0f;
         if(turnSound.Length > 0)
         {
-            AudioSource.PlayClipAtPoint(turnSound[Random.Range(0, turnSound.Length - 1)], transform.position);
+            AudioSource.PlayClipAtPoint(turnSound[Random.Range(0, turnSound.Length)], transform.position);
         }
         bool solution = true;
         foreach (CavePuzzlePiece puzzPie in puzzlePiece)

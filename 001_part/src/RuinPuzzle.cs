@@ -75,7 +75,7 @@ public class RuinPuzzle : MonoBehaviour
                 if (currentPiece < 5) {
                     if (selectSound.Length != 0) {
                         AudioSource.PlayClipAtPoint(
-                            selectSound[Random.Range(0, selectSound.Length - 1)],
+                            selectSound[Random.Range(0, selectSound.Length)],
                             transform.position);
                     }
                     // These colors leave the alpha at its default of 1. That is fine here because
@@ -92,7 +92,7 @@ public class RuinPuzzle : MonoBehaviour
                 if (currentPiece > 0) {
                     if (selectSound.Length != 0) {
                         AudioSource.PlayClipAtPoint(
-                            selectSound[Random.Range(0, selectSound.Length - 1)],
+                            selectSound[Random.Range(0, selectSound.Length)],
                             transform.position);
                     }
                     pieces[currentPiece].piece.GetComponent<tk2dSprite>().color =
@@ -216,7 +216,7 @@ public class RuinPuzzle : MonoBehaviour
         gameObject.GetComponent<AudioSource>().volume = 0;
 
         if (moveSound.Length != 0) {
-            AudioSource.PlayClipAtPoint(moveSound[Random.Range(0, moveSound.Length - 1)], transform.position);
+            AudioSource.PlayClipAtPoint(moveSound[Random.Range(0, moveSound.Length)], transform.position);
         }
 
         // Check the pieces to see if all correspond to their solutions
