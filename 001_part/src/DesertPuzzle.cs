@@ -53,7 +53,7 @@ public class DesertPuzzle : MonoBehaviour
 		foreach (DesertPuzzlePiece piece in puzzlePiece)
 		{
 			//set pieces to initial positions, correcting discrepancies in between editor and gameplay
-			piece.piece.transform.localRotation = Quaternion.Euler(0, (360 / piece.numberOfPositions) * piece.currentPosition, 0);
+			piece.piece.transform.localRotation = Quaternion.Euler(0, (360f / piece.numberOfPositions) * piece.currentPosition, 0);
 		}
 		
 	}
@@ -189,7 +189,7 @@ public class DesertPuzzle : MonoBehaviour
 		Quaternion currentRotation = puzzlePiece[(int)state].piece.transform.localRotation;
 		// The target is recomputed from the position index, so rotation errors do not build up
 		// over turns.
-		Quaternion targetRotation = Quaternion.Euler(0, (360 / puzzlePiece[(int)state].numberOfPositions) * puzzlePiece[(int)state].currentPosition, 0);
+		Quaternion targetRotation = Quaternion.Euler(0, (360f / puzzlePiece[(int)state].numberOfPositions) * puzzlePiece[(int)state].currentPosition, 0);
 		// Up or down in the same frame changes state while this runs, so the turn keeps its disc.
 		GameObject turned = puzzlePiece[(int)state].piece;
 
