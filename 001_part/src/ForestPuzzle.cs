@@ -159,7 +159,7 @@ public class ForestPuzzle : MonoBehaviour {
 				eye.eyeClosed.color = new Color(eye.eyeClosed.color.r, eye.eyeClosed.color.g, eye.eyeClosed.color.b, progress);
 			}
 			foreach (GameObject particles in mapParticles) {
-				particles.GetComponent<ParticleSystem> ().GetComponent<Renderer>().material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, progress / 2.0f));
+				particles.GetComponent<ParticleSystem> ().GetComponent<Renderer>().material.SetColor("_TintColor", new Color(0.8f, 0.8f, 0.8f, progress / 2.0f));
 			}
 		}
 
