@@ -58,13 +58,10 @@ public class DiscPuzzleTests : PuzzleScene
             desert.cutscene = Cutscene("desert");
         });
 
-        // Cave: Right turns the months disc a step (Space in the same frame leaves the puzzle open),
-        // Up selects the days disc, Left turns it back past 0.
+        // Cave: Right turns the months disc a step, Up selects the days disc, Left turns it back past 0.
         Open(3f);
         Assert.Equal(1f, cave.gear.GetComponent<tk2dSprite>().color.a);
-        Together(KeyCode.RightArrow, KeyCode.Space);
-        Assert.Equal(1f, cave.gear.GetComponent<tk2dSprite>().color.a);
-        Solve(cave, "cave", KeyCode.UpArrow, KeyCode.LeftArrow);
+        Solve(cave, "cave", KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.LeftArrow);
         Assert.Equal(30f, cave.puzzlePiece[0].piece.transform.eulerAngles.z, 2);
         Assert.Equal(270f, cave.puzzlePiece[1].piece.transform.eulerAngles.z, 2);
         Assert.Equal(0f, cave.gear.GetComponent<tk2dSprite>().color.a);

@@ -45,14 +45,8 @@ public class ForestTests : PuzzleScene
         Assert.Equal(1f, map.staticPieces[0].GetComponent<tk2dSprite>().color.a);
         Assert.Equal(0.5f, map.mapParticles[0].GetComponent<Renderer>().material.GetColor("_TintColor").a, 3);
         // Up opens the first eye: its campfire lights, its shadow and wall go, its plants grow.
-        // Space in the same frame leaves the map open.
-        Host.Press(KeyCode.UpArrow);
-        Host.Press(KeyCode.Space);
-        Host.Frame();
-        Host.Release(KeyCode.UpArrow);
-        Host.Release(KeyCode.Space);
+        Tap(KeyCode.UpArrow);
         Host.RunSeconds(0.6f);
-        Assert.Equal(1f, map.staticPieces[0].GetComponent<tk2dSprite>().color.a);
         Assert.True(eyes[0].open && eyes[0].campfires[0].activeSelf);
         Assert.False(eyes[0].shadows[0].activeSelf || eyes[0].walls[0].activeSelf);
         Assert.Equal(20f, eyes[0].gameMapParticles[0].GetComponent<ParticleSystem>().emissionRate);

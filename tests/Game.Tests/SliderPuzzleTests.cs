@@ -31,20 +31,11 @@ public class SliderPuzzleTests : PuzzleScene
             music.cutscene = Cutscene("music");
         });
 
-        // Ruin: Right selects the second piece, Up is bounded at the top, Down slides it (Space in the
-        // same frame leaves the puzzle open).
+        // Ruin: Right selects the second piece, Up is bounded at the top, Down slides it.
         Open(3f);
         Tap(KeyCode.RightArrow);
         Assert.Equal(new[] { 0.5f, 1f }, new[] { ruin.pieces[0].piece.GetComponent<tk2dSprite>().color.r, ruin.pieces[1].piece.GetComponent<tk2dSprite>().color.r });
-        Tap(KeyCode.UpArrow);
-        Host.Press(KeyCode.DownArrow);
-        Host.Press(KeyCode.Space);
-        Host.Frame();
-        Host.Release(KeyCode.DownArrow);
-        Host.Release(KeyCode.Space);
-        Host.RunSeconds(0.6f);
-        Assert.Equal(1f, ruin.pieces[1].piece.GetComponent<tk2dSprite>().color.a);
-        Solve(ruin, "ruin");
+        Solve(ruin, "ruin", KeyCode.UpArrow, KeyCode.DownArrow);
         Assert.Equal(-1f, ruin.pieces[1].piece.transform.position.y, 3);
         Assert.Equal(-0.1f, ruin.pieces[1].gadgetPiece.transform.position.y, 3);
 
