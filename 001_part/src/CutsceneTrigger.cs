@@ -85,21 +85,19 @@ public class CutsceneTrigger : MonoBehaviour
         if (!repeatable)
             GetComponent<Collider>().enabled = false;
 
-        // Lines are split on '\n' alone. With CRLF line endings each line keeps a trailing '\r',
-        // which stays on its last token.
-        string[] lines = cutsceneData.text.Split('\n');
+        // CRLF line endings are read as '\n', so no line keeps a trailing '\r'.
+        string[] lines = cutsceneData.text.Replace("\r\n", "\n").Split('\n');
 
         foreach (string l in lines)
         {
             Debug.Log("Cutscene " + cutsceneData.name + "\n" + " Action " + l);
-            // Empty lines and lines starting with "//" are skipped. A line with only a space or
-            // '\r' is not empty and still goes to parsing.
+            // Empty lines and lines starting with "//" are skipped. A line with only a space is
+            // not empty and still goes to parsing.
             if (l.Length > 0 && !l.StartsWith("//"))
             {               
-                // The action name is the text before the first space. A line with no space makes
-                // IndexOf return -1, and Substring then throws ArgumentOutOfRangeException outside
-                // the try, which ends the coroutine. "ACTION_WAIT 2" gives "ACTION_WAIT".
-                string actionType = l.Substring(0, l.IndexOf(' '));               
+                // The action name is the text before the first space, or the whole line if it has
+                // none. "ACTION_WAIT 2" gives "ACTION_WAIT".
+                string actionType = l.Split(' ')[0];               
                 if (actionType == "ACTION_WAIT")
                 {
                     // Everything after the first space is parsed as seconds, so "ACTION_WAIT 0.5"
@@ -963,7 +961,7 @@ public class CutsceneTrigger : MonoBehaviour
         useCommandList = true;
         // Any hand-made entries are lost before parsing starts.
         commandList.Clear();
-        string[] lines = cutsceneData.text.Split('\n');
+        string[] lines = cutsceneData.text.Replace("\r\n", "\n").Split('\n');
         
         foreach(string l in lines)
         {
@@ -971,9 +969,8 @@ public class CutsceneTrigger : MonoBehaviour
             Debug.Log("Converting cutscene " + gameObject.name + "\n" + l);
             if(l.Length > 0 && !l.StartsWith("//"))
             {
-                // The same parsing rule as the text runner applies. A line without a space throws
-                // outside the try and aborts the whole conversion, leaving the list partly filled.
-                string actionType = l.Substring(0, l.IndexOf(' '));
+                // The same parsing rule as the text runner applies.
+                string actionType = l.Split(' ')[0];
                 // A new command is created for each non-comment line and added at the end, even
                 // when parsing fails. A failed line therefore keeps the enum's default commandType
                 // and zeroed values, and it keeps its place in the order.

@@ -151,7 +151,7 @@ public class CutsceneTests : Level
     {
         Boot();
         CutsceneTrigger cutscene = Cutscene(World,
-            "ACTION_DANCE now", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
+            "ACTION_DANCE now", "ACTION_BOW", "ACTION_FADE_OUT Grey 0.5", "ACTION_CAMERA_SHAKE hard 1",
             "ACTION_PARTICLE_BURST Dust 2.5", "ACTION_PLAYER_GIVE_PAGE two", "ACTION_OBJECT_DISABLE Ghost", "ACTION_PLAYER_WARP Ghost", "ACTION_PLAYER_ADD_ITEM Ghost", "ACTION_OBJECT_ENABLE Rock", "ACTION_OBJECT_DISABLE Door");
         cutscene.Run();
         Assert.Null(GameObject.Find("Door"));
@@ -164,10 +164,10 @@ public class CutsceneTests : Level
 
         // Convert logs the same mistakes and keeps a command for each line.
         log.Clear();
-        cutscene.cutsceneData = new TextAsset("ACTION_DANCE now\nACTION_PARTICLE_BURST Dust 2.5\nACTION_WORLD_TEXT Ghost m_yes 1 1 1") { name = "scene" };
+        cutscene.cutsceneData = new TextAsset("ACTION_DANCE now\nACTION_BOW\nACTION_PARTICLE_BURST Dust 2.5\nACTION_WORLD_TEXT Ghost m_yes 1 1 1") { name = "scene" };
         cutscene.Convert();
-        Assert.Equal(3, cutscene.commandList.Count);
-        Assert.Equal(new[] { "Error: Action does not exist.", "Error: Expected an int value.", "Error: Object in action ACTION_WORLD_TEXT Ghost m_yes 1 1 1 does not exist or is disabled." },
+        Assert.Equal(4, cutscene.commandList.Count);
+        Assert.Equal(new[] { "Error: Action does not exist.", "Error: Action does not exist.", "Error: Expected an int value.", "Error: Object in action ACTION_WORLD_TEXT Ghost m_yes 1 1 1 does not exist or is disabled." },
             log.FindAll(l => l.StartsWith("Error")));
     }
 
