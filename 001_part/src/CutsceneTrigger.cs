@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Plays a cutscene either from the text script in cutsceneData or from the prepared commandList.
-/// The choice is made by useCommandList when the cutscene starts. Each start launches its own
-/// coroutine, so a second start while one is running makes both step through at the same time.
+/// The choice is made by useCommandList when the cutscene starts. Each Run() launches its own
+/// coroutine, so a second Run() while one is running makes both step through at the same time;
+/// the trigger starts none while one is playing.
 /// </summary>
 public class CutsceneTrigger : MonoBehaviour
 {
@@ -45,6 +46,8 @@ public class CutsceneTrigger : MonoBehaviour
     private void OnEnable()
     {
         m_StatsAndAchievements = FindObjectOfType<SteamStatsAndAchievements>();
+        // Deactivating the object stopped any running cutscene.
+        isPlaying = false;
     }
 
     /// <summary>
@@ -53,7 +56,7 @@ public class CutsceneTrigger : MonoBehaviour
     /// </summary>
     void OnTriggerEnter(Collider collider)
     {
-        if (collider.gameObject == triggerer)
+        if (collider.gameObject == triggerer && !isPlaying)
         {
             if (useCommandList)
                 StartCoroutine(RunCutsceneV2());
@@ -80,6 +83,7 @@ public class CutsceneTrigger : MonoBehaviour
     /// </summary>
     IEnumerator RunCutscene()
     {
+        isPlaying = true;
         // GetComponent returns null if this object has no Collider, and the property access then
         // throws before any action runs.
         if (!repeatable)
@@ -792,7 +796,7 @@ public class CutsceneTrigger : MonoBehaviour
                 }
             }
         }
-        
+        isPlaying = false;
     }
 
     /// <summary>
@@ -802,6 +806,7 @@ public class CutsceneTrigger : MonoBehaviour
     /// </summary>
     IEnumerator RunCutsceneV2()
     {
+        isPlaying = true;
         if (!repeatable)
             GetComponent<Collider>().enabled = false;
 
@@ -947,7 +952,7 @@ public class CutsceneTrigger : MonoBehaviour
                 GameMaster.LoadLevelAsync(cc.stringValue1, cc.floatValue1);
             }
         }
-
+        isPlaying = false;
     }
 
 

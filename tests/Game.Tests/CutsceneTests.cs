@@ -288,9 +288,14 @@ public class CutsceneTests : Level
             PlayerMovement hero = HeroAt(0f);
             Box("Floor", -10f, -1f, 10f, 0f);
             new GameObject("Door");
+            new GameObject("Rock");
             cutscene = Trigger<CutsceneTrigger>(2f, 0f, 3f, 2f);
             cutscene.triggerer = hero.gameObject;
             cutscene.cutsceneData = new TextAsset("ACTION_OBJECT_DISABLE Door") { name = "door" };
+            CutsceneTrigger echo = Trigger<CutsceneTrigger>(6f, 0f, 7f, 2f);
+            echo.triggerer = hero.gameObject;
+            echo.repeatable = true;
+            echo.cutsceneData = new TextAsset("ACTION_WAIT 1\r\nACTION_OBJECT_DISABLE Rock\r\n") { name = "echo" };
         });
         Host.RunSeconds(0.5f);
         Assert.NotNull(GameObject.Find("Door"));
@@ -298,5 +303,16 @@ public class CutsceneTests : Level
         for (int i = 0; i < 120 && GameObject.Find("Door") != null; i++) Host.Frame();
         Assert.Null(GameObject.Find("Door"));
         Assert.False(cutscene.GetComponent<Collider>().enabled);
+        Host.Release(KeyCode.RightArrow);
+
+        // A repeatable trigger (its script saved with CRLF line endings) entered again while its
+        // cutscene plays starts no second run; entered after the run, it starts again.
+        Func<int> runs = () => log.FindAll(l => l == "Cutscene echo\n Action ACTION_WAIT 1").Count;
+        foreach (float x in new[] { 6.5f, 9f, 6.5f }) { GameMaster.player.transform.position = new Vector3(x, 1f, 0f); Host.Frame(); }
+        Host.RunSeconds(1.1f);
+        Assert.Null(GameObject.Find("Rock"));
+        Assert.Equal(1, runs());
+        foreach (float x in new[] { 9f, 6.5f }) { GameMaster.player.transform.position = new Vector3(x, 1f, 0f); Host.Frame(); }
+        Assert.Equal(2, runs());
     }
 }
