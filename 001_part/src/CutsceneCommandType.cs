@@ -32,5 +32,10 @@ public enum CutsceneCommandType
     MusicReset,
     MusicFadeTo,
     LoadLevel,
-    LoadLevelAsync
+    LoadLevelAsync,
+    CameraSetPos,
+    UnlockAch,
+    UnlockTip,
+    ParticleEmitStop,
+    Vibrate
 }

@@ -756,8 +756,7 @@ public class CutsceneTrigger : MonoBehaviour
                         }
                         if (actionType == "ACTION_VIBRATE")
                         {
-                            // Format is "ACTION_VIBRATE <f> <f>". The runner accepts this action,
-                            // but Convert() has no branch for it.
+                            // Format is "ACTION_VIBRATE <f> <f>".
                             string[] parameters = l.Split(' ');
                             try
                             {
@@ -950,6 +949,27 @@ public class CutsceneTrigger : MonoBehaviour
             else if (cc.commandType == CutsceneCommandType.LoadLevelAsync)
             {
                 GameMaster.LoadLevelAsync(cc.stringValue1, cc.floatValue1);
+            }
+            else if (cc.commandType == CutsceneCommandType.CameraSetPos)
+            {
+                GameMaster.mainCamera.GetComponent<CameraControl>().SetCameraPos(cc.gameObjectValue1.transform.position);
+            }
+            else if (cc.commandType == CutsceneCommandType.UnlockAch)
+            {
+                m_StatsAndAchievements.UnlockAch(cc.intValue1);
+            }
+            else if (cc.commandType == CutsceneCommandType.UnlockTip)
+            {
+                m_StatsAndAchievements.UnlockTip(cc.intValue1);
+            }
+            else if (cc.commandType == CutsceneCommandType.ParticleEmitStop)
+            {
+                ParticleSystem.EmissionModule emission = cc.gameObjectValue1.GetComponent<ParticleSystem>().emission;
+                emission.rateOverTime = 0;
+            }
+            else if (cc.commandType == CutsceneCommandType.Vibrate)
+            {
+                InputMaster.CtrlVibrate(cc.floatValue1, cc.floatValue2);
             }
         }
         isPlaying = false;
@@ -1463,6 +1483,76 @@ public class CutsceneTrigger : MonoBehaviour
                                 float p2 = float.Parse(parameters[2]);
                                 cc.stringValue1 = parameters[1];
                                 cc.floatValue1 = p2;
+                            }
+                            catch (System.FormatException)
+                            {
+                                Debug.LogError("Expected a float value.");
+                            }
+                        }
+                        else if (actionType == "ACTION_CAMERA_SETPOS")
+                        {
+                            cc.commandType = CutsceneCommandType.CameraSetPos;
+                            string p0s = l.Split(' ')[1];
+                            GameObject result = GameObject.Find(p0s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                            }
+                            else
+                            {
+                                cc.gameObjectValue1 = result;
+                            }
+                        }
+                        else if (actionType == "ACTION_UNLOCK_ACH")
+                        {
+                            cc.commandType = CutsceneCommandType.UnlockAch;
+                            string[] parameters = l.Split(' ');
+                            try
+                            {
+                                cc.intValue1 = int.Parse(parameters[1]);
+                            }
+                            catch (System.FormatException)
+                            {
+                                Debug.LogError("Expected an int value.");
+                            }
+                        }
+                        else if (actionType == "ACTION_UNLOCK_TIP")
+                        {
+                            cc.commandType = CutsceneCommandType.UnlockTip;
+                            string[] parameters = l.Split(' ');
+                            try
+                            {
+                                cc.intValue1 = int.Parse(parameters[1]);
+                            }
+                            catch (System.FormatException)
+                            {
+                                Debug.LogError("Expected an int value.");
+                            }
+                        }
+                        else if (actionType == "ACTION_PARTICLE_EMITSTOP")
+                        {
+                            cc.commandType = CutsceneCommandType.ParticleEmitStop;
+                            string p0s = l.Split(' ')[1];
+                            GameObject result = GameObject.Find(p0s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                            }
+                            else
+                            {
+                                cc.gameObjectValue1 = result;
+                            }
+                        }
+                        else if (actionType == "ACTION_VIBRATE")
+                        {
+                            string[] parameters = l.Split(' ');
+                            try
+                            {
+                                float p1 = float.Parse(parameters[1]);
+                                float p2 = float.Parse(parameters[2]);
+                                cc.commandType = CutsceneCommandType.Vibrate;
+                                cc.floatValue1 = p1;
+                                cc.floatValue2 = p2;
                             }
                             catch (System.FormatException)
                             {

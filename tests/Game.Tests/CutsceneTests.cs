@@ -129,14 +129,20 @@ public class CutsceneTests : Level
         Host.RunSeconds(1.1f);
         Assert.Equal("next", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
-        // The converted list: the five actions with no command become waits of nothing.
+        // The converted list, from the script saved with CRLF line endings: every action has its command.
         lines[lines.Count - 1] = "ACTION_LOAD_LEVEL_ASYNC later 1";
-        cutscene = Cutscene(World, lines.ToArray());
+        cutscene = Cutscene(World);
+        cutscene.cutsceneData = new TextAsset(string.Join("\r\n", lines)) { name = "scene" };
+        log.Clear();
         cutscene.Convert();
         Assert.Equal(33, cutscene.commandList.Count);
-        Assert.Equal(5, log.FindAll(l => l == "Error: Action does not exist.").Count);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error"));
+        pad.level = 0f;
+        Host.RunSeconds(1f);
         cutscene.Run();
         Host.RunFrames(4);
+        Assert.Equal(0.8f, pad.level);
+        Assert.Equal(new Vector3(10f, 0f, 0f), GameMaster.mainCamera.transform.position);
         Assert.Equal(new Vector3(10f, 0f, 0f), GameMaster.player.transform.position);
         Assert.Null(GameObject.Find("Door"));
         Assert.Equal(0.3f, GameMaster.mainCamera.GetComponent<CameraControl>().shakeIntensity);
