@@ -262,10 +262,14 @@ public class CutsceneTrigger : MonoBehaviour
                         if (actionType == "ACTION_CAMERA_SETPOS")
                         {
                             // Format is "ACTION_CAMERA_SETPOS <object>". The camera jumps to that
-                            // object's world position. A missing object gives a null result and a
-                            // NullReferenceException.
+                            // object's world position.
                             string p1s = l.Split(' ')[1];
                             GameObject result = GameObject.Find(p1s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                                continue;
+                            }
                             try
                             {
                                 GameMaster.mainCamera.GetComponent<CameraControl>().SetCameraPos(result.transform.position);
@@ -285,6 +289,11 @@ public class CutsceneTrigger : MonoBehaviour
                             string[] parameters = l.Split(' ');
                             string p0s = parameters[1];
                             GameObject result = GameObject.Find(p0s);
+                            if (result == null)
+                            {
+                                Debug.LogError("Object in action " + l + " does not exist or is disabled.");
+                                continue;
+                            }
                             try
                             {
                                 float p1 = float.Parse(parameters[2]);
@@ -687,12 +696,16 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             else
                             {
-                                // These parses sit outside any inner try. Malformed numbers throw
-                                // FormatException, which none of the outer catches handle, so the
-                                // coroutine ends.
-                                float p1 = float.Parse(parameters[2]);
-                                float p2 = float.Parse(parameters[3]);
-                                result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
+                                try
+                                {
+                                    float p1 = float.Parse(parameters[2]);
+                                    float p2 = float.Parse(parameters[3]);
+                                    result.GetComponent<AudioVolumeControl>().FadeTo(p1, p2);
+                                }
+                                catch (System.FormatException)
+                                {
+                                    Debug.LogError("Expected a float value.");
+                                }
                                 continue;
                             }
                         }
@@ -1426,13 +1439,18 @@ public class CutsceneTrigger : MonoBehaviour
                             }
                             else
                             {
-                                // Parsed outside any inner try. A FormatException here is not
-                                // caught and ends the conversion.
-                                float p1 = float.Parse(parameters[2]);
-                                float p2 = float.Parse(parameters[3]);
-                                cc.floatValue1 = p1;
-                                cc.floatValue2 = p2;
-                                cc.gameObjectValue1 = result;
+                                try
+                                {
+                                    float p1 = float.Parse(parameters[2]);
+                                    float p2 = float.Parse(parameters[3]);
+                                    cc.floatValue1 = p1;
+                                    cc.floatValue2 = p2;
+                                    cc.gameObjectValue1 = result;
+                                }
+                                catch (System.FormatException)
+                                {
+                                    Debug.LogError("Expected a float value.");
+                                }
                             }
                         }
                         else if (actionType == "ACTION_LOAD_LEVEL")
