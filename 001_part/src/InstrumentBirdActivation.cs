@@ -6,12 +6,15 @@ public class InstrumentBirdActivation : Activable
 {
     public AudioClip birdSong;
     private bool isActivated;
+    private bool isRevealing;
     /// <summary>
-    /// The first activation shows the bird; any later one fades it away. isActivated is set only
-    /// once the song ends, so an activation during the song starts the reveal again.
+    /// The first activation shows the bird; any later one fades it away. An activation while the
+    /// reveal, its pause or the song still runs is ignored.
     /// </summary>
     public override void Activate()
     {
+        if (isRevealing)
+            return;
         if (!isActivated)
         {
             StartCoroutine(BirdActivation());
@@ -23,6 +26,7 @@ public class InstrumentBirdActivation : Activable
     }
     IEnumerator BirdActivation()
     {
+        isRevealing = true;
         tk2dSprite sprite = GetComponent<tk2dSprite>();
         float fadeIn = 0f;
         while (fadeIn < 1f)
@@ -45,6 +49,7 @@ public class InstrumentBirdActivation : Activable
         yield return new WaitForSeconds(birdSong.length);
         animator.Play("bird_Idle");
         isActivated = true;
+        isRevealing = false;
     }
     IEnumerator BirdDeactivation()
     {

@@ -233,7 +233,8 @@ public class CutsceneTests : Level
         List<string> lines = new List<string>();
         foreach ((Type type, string clip) p in clips) lines.Add("ACTION_OBJECT_ACTIVATE " + p.type.Name);
         foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
-        lines.AddRange(new[] { "ACTION_OBJECT_ACTIVATE Door", "ACTION_OBJECT_ACTIVATE TotemBird", "ACTION_WAIT 4.5" });
+        // The instrument bird, activated again during its reveal, reveals once.
+        lines.AddRange(new[] { "ACTION_OBJECT_ACTIVATE Door", "ACTION_OBJECT_ACTIVATE TotemBird", "ACTION_WAIT 1.5", "ACTION_OBJECT_ACTIVATE InstrumentBird", "ACTION_WAIT 3" });
         foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
         GameObject right = null, left = null, eye = null, chains = null;
         Material doorMaterial = new Material();
@@ -275,6 +276,7 @@ public class CutsceneTests : Level
         Assert.Equal("bird_Idle", instrumentBird.currentClip);
 
         Host.RunSeconds(0.4f);
+        Assert.Equal("bird_Idle", instrumentBird.currentClip);
         Assert.True(Get<Animation>("CaveLadder")["ladder_down"].enabled && Get<Animation>("Corpses")["corpo_balancando_dir"].enabled && chest["bau_open"].enabled);
         Assert.Equal("des_vento_topo02", post.spriteName);
         Assert.True(right.activeSelf && !left.activeSelf);
