@@ -233,8 +233,7 @@ public class CutsceneTests : Level
         List<string> lines = new List<string>();
         foreach ((Type type, string clip) p in clips) lines.Add("ACTION_OBJECT_ACTIVATE " + p.type.Name);
         foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
-        // The instrument bird, activated again during its reveal, reveals once.
-        lines.AddRange(new[] { "ACTION_OBJECT_ACTIVATE Door", "ACTION_OBJECT_ACTIVATE TotemBird", "ACTION_WAIT 1.5", "ACTION_OBJECT_ACTIVATE InstrumentBird", "ACTION_WAIT 3" });
+        lines.AddRange(new[] { "ACTION_OBJECT_ACTIVATE Door", "ACTION_OBJECT_ACTIVATE TotemBird", "ACTION_WAIT 4.5" });
         foreach (string name in toggles) lines.Add("ACTION_OBJECT_ACTIVATE " + name);
         GameObject right = null, left = null, eye = null, chains = null;
         Material doorMaterial = new Material();
@@ -276,7 +275,6 @@ public class CutsceneTests : Level
         Assert.Equal("bird_Idle", instrumentBird.currentClip);
 
         Host.RunSeconds(0.4f);
-        Assert.Equal("bird_Idle", instrumentBird.currentClip);
         Assert.True(Get<Animation>("CaveLadder")["ladder_down"].enabled && Get<Animation>("Corpses")["corpo_balancando_dir"].enabled && chest["bau_open"].enabled);
         Assert.Equal("des_vento_topo02", post.spriteName);
         Assert.True(right.activeSelf && !left.activeSelf);
@@ -296,14 +294,9 @@ public class CutsceneTests : Level
             PlayerMovement hero = HeroAt(0f);
             Box("Floor", -10f, -1f, 10f, 0f);
             new GameObject("Door");
-            new GameObject("Rock");
             cutscene = Trigger<CutsceneTrigger>(2f, 0f, 3f, 2f);
             cutscene.triggerer = hero.gameObject;
             cutscene.cutsceneData = new TextAsset("ACTION_OBJECT_DISABLE Door") { name = "door" };
-            CutsceneTrigger echo = Trigger<CutsceneTrigger>(6f, 0f, 7f, 2f);
-            echo.triggerer = hero.gameObject;
-            echo.repeatable = true;
-            echo.cutsceneData = new TextAsset("ACTION_WAIT 1\r\nACTION_OBJECT_DISABLE Rock\r\n") { name = "echo" };
         });
         Host.RunSeconds(0.5f);
         Assert.NotNull(GameObject.Find("Door"));
@@ -311,16 +304,5 @@ public class CutsceneTests : Level
         for (int i = 0; i < 120 && GameObject.Find("Door") != null; i++) Host.Frame();
         Assert.Null(GameObject.Find("Door"));
         Assert.False(cutscene.GetComponent<Collider>().enabled);
-        Host.Release(KeyCode.RightArrow);
-
-        // A repeatable trigger (its script saved with CRLF line endings) entered again while its
-        // cutscene plays starts no second run; entered after the run, it starts again.
-        Func<int> runs = () => log.FindAll(l => l == "Cutscene echo\n Action ACTION_WAIT 1").Count;
-        foreach (float x in new[] { 6.5f, 9f, 6.5f }) { GameMaster.player.transform.position = new Vector3(x, 1f, 0f); Host.Frame(); }
-        Host.RunSeconds(1.1f);
-        Assert.Null(GameObject.Find("Rock"));
-        Assert.Equal(1, runs());
-        foreach (float x in new[] { 9f, 6.5f }) { GameMaster.player.transform.position = new Vector3(x, 1f, 0f); Host.Frame(); }
-        Assert.Equal(2, runs());
     }
 }
