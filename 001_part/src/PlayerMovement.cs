@@ -617,6 +617,8 @@ public class PlayerMovement : MonoBehaviour {
     public void LeaveLadder(Vector3 newPosition) {
         GameMaster.playerAnimations.Turn(PlayerAnimations.TurnDirection.LAST_DIRECTION);
 
+        // The turn ends in STANDING, not in the state an earlier turn started from.
+        previousState = PlayerState.STANDING;
         SetState(PlayerState.TURNING);
         // The very short duration makes leaving the ladder an almost instant snap.
         MoveTowards(newPosition, 0.01f);

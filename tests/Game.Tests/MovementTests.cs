@@ -77,6 +77,15 @@ public class MovementTests : Level
             }
         });
 
+        // A turn made while a cutscene has the hero hiding is over before the climb.
+        hero.SetState("Hiding");
+        Host.Press(KeyCode.LeftArrow);
+        Host.RunSeconds(0.1f);
+        Host.Release(KeyCode.LeftArrow);
+        Host.RunSeconds(0.5f);
+        Assert.Equal(PlayerMovement.PlayerState.HIDING, hero.playerState);
+        hero.SetState("Standing");
+
         Host.Press(KeyCode.UpArrow);
         Host.RunSeconds(0.5f);
         Assert.Equal(PlayerMovement.PlayerState.CLIMBING_LADDER_START, hero.playerState);
