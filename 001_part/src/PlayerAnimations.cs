@@ -355,9 +355,9 @@ public class PlayerAnimations : MonoBehaviour
 
     void PlayRandomAnimation()
     {
-        // Idle animations play only when the player is standing and has control; the next
-        // attempt is queued either way.
-        if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled)
+        // Idle animations play only when the player is standing and has control and no special
+        // animation runs; the next attempt is queued either way.
+        if (GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled && randomAnimationsAllowed)
         {
             // The int overload of Random.Range excludes its maximum, so this picks
             // 1..numRandomAnimations; 0 means no random animation.
