@@ -32,7 +32,7 @@ public class MountainDesertWarp : MonoBehaviour
 
     void OnTriggerEnter(Collider collider)
     {
-		if (!beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
+		if (collider == GameMaster.player.GetComponent<Collider>() && !beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
 		{
 			StartCoroutine(FadeWarp());
 		}

@@ -44,7 +44,7 @@ public class TouchWarpTrigger : MonoBehaviour
 
     void OnTriggerEnter(Collider collider)
     {
-		if (!beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
+		if (collider == GameMaster.player.GetComponent<Collider>() && !beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING)
         {
             StartCoroutine(FadeWarp());
         }

@@ -41,8 +41,9 @@ public class WarpPlayer : MonoBehaviour {
 	{
 		if(InputMaster.DownKeyActivate || InputMaster.HoldKeyUp)
 		{
-			// Warping needs the player standing with controls on and no warp already running.
-			if(!beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled)
+			// Warping needs the player in the trigger, standing with controls on, and no warp already
+			// running.
+			if(collider == GameMaster.player.GetComponent<Collider>() && !beingActivated && GameMaster.playerMovement.playerState == PlayerMovement.PlayerState.STANDING && PlayerMovement.controlsEnabled)
 			{
 				StartCoroutine(FadeWarp());
 			}

@@ -61,8 +61,17 @@ public class WarpTests : Level
             touch.warpDestination = new GameObject("Far side");
             touch.warpDestination.transform.position = new Vector3(40f, 1f, 0f);
             touch.color = Color.black;
+            // Logs fall and come to rest in another door, a mountain warp and another touch warp.
+            GameObject nowhere = new GameObject("Nowhere");
+            nowhere.transform.position = new Vector3(-8f, 1f, 0f);
+            Trigger<WarpPlayer>(30f, 0f, 31f, 2f).warpDestination = nowhere;
+            Trigger<MountainDesertWarp>(32f, 0f, 33f, 2f).warpDestination = nowhere;
+            Trigger<TouchWarpTrigger>(34f, 0f, 35f, 2f).warpDestination = nowhere;
+            foreach (float x in new[] { 30.5f, 32.5f, 34.5f }) Box("Log", x - 0.2f, 3f, x + 0.2f, 3.4f).AddComponent<Rigidbody>();
         });
         Host.RunSeconds(2f);
+        // None of them moves the hero.
+        Assert.Equal(new Vector3(2.5f, 1f, 0f), hero.transform.position);
 
         // Up at the door: a white fade, and behind it the hero and the light change.
         Host.Press(KeyCode.UpArrow);
@@ -78,6 +87,13 @@ public class WarpTests : Level
         Host.RunSeconds(0.5f);
         Assert.Equal(Color.clear, Fade());
         Assert.True(PlayerMovement.controlsEnabled);
+
+        // Up away from the doors: the log in the other door warps nobody.
+        Host.Press(KeyCode.UpArrow);
+        Host.RunSeconds(0.4f);
+        Host.Release(KeyCode.UpArrow);
+        Assert.True(PlayerMovement.controlsEnabled);
+        Assert.Equal(new Vector3(20f, 1f, 0f), hero.transform.position);
 
         // Walking into the touch warp: the hero walks on through a black fade and comes out at its far side.
         Host.Press(KeyCode.RightArrow);
