@@ -74,9 +74,9 @@ public class RuinPullDoorActivation1 : MonoBehaviour
         {
             if (InputMaster.HoldKeyLeft || InputMaster.HoldKeyRight)
             {                
-                // The first test is true for every angle, so in practice the wobble is always the
-                // symmetric plus or minus 0.1 degrees.
-                if (transform.rotation.eulerAngles.z < 272 || transform.rotation.eulerAngles.z > 268.0f)
+                // Between 268 and 280 degrees the wobble goes either way; from 280 up it leans back
+                // down, and from 268 down it leans back up.
+                if (transform.rotation.eulerAngles.z < 280 && transform.rotation.eulerAngles.z > 268.0f)
                 {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.2f));
                 }

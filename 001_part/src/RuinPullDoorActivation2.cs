@@ -74,7 +74,7 @@ public class RuinPullDoorActivation2 : MonoBehaviour
         {
             if (InputMaster.HoldKeyLeft || InputMaster.HoldKeyRight)
             {
-                if (transform.rotation.eulerAngles.z < 272 || transform.rotation.eulerAngles.z > 268.0f)
+                if (transform.rotation.eulerAngles.z < 280 && transform.rotation.eulerAngles.z > 268.0f)
                 {
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, (-0.1f + Random.value * 0.2f));
                 }

@@ -68,7 +68,7 @@ public class RuinPullDoorActivationFinal1 : MonoBehaviour {
     void FixedUpdate() {
         if (activated) {
             if (InputMaster.HoldKeyLeft || InputMaster.HoldKeyRight) {
-                if (transform.rotation.eulerAngles.z < 272f || transform.rotation.eulerAngles.z > 268f)
+                if (transform.rotation.eulerAngles.z < 280f && transform.rotation.eulerAngles.z > 268f)
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, -0.1f + Random.value * 0.2f);
                 else if (transform.rotation.eulerAngles.z >= 280f)
                     transform.parent.RotateAround(transform.parent.position, Vector3.forward, -0.1f + Random.value * 0.1f);
