@@ -31,8 +31,8 @@ public class CameraBounds : MonoBehaviour {
 
     void OnTriggerExit(Collider collider) {
         if (collider == GameMaster.player.GetComponent<Collider>()) {
-            // Leaving the trigger removes all limits, so overlapping bounds zones do not restore
-            // the previous one.
+            // Leaving the trigger drops one limit: in overlapping zones the camera keeps the bounds
+            // set last until the player has left them all.
             GameMaster.mainCamera.GetComponent<CameraControl>().RemoveBounds();
         }
     }
