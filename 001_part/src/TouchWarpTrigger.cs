@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Touching this fades the screen, walks the player away from the trigger, and moves the player to
+/// Touching this fades the screen, walks the player on into the trigger, and moves the player to
 /// the destination.
 /// </summary>
 public class TouchWarpTrigger : MonoBehaviour
@@ -20,7 +20,7 @@ public class TouchWarpTrigger : MonoBehaviour
     {
 		beingActivated = true;
 		GameMaster.screenFade.FadeOut(0.5f, color);
-		// Forced input points away from the trigger's x, so the player walks out of it during the
+		// Forced input points toward the trigger's x, so the player keeps walking in during the
 		// fade.
 		if (GameMaster.player.transform.position.x > transform.position.x)
 		{
