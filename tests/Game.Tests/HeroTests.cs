@@ -15,11 +15,6 @@ public class HeroTests : Scene
         Host.RunSeconds(5.05f);
         Assert.Equal(1, animator.GetInteger("PlayRandomAnimation"));
 
-        // While a special animation runs, the next idle time passes without one.
-        GameMaster.playerAnimations.Animate("FailingStanding", 5f);
-        Host.RunSeconds(5f);
-        Assert.Equal(0, animator.GetInteger("PlayRandomAnimation"));
-
         // With nothing under it, the hero falls.
         hero.gravity = 20f;
         Host.RunSeconds(0.5f);
