@@ -98,6 +98,11 @@ public class ShadowEventMaster : Activable {
 					shadowEventParticles.SetState();
 				}
 			}
+		} else if (state != ShadowState.NONE) {
+			// Pursuit switched off: the shadows and their timer go back to none.
+			timeWithoutHiding = 0.0f;
+			state = ShadowState.NONE;
+			shadowEventParticles.SetState();
 		}
 	}
 	

@@ -10,6 +10,7 @@ public class ShadowTests : PuzzleScene
         Boot();
         PlayerMovement hero = null;
         ShadowEventParticles shadow = null;
+        ShadowEventMaster master = null;
         System.Action build = () =>
         {
             hero = HeroAt(0f);
@@ -26,7 +27,7 @@ public class ShadowTests : PuzzleScene
             shadow.musicMedium = new GameObject("Medium").AddComponent<AudioSource>();
             shadow.musicHigh = new GameObject("High").AddComponent<AudioSource>();
             foreach (AudioSource music in new[] { shadow.musicLow, shadow.musicMedium, shadow.musicHigh }) music.clip = new AudioClip();
-            ShadowEventMaster master = Trigger<ShadowEventMaster>(2f, 0f, 3f, 2f);
+            master = Trigger<ShadowEventMaster>(2f, 0f, 3f, 2f);
             master.shadowTreshholdLow = 1f;
             master.shadowTreshholdMedium = 2f;
             master.shadowTreshholdHigh = 3f;
@@ -72,5 +73,12 @@ public class ShadowTests : PuzzleScene
         WalkTo(2.5f);
         Host.RunSeconds(1.1f);
         Assert.Equal(Shadow.LOW, ShadowEventMaster.state);
+
+        // Pursuit switched off by a cutscene takes the shadows, their music and the shake with it.
+        master.Activate();
+        Host.Frame();
+        Assert.Equal(Shadow.NONE, ShadowEventMaster.state);
+        Assert.False(shadow.particles1.activeSelf || shadow.musicLow.isPlaying);
+        Assert.Equal(0f, GameMaster.mainCamera.GetComponent<CameraControl>().shakeIntensity);
     }
 }
