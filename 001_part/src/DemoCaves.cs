@@ -72,7 +72,7 @@ public class DemoCaves : DemoTemplate
         if (this.particles)
             this.particles.Emit(Random.Range(this.shakeParticleBurstMin, this.shakeParticleBurstMax));
         if (this.shakeSound.Length > 0)
-            AudioSource.PlayClipAtPoint(this.shakeSound[Random.Range(0, this.shakeSound.Length)], this.particles.transform.position);
+            AudioSource.PlayClipAtPoint(this.shakeSound[Random.Range(0, this.shakeSound.Length)], (this.particles ? this.particles.transform : this.cameraControl.transform).position);
         this.Invoke("ShakeCave", this.shakeCooldownMin + (this.shakeCooldownMax - this.shakeCooldownMin) * Random.value);
     }
 }

@@ -44,5 +44,19 @@ public class DemoTests : Scene
         Assert.Equal("level", SceneManager.GetActiveScene().name);
         Host.RunSeconds(0.6f);
         Assert.Equal("demoForest", SceneManager.GetActiveScene().name);
+
+        // A cave with no dust plays its shake sound at the camera and goes on shaking.
+        LoadLevel(() =>
+        {
+            demo = new GameObject("Demo").AddComponent<DemoCaves>();
+            demo.timeToNextScene = 10f;
+            demo.cameraControl = new GameObject("Main Camera").AddComponent<CameraControl>();
+            demo.shakeSound = new[] { new AudioClip() };
+            demo.shakeIntensityMin = demo.shakeIntensityMax = 0.3f;
+            demo.shakeDurationMin = demo.shakeDurationMax = 0.5f;
+            demo.shakeCooldownMin = demo.shakeCooldownMax = 1f;
+        });
+        Host.RunSeconds(2.1f);
+        Assert.Equal(0.3f, demo.cameraControl.shakeIntensity, 4);
     }
 }
