@@ -11,7 +11,7 @@ public class ShadowEventHiding : MonoBehaviour {
 	}
 
 	void OnTriggerExit(Collider collider){
-		if (collider == GameMaster.player.GetComponent<Collider>() && ShadowEventMaster.arePursuing)
+		if (collider == GameMaster.player.GetComponent<Collider>())
 			ShadowEventMaster.isHiding = false;
 	}
 }
