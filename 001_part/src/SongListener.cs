@@ -95,7 +95,7 @@ public class SongListener : MonoBehaviour {
 
 	void OnTriggerExit(Collider collider)
 	{
-		if(collider == GameMaster.player.GetComponent<Collider>() && GameMaster.HasSong(1))
+		if(collider == GameMaster.player.GetComponent<Collider>() && isOnRange)
 		{
 			songStatue.SetState(false);
 			isListening = false;
