@@ -10,11 +10,17 @@ public class TimeStopObject : MonoBehaviour {
 	public static bool isPaused;
 	static ArrayList instances;
 	public string animationName;
+	// What Stop found, so Resume gives each part back its own state.
+	bool wasTrigger, wasKinematic, wasPlaying, wasMuted;
 
 	void Awake()
 	{		
-		// Each new instance clears the flag, so a fresh scene starts unpaused.
-		isPaused = false;
+		// The first instance of a scene clears the flag, so a fresh scene starts unpaused; one made
+		// during a stop leaves it set.
+		if(instances == null || instances.Count == 0)
+		{
+			isPaused = false;
+		}
 		if(instances == null) 
 		{
 			instances = new ArrayList();
@@ -32,16 +38,19 @@ public class TimeStopObject : MonoBehaviour {
 			if(tso.GetComponent<Collider>() != null)
 			{
 				// As a trigger and kinematic body, a paused object no longer pushes or blocks.
+				tso.wasTrigger = tso.GetComponent<Collider>().isTrigger;
 				tso.GetComponent<Collider>().isTrigger = true;
 			}
 			
 			if(tso.GetComponent<Rigidbody>() != null)
 			{
+				tso.wasKinematic = tso.GetComponent<Rigidbody>().isKinematic;
 				tso.GetComponent<Rigidbody>().isKinematic = true;
 			}
 
 			if(tso.GetComponent<ParticleSystem>() != null)
 			{
+				tso.wasPlaying = tso.GetComponent<ParticleSystem>().isPlaying;
 				tso.GetComponent<ParticleSystem>().Pause();
 			}
 
@@ -56,6 +65,7 @@ public class TimeStopObject : MonoBehaviour {
 			
 			if(tso.GetComponent<AudioSource>() != null) 
 			{
+				tso.wasMuted = tso.GetComponent<AudioSource>().mute;
 				tso.GetComponent<AudioSource>().mute = true;
 			}
 			
@@ -77,17 +87,17 @@ public class TimeStopObject : MonoBehaviour {
 			
 			if(tso.GetComponent<Collider>() != null)
 			{
-				tso.GetComponent<Collider>().isTrigger = false;
+				tso.GetComponent<Collider>().isTrigger = tso.wasTrigger;
 			}
 			
 			if(tso.GetComponent<Rigidbody>() != null)
 			{
-				tso.GetComponent<Rigidbody>().isKinematic = false;
+				tso.GetComponent<Rigidbody>().isKinematic = tso.wasKinematic;
 				// A small downward force gets the body moving again after it was kinematic.
 				tso.GetComponent<Rigidbody>().AddForce(0, -0.1f, 0);
 			}
 
-			if(tso.GetComponent<ParticleSystem>() != null)
+			if(tso.GetComponent<ParticleSystem>() != null && tso.wasPlaying)
 			{
 				tso.GetComponent<ParticleSystem>().Play();
 			}
@@ -102,7 +112,7 @@ public class TimeStopObject : MonoBehaviour {
 			
 			if(tso.GetComponent<AudioSource>() != null) 
 			{
-				tso.GetComponent<AudioSource>().mute = false;
+				tso.GetComponent<AudioSource>().mute = tso.wasMuted;
 			}
 			
 			if(tso.GetComponent<LightFlicker>() != null) 
