@@ -86,7 +86,7 @@ public class DemoRuins : DemoTemplate
 		// A clone is spawned so the template stays in place as the position marker.
 		GameObject newSpikes = Object.Instantiate(spikes);
 		newSpikes.transform.localScale *= Random.Range(spikesScaleMin, spikesScaleMax);
-		if (Random.Range(0, 1) == 1)
+		if (Random.Range(0, 2) == 1)
 		{
 			newSpikes.transform.localScale *= -1f;
 		}
