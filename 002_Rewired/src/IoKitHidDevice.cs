@@ -111,9 +111,10 @@ private const int DefaultMaxOutputReportSize = 512;
     // This must run after the identity properties are replaced, so a virtual gamepad gets the
     // product guid of the vendor and product IDs written above.
     this.productGuid = MiscTools.CreateHIDProductGuid(this.VendorId, this.ProductId); // create the product guid, which is the same for all devices of the same type (vendorID, productID)
-    // The logical index is part of the hash, so two devices with the same strings and IDs still
-    // get different instance guids when their logical indexes differ.
-    this.instanceGuid = MiscTools.CreateGuidHashSHA1((this.Manufacturer ?? "") + (this.Product ?? "") + this.VendorId + this.ProductId + (this.SerialNumber ?? "") + this.VersionNumber.ToString() + (this.Transport ?? "") + logicalDeviceIndex); // create the hardware device guid, which is unique to this exact device
+    // The location and the logical index are part of the hash, so two devices with the same
+    // strings and IDs still get different instance guids when their locations or logical indexes
+    // differ.
+    this.instanceGuid = MiscTools.CreateGuidHashSHA1((this.Manufacturer ?? "") + (this.Product ?? "") + this.VendorId + this.ProductId + (this.SerialNumber ?? "") + this.VersionNumber.ToString() + (this.Transport ?? "") + this.LocationId + logicalDeviceIndex); // create the hardware device guid, which is unique to this exact device
   }
 
   #endregion Constructors

@@ -72,6 +72,14 @@ public class RewiredOsxTests : OsxScene
         Assert.Equal(new[] { 4, 12, 1 }, new[] { joystick.hardware.hardwareAxisCount, joystick.hardware.hardwareButtonCount, joystick.hardware.hardwareHatCount });
         Assert.Same(joystick, ReInput.players.GetPlayer(0).controllers.Joysticks[0]);
         Assert.Contains("Rewired: joystick " + joystick.id + " connected: Gamepad Pro", log);
+
+        // A second pad of the same model is a joystick of its own.
+        uint twin = Pad(0x1234, 0x5678, "Gamepad Pro");
+        Host.Frame();
+        stub_set_value(twin, 9, 1, 1);
+        Host.Frame();
+        Assert.Equal(2, ReInput.controllers.Joysticks.Count);
+        Assert.True(((PlatformJoystick)ReInput.controllers.Joysticks[1]).GetButton(0) && !joystick.GetButton(0));
     }
 
     [Fact]
