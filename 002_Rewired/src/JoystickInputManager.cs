@@ -438,9 +438,11 @@ internal class JoystickInputManager : PlatformInputManager
                 if (target.ComputeMatchScore(source, strict) < requiredScore) continue;
 
                 // This copies the ids along with the button, stick, axis and pressure state, so a
-                // matched controller keeps its held inputs across the rebuild.
+                // matched controller keeps its held inputs across the rebuild. The first matching
+                // source wins.
                 target.CopyStateFrom(source);
                 registry.Register(target);
+                break;
             }
         }
     }
