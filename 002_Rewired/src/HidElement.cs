@@ -131,13 +131,16 @@ internal sealed class HidElement {
         if (_reportSize > 0 && _reportSize < 32)
             _unsignedMax = 1 << (int)_reportSize;
         // Only axis usages and usages that pass CheckValidUsage get their range normalized. A
-        // sentinel keeps the normalized range but is not flagged as fixed.
-        if (IsAxisOrValidUsage((ushort)usagePage, (ushort)usage, out _isSentinel)) {
+        // sentinel keeps the normalized range but is not flagged as fixed. The flag is set after
+        // NormalizeRange, which reads the table's range.
+        bool isSentinel;
+        if (IsAxisOrValidUsage((ushort)usagePage, (ushort)usage, out isSentinel)) {
             NormalizeRange();
-            if (!_isSentinel) {
+            if (!isSentinel) {
                 _hasFixedRange = true;
             }
         }
+        _isSentinel = isSentinel;
     }
 
     public static List<HidElement> BuildChildren(List<object> childArray) {

@@ -610,6 +610,26 @@ EXPORT int stub_set_value(io_object_t device, int usage_page, int usage, long va
     return n;
 }
 
+/* Gives the device's element with that usage another report size and logical range, as a device
+   whose buttons report pressure has; the plug-in reads them when it builds the device. Returns 0,
+   or -1 when there is no such device or element. */
+EXPORT int stub_set_range(io_object_t device, int usage_page, int usage, int size, long min, long max)
+{
+    int r = -1;
+    pthread_mutex_lock(&mu);
+    vdev *d = io_service(device);
+    for (CFIndex i = 0; d && i < d->elements->n && r < 0; i++) {
+        element *x = (element *)d->elements->v[i];
+        if (x->type == 513 || x->page != (uint32_t)usage_page || x->usage != (uint32_t)usage) continue;
+        x->report_size = (uint32_t)size;
+        x->min = min;
+        x->max = max;
+        r = 0;
+    }
+    pthread_mutex_unlock(&mu);
+    return r;
+}
+
 /* Detaches the device: managers that held it hear of its removal. */
 EXPORT void stub_detach(io_object_t device)
 {

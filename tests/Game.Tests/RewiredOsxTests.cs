@@ -10,6 +10,7 @@ public abstract class OsxScene : Level, IDisposable
 {
     [DllImport("macos_stub")] protected static extern uint stub_attach(int vendor, int product, string manufacturer, string name, string transport, int usage, int axes, int hat, int buttons, int motors);
     [DllImport("macos_stub")] protected static extern int stub_set_value(uint device, int page, int usage, long value);
+    [DllImport("macos_stub")] protected static extern int stub_set_range(uint device, int page, int usage, int size, long min, long max);
     [DllImport("macos_stub")] protected static extern void stub_detach(uint device);
     [DllImport("macos_stub")] protected static extern int stub_motor_levels(uint device, out int left, out int right);
     [DllImport("macos_stub")] protected static extern int stub_activity_count();
@@ -164,6 +165,15 @@ public class RewiredOsxTests : OsxScene
         stub_set_value(pad, 1, 0x30, -32768);
         tool.Update();
         Assert.Contains("Stick 0 Axis X: = -65536", text.text);
+
+        // A pressure button shows its share of its own range: 50 of 0..100 is half way.
+        stub_detach(pad);
+        pad = Pad(name: "Tool Pad");
+        stub_set_range(pad, 9, 1, 8, 0, 100);
+        tool.Update();
+        stub_set_value(pad, 9, 1, 50);
+        tool.Update();
+        Assert.Contains("Buttons  = 0: 0.50", text.text);
         tool.OnDestroy();
     }
 
