@@ -96,7 +96,8 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         _touchpad = hidDevice.Driver.touchpads;
 
         for (i = 0; i < _axisCount; i++) {
-            // A null driver axis or hat becomes a null wrapped entry.
+            // A null driver axis or hat becomes a null wrapped entry. Reports pass over it, so
+            // the axis reads 0 and the hat -1.
             _hidAxes_wrapped[i] = WrapHIDAxis(hidDevice.Driver.axes[i]);
         }
 
@@ -123,6 +124,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         if (_hatCount == 0) return;
         lock (_hidHats_rawValue) {
             for (int i = 0; i < _hatCount; i++) {
+                if (_hidHats_wrapped[i] == null) continue;
                 // The hat's raw value has to be stored before Degrees is read, because Degrees is
                 // derived from it.
                 _hidHats_wrapped[i].CurrentValue = (uint)hidDevice.Driver.hats[i].rawValue;
@@ -135,6 +137,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         if (_axisCount == 0) return;
         lock (_hidAxes_wrapped) {
             for (int i = 0; i < _axisCount; i++) {
+                if (_hidAxes_wrapped[i] == null) continue;
                 _hidAxes_wrapped[i].CurrentValue = (uint)hidDevice.Driver.axes[i].rawValue;
             }
         }
@@ -217,9 +220,9 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
     }
 
     // Gets an axis value by index.
-    // If the index is invalid, returns 0.0f
+    // If the index is invalid or the axis is null, returns 0.0f
     public float GetAxisValue(int index) {
-        if (index < 0 || index >= _axisCount) return 0.0f;
+        if (index < 0 || index >= _axisCount || _hidAxes_wrapped[index] == null) return 0.0f;
         lock (_hidAxes_wrapped) {
             return AxisRawIntValueToScaledFloat(_hidAxes_wrapped[index].ScaledValue);
         }
@@ -229,7 +232,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
     /// Returns the wrapped ScaledValue without the -1..1 normalisation that GetAxisValue applies.
     /// </summary>
     public float GetAxisValueRaw(int index) {
-        if (index < 0 || index >= _axisCount) return 0.0f;
+        if (index < 0 || index >= _axisCount || _hidAxes_wrapped[index] == null) return 0.0f;
         lock (_hidAxes_wrapped) {
             return _hidAxes_wrapped[index].ScaledValue;
         }
