@@ -646,7 +646,7 @@ val = true;
     // Repeated opens keep a single open state, and one Close ends it.
     if(this.isOpen) return true;
     try {
-      int val = IOKitHidApi.IOHIDDeviceOpen(this.deviceRef, 0); // kIOHIDOptionsTypeNone
+      int val = IOKitHidApi.IOHIDDeviceOpen(this.deviceRef, a);
       if(val != 0) return false;
       this.isOpen = true;
       return true;
