@@ -704,9 +704,11 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
       return a.SteamControllerIndex.CompareTo(b.SteamControllerIndex);
     } else {
       if(b.ControllerType == CalibrationMode.Unset) return -1;
-      return -1;
+      return a.ControllerType < b.ControllerType ? -1 : 1;
     }
   }
+  // A device that is no virtual gamepad goes after one that is.
+  if(b.ControllerType != CalibrationMode.Unset) return 1;
   return 0;
 }
 
