@@ -78,9 +78,9 @@ internal class HidUsageMapper
 
   public static bool IsSupportedPage(ushort a)
   {
-    // Exactly pages 9, 12, 2 and 5 pass. Any other value returns false, and that includes page 1,
-    // even though IsAxisPage and the usage checks handle it.
-    if (a != 9 && a != 12 && a != 2 && a != 5)
+    // Exactly pages 1, 9, 12, 2 and 5 pass, the pages that IsAxisPage and the usage checks
+    // handle. Any other value returns false.
+    if (a != 1 && a != 9 && a != 12 && a != 2 && a != 5)
       return false;
     return true;
   }
@@ -190,7 +190,7 @@ internal class HidUsageMapper
       SystemSetup = 162, // 0x00A2
       SystemBreak = 163, // 0x00A3
       SystemDebuggerBreak = 164, // 0x00A4
-      ApplicationBreak = 166, // 0x00A6
+      ApplicationBreak = 165, // 0x00A5
       ApplicationDebuggerBreak = 166, // 0x00A6
       SystemGlobalMenu = 167, // 0x00A7
       SystemCustomMenu = 168, // 0x00A8
