@@ -358,9 +358,9 @@ internal static class IOKitHidApi {
         else {
             uint value32;
             TryGetUintProperty(device, key.Handle, out value32);
-            // The 32-bit value is widened without sign extension, so a stored 0x80001000 becomes
-            // the long 2147487744.
-            value = value32;
+            // The 32-bit value is read back as the int it was stored from, so a stored 0x80001000
+            // gives the same pointer bits and fits the 32-bit pointer.
+            value = (int)value32;
         }
         // Keeps the key alive until after the native read, then releases its string right away
         // instead of waiting for finalization.
