@@ -62,6 +62,9 @@ internal static class CoreFoundationNative2
 	public static extern HidElementRef CFNumberGetTypeID();
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern HidElementRef CFBooleanGetTypeID();
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	public static extern bool CFBooleanGetValue(IntPtr boolean);
 	// CFNumberType is a CFIndex.
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern IntPtr CFNumberCreate(IntPtr allocator, nint theType, IntPtr valuePtr);

@@ -151,8 +151,7 @@ internal static class NativeDictionaryBridge
 			}
 			return false;
 		}
-		// Any nonzero first byte counts as true.
-		if (System.Runtime.InteropServices.Marshal.ReadByte(val) != 0)
+		if (CoreFoundationNative2.CFBooleanGetValue(val))
 		{
 			return true;
 		}
@@ -210,7 +209,7 @@ internal static class NativeDictionaryBridge
 		{
 			return false;
 		}
-		if (System.Runtime.InteropServices.Marshal.ReadByte(cfTypeRef) != 0)
+		if (CoreFoundationNative2.CFBooleanGetValue(cfTypeRef))
 		{
 			return true;
 		}
