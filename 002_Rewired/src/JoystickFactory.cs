@@ -383,10 +383,11 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         HidElement element;
         int value;
 
-        // report the buttons
+        // report the buttons, scaled as the input callback scales them
         for(int i = 0; i < _buttonsList.Count; i++) {
-            value = device.GetElementValue(_buttonsList[i]);
-            _updateDelegate.ElementValueChanged_Button(this, i, value);
+            element = _buttonsList[i];
+            value = device.GetElementValue(element);
+            _updateDelegate.ElementValueChanged_Button(this, i, element.IsSentinel ? GetCalibratedAxisValue(element, value, true) : (value > 0 ? 1 : 0));
         }
 
         // go through the sticks
