@@ -170,9 +170,8 @@ namespace Rewired.OSX
         {
             if (disposed) return;
 
-            // The assertion is released only on explicit Dispose. The finalizer path only marks
-            // the object disposed.
-            if (disposing && useAssertions)
+            // The assertion is released on Dispose and by the finalizer alike.
+            if (useAssertions)
             {
                 ReleaseAssertion();
             }
