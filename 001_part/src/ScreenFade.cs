@@ -106,9 +106,9 @@ public class ScreenFade : MonoBehaviour
                 yield return null;
             }
 
-            // An interrupted fade-in leaves alpha above 0, so the overlay stays drawn for the
-            // newer fade.
-            if (alpha == targetAlpha)
+            // An interrupted fade-in leaves the overlay drawn for the newer fade, even when its
+            // last step took alpha to 0.
+            if (alpha == targetAlpha && currentSemaphore == semaphore)
                 draw = false;
         }
     }

@@ -130,6 +130,7 @@ public class CutsceneTests : Level
         Assert.Equal("next", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
         // The converted list, from the script saved with CRLF line endings: every action has its command.
+        // It runs as the new scene's fade-in ends, and its fade-out still shows.
         lines[lines.Count - 1] = "ACTION_LOAD_LEVEL_ASYNC later 1";
         cutscene = Cutscene(World);
         cutscene.cutsceneData = new TextAsset(string.Join("\r\n", lines)) { name = "scene" };
@@ -138,7 +139,6 @@ public class CutsceneTests : Level
         Assert.Equal(33, cutscene.commandList.Count);
         Assert.DoesNotContain(log, l => l.StartsWith("Error"));
         pad.level = 0f;
-        Host.RunSeconds(1f);
         cutscene.Run();
         Host.RunFrames(4);
         Assert.Equal(0.8f, pad.level);
