@@ -24,6 +24,11 @@ public class InstrumentBirdActivation : Activable
             StartCoroutine(BirdDeactivation());
         }
     }
+    // Switching the object off stops a running reveal, so the next activation may start it again.
+    void OnDisable()
+    {
+        isRevealing = false;
+    }
     IEnumerator BirdActivation()
     {
         isRevealing = true;
