@@ -17,18 +17,18 @@ internal static class HidDeviceInfo
 
         // Every property is added with allowEmpty set, so each of these twelve keys is always
         // present afterwards, as an empty string or 0 when the device lacks it.
-        AddStringProperty(device, dictionary, "Product", HidDeviceKeys.pbfEpNHMEVWJYSsqABCBAuPUAGda, true);
-        AddStringProperty(device, dictionary, "Manufacturer", HidDeviceKeys.iaETuLLeUwpisKQatQCpQeUYRQx, true);
-        AddStringProperty(device, dictionary, "SerialNumber", HidDeviceKeys.TusFtfadloknIdvtCCTsjdYxsztp, true);
-        AddStringProperty(device, dictionary, "Transport", HidDeviceKeys.qcmAlKvsUsBTwUUdfSkblYHAnaV, true);
-        AddNumberProperty(device, dictionary, "VendorID", HidDeviceKeys.sNFKGnYaDMxqduKNRGMpWwdgKTS, true);
-        AddNumberProperty(device, dictionary, "ProductID", HidDeviceKeys.dbQcGgkIKckvGcBECgVYEXHFjIbo, true);
-        AddNumberProperty(device, dictionary, "VersionNumber", HidDeviceKeys.wYUmhqvuOtmvaEGUftwjzmEEyqw, true);
-        AddNumberProperty(device, dictionary, "LocationID", HidDeviceKeys.WgOiHciRjsaxEXJvxWJRvfouiAh, true);
-        AddNumberProperty(device, dictionary, "PrimaryUsagePage", HidDeviceKeys.AZAxbEeiEEwPtKoFnYnvuLxmAOX, true);
-        AddNumberProperty(device, dictionary, "PrimaryUsage", HidDeviceKeys.QRZWhuSDQusUcodZqLQmlmNyrnh, true);
-        AddNumberProperty(device, dictionary, "MaxInputReportSize", HidDeviceKeys.MCORUOcdTbhsogDlqorvTKdcfQTz, true);
-        AddNumberProperty(device, dictionary, "MaxOutputReportSize", HidDeviceKeys.bFuAEMlHQCvspdfknlvzSxKvhFH, true);
+        AddStringProperty(device, dictionary, "Product", HidDeviceKeys.Product, true);
+        AddStringProperty(device, dictionary, "Manufacturer", HidDeviceKeys.Manufacturer, true);
+        AddStringProperty(device, dictionary, "SerialNumber", HidDeviceKeys.SerialNumber, true);
+        AddStringProperty(device, dictionary, "Transport", HidDeviceKeys.Transport, true);
+        AddNumberProperty(device, dictionary, "VendorID", HidDeviceKeys.VendorID, true);
+        AddNumberProperty(device, dictionary, "ProductID", HidDeviceKeys.ProductID, true);
+        AddNumberProperty(device, dictionary, "VersionNumber", HidDeviceKeys.VersionNumber, true);
+        AddNumberProperty(device, dictionary, "LocationID", HidDeviceKeys.LocationID, true);
+        AddNumberProperty(device, dictionary, "PrimaryUsagePage", HidDeviceKeys.PrimaryUsagePage, true);
+        AddNumberProperty(device, dictionary, "PrimaryUsage", HidDeviceKeys.PrimaryUsage, true);
+        AddNumberProperty(device, dictionary, "MaxInputReportSize", HidDeviceKeys.MaxInputReportSize, true);
+        AddNumberProperty(device, dictionary, "MaxOutputReportSize", HidDeviceKeys.MaxOutputReportSize, true);
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ internal static class HidDeviceInfo
                     // Collection elements get an "Elements" list of their children. Each child
                     // has a parent, so the recursion passes true; each child array holds only
                     // direct children, so nothing is listed twice.
-                    if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.ElementType.JcphWzReVfbczpqqNGabPqDkRec)
+                    if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.ElementType.Collection)
                     {
                         IntPtr[] elementRefArray2 = NativeDictionaryBridge.ToPointerArray(IOKitHidApi.IOHIDElementGetChildren(intPtr));
                         List<object> list2 = BuildElementList(elementRefArray2, true);

@@ -619,7 +619,7 @@ val = true;
     if(this.mode != DeviceMode.OutputMode) return false; // can only write reports in output mode
     if(!this.isOpen) return false; // must be opened
     try {
-      int val = IOKitHidApi.IOHIDDeviceSetReport(this.deviceRef, HidDeviceKeys.ReportType.IqqSDaSKvVJpRmnNKovdcMpjezp, (CoreFoundationIndex)a.reportId, a.buffer, (CoreFoundationIndex)a.reportLength);
+      int val = IOKitHidApi.IOHIDDeviceSetReport(this.deviceRef, HidDeviceKeys.ReportType.Output, (CoreFoundationIndex)a.reportId, a.buffer, (CoreFoundationIndex)a.reportLength);
       // IOKit returns 0 on success.
       return(val == 0);
     } catch {
