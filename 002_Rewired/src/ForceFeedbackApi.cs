@@ -111,10 +111,10 @@ internal struct ConstantForce
 [StructLayout(LayoutKind.Sequential)]
 internal struct EscapeRequest
 {
-	public uint MsmDmJpfwUzdtlSewDuCqKbVHhyd;
-	public uint iJyDZqgumYGKNBUufCBPRnpuitFK;
-	public IntPtr gVGGUQABwPMfcCMSjGwmLaEoEbFE;
-	public uint oHPAJmzDTSDFElCGXACqBkihHdT;
+	public uint dwSize;
+	public uint dwCommand;
+	public IntPtr lpvInBuffer;
+	public uint cbInBuffer;
 	public IntPtr lpvOutBuffer;
 	public uint cbOutBuffer;
 }

@@ -22,10 +22,11 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
 
     private const int workerQueueRate = 60;
 
-    private const uint QUEUE_MOTOR = 0x1;
-    private const uint QUEUE_MOTOR_STEREO = 0x2;
-    private const uint QUEUE_START = 0x1;
-    private const uint QUEUE_STOP = 0x0;
+    // Bytes of the motor buffer that each escape command sends.
+    private const uint INITIALIZE_INPUT_SIZE = 0x1;
+    private const uint TRANSMIT_INPUT_SIZE = 0x2;
+    private const uint WRITE_BYTE_INPUT_SIZE = 0x1;
+    private const uint SHUTDOWN_INPUT_SIZE = 0x0;
 
     private enum StepIndex : byte {
         Step0 = 0,
@@ -75,8 +76,8 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
             // buffer. Each later command rewrites only its two command fields, so both native
             // buffers must outlive every command.
             EscapeRequest* changeRequest = (EscapeRequest*)(void*)nativeChangeRequest.Pointer;
-            changeRequest->MsmDmJpfwUzdtlSewDuCqKbVHhyd = (uint)Marshal.SizeOf(typeof(EscapeRequest));
-            changeRequest->gVGGUQABwPMfcCMSjGwmLaEoEbFE = (IntPtr)nativeMotorBuffer;
+            changeRequest->dwSize = (uint)Marshal.SizeOf(typeof(EscapeRequest));
+            changeRequest->lpvInBuffer = (IntPtr)nativeMotorBuffer;
 
             _PrimeVibrationQueue();
 
@@ -263,8 +264,8 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
         // this nested lock does not deadlock.
         lock (syncRoot) {
             changeRequest = (EscapeRequest*)(void*)nativeChangeRequest.Pointer;
-            changeRequest->oHPAJmzDTSDFElCGXACqBkihHdT = ConvertChgReqCmd(cmd);
-            changeRequest->iJyDZqgumYGKNBUufCBPRnpuitFK = (uint)cmd;
+            changeRequest->cbInBuffer = GetInputSize(cmd);
+            changeRequest->dwCommand = (uint)cmd;
             // Any exception from the native call is discarded, so a failed command is dropped
             // without a sign to the caller.
             try {
@@ -277,23 +278,22 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
 
 
     #region Enum Conversion Helpers
-    private uint ConvertChgReqCmd(EscapeCommand rwdCmd) {
-        EscapeCommand safeRwdCmd = rwdCmd;
-        switch (safeRwdCmd) {
+    private uint GetInputSize(EscapeCommand cmd) {
+        switch (cmd) {
             case EscapeCommand.Initialize: {
-                    return QUEUE_MOTOR;
+                    return INITIALIZE_INPUT_SIZE;
                 }
             case EscapeCommand.Transmit: {
-                    return QUEUE_MOTOR_STEREO;
+                    return TRANSMIT_INPUT_SIZE;
                 }
             case EscapeCommand.WriteByte: {
-                    return QUEUE_START;
+                    return WRITE_BYTE_INPUT_SIZE;
                 }
             case EscapeCommand.Shutdown: {
-                    return QUEUE_STOP;
+                    return SHUTDOWN_INPUT_SIZE;
                 }
             default:
-                throw new ArgumentOutOfRangeException("rwdCmd");
+                throw new ArgumentOutOfRangeException("cmd");
         }
     }
     #endregion
