@@ -25,7 +25,7 @@ internal sealed class HidValueQueue : IDisposable
 	private readonly Queue<Report> reports = new Queue<Report>();
 
 	// Raised per report: report id, report bytes, length, time received.
-	public event Action<uint, IntPtr, int, double> EgYbanUXydMoOttrZSPfmJUOLaJ;
+	public event Action<uint, IntPtr, int, double> InputReportReceived;
 
 	public HidValueQueue(IntPtr hidDeviceRef, int maxInputReportSize)
 	{
@@ -35,7 +35,7 @@ internal sealed class HidValueQueue : IDisposable
 	}
 
 	// Starts receiving: registers the report callback and schedules the device on this run loop.
-	public void lUJFlQEnDokErTooYsEHrddSrukG()
+	public void Start()
 	{
 		if (runLoop != IntPtr.Zero) return;
 		callback = OnReport;
@@ -45,7 +45,7 @@ internal sealed class HidValueQueue : IDisposable
 	}
 
 	// Stops receiving.
-	public void nSBeQNGUaVlVlIEGeoequpviagq()
+	public void Stop()
 	{
 		if (runLoop == IntPtr.Zero) return;
 		IOKitHidApi.IOHIDDeviceUnscheduleFromRunLoop(deviceRef, runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
@@ -54,7 +54,7 @@ internal sealed class HidValueQueue : IDisposable
 	}
 
 	// Hands on the reports received since the last call.
-	public unsafe void GtITilaeTMDDegkPGKCDDSOaODrl()
+	public unsafe void Poll()
 	{
 		while (true)
 		{
@@ -64,7 +64,7 @@ internal sealed class HidValueQueue : IDisposable
 				if (reports.Count == 0) return;
 				report = reports.Dequeue();
 			}
-			Action<uint, IntPtr, int, double> handler = EgYbanUXydMoOttrZSPfmJUOLaJ;
+			Action<uint, IntPtr, int, double> handler = InputReportReceived;
 			if (handler == null) continue;
 			fixed (byte* data = report.data)
 			{
@@ -88,7 +88,7 @@ internal sealed class HidValueQueue : IDisposable
 
 	public void Dispose()
 	{
-		nSBeQNGUaVlVlIEGeoequpviagq();
+		Stop();
 		if (reportBuffer == IntPtr.Zero) return;
 		Marshal.FreeHGlobal(reportBuffer);
 		reportBuffer = IntPtr.Zero;

@@ -443,7 +443,7 @@ private const int DefaultMaxOutputReportSize = 512;
     if(this.driver != null) this.driver.Update(updateLoop);
 #region Polling
 
-if(this.valueQueue != null) this.valueQueue.GtITilaeTMDDegkPGKCDDSOaODrl();
+if(this.valueQueue != null) this.valueQueue.Poll();
 
 #endregion Polling
   }
@@ -586,11 +586,11 @@ val = true;
       }
       try {
         // If starting fails the handler is never attached, so no reports arrive.
-        this.valueQueue.lUJFlQEnDokErTooYsEHrddSrukG();
+        this.valueQueue.Start();
       } catch {
         return;
       }
-      this.valueQueue.EgYbanUXydMoOttrZSPfmJUOLaJ += this.OnInputReport;
+      this.valueQueue.InputReportReceived += this.OnInputReport;
       this.isListening = true;
     }
   }
@@ -598,11 +598,11 @@ val = true;
     if(this.isListening) {
       if(this.valueQueue == null) return;
       try {
-        this.valueQueue.nSBeQNGUaVlVlIEGeoequpviagq();
+        this.valueQueue.Stop();
       } catch {
       }
       // The handler is removed even when stopping threw, so this device gets no reports after it.
-      this.valueQueue.EgYbanUXydMoOttrZSPfmJUOLaJ -= this.OnInputReport;
+      this.valueQueue.InputReportReceived -= this.OnInputReport;
       try {
         this.valueQueue.Dispose();
       } catch {
