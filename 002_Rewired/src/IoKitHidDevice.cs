@@ -41,7 +41,7 @@ private const int DefaultMaxOutputReportSize = 512;
   private readonly System.Guid instanceGuid;
   private global::Rewired.HID.Drivers.HIDDeviceDriver driver;
   private global::Rewired.Controller.Extension controllerExtension;
-  private HidValueQueue valueQueue;
+  private HidReportListener reportListener;
   private global::Rewired.HID.HidOutputReportHandler outputReportHandler;
   private CalibrationMode controllerType;
   private int steamControllerIndex = -1;
@@ -443,7 +443,7 @@ private const int DefaultMaxOutputReportSize = 512;
     if(this.driver != null) this.driver.Update(updateLoop);
 #region Polling
 
-if(this.valueQueue != null) this.valueQueue.Poll();
+if(this.reportListener != null) this.reportListener.Poll();
 
 #endregion Polling
   }
@@ -575,39 +575,39 @@ val = true;
 
   private void StartReportListener() {
     if(!this.isListening) {
-      if(this.valueQueue == null) {
+      if(this.reportListener == null) {
         try {
           // The buffer size comes from MaxInputReportSize, which is at least the 512-byte default
           // when the property is missing.
-          this.valueQueue = new HidValueQueue(this.deviceRef, this.MaxInputReportSize);
+          this.reportListener = new HidReportListener(this.deviceRef, this.MaxInputReportSize);
         } catch {
           return;
         }
       }
       try {
         // If starting fails the handler is never attached, so no reports arrive.
-        this.valueQueue.Start();
+        this.reportListener.Start();
       } catch {
         return;
       }
-      this.valueQueue.InputReportReceived += this.OnInputReport;
+      this.reportListener.InputReportReceived += this.OnInputReport;
       this.isListening = true;
     }
   }
   private void StopReportListener() {
     if(this.isListening) {
-      if(this.valueQueue == null) return;
+      if(this.reportListener == null) return;
       try {
-        this.valueQueue.Stop();
+        this.reportListener.Stop();
       } catch {
       }
       // The handler is removed even when stopping threw, so this device gets no reports after it.
-      this.valueQueue.InputReportReceived -= this.OnInputReport;
+      this.reportListener.InputReportReceived -= this.OnInputReport;
       try {
-        this.valueQueue.Dispose();
+        this.reportListener.Dispose();
       } catch {
       }
-      this.valueQueue = null;
+      this.reportListener = null;
       this.isListening = false;
     }
   }

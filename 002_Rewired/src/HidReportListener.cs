@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 /// callback copies each report with its time; the per-frame poll raises the report event for
 /// each, on the update thread.
 /// </summary>
-internal sealed class HidValueQueue : IDisposable
+internal sealed class HidReportListener : IDisposable
 {
 	private struct Report
 	{
@@ -27,7 +27,7 @@ internal sealed class HidValueQueue : IDisposable
 	// Raised per report: report id, report bytes, length, time received.
 	public event Action<uint, IntPtr, int, double> InputReportReceived;
 
-	public HidValueQueue(IntPtr hidDeviceRef, int maxInputReportSize)
+	public HidReportListener(IntPtr hidDeviceRef, int maxInputReportSize)
 	{
 		deviceRef = hidDeviceRef;
 		reportSize = maxInputReportSize;
