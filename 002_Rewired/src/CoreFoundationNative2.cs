@@ -12,14 +12,11 @@ internal static class CoreFoundationNative2
 	private const int kCFNumberSInt32Type = 3;
 	private const int kCFNumberSInt64Type = 4;
 
-	// The default allocator is NULL; the plug-in's files name it three ways.
+	// The default allocator is NULL.
 	public static readonly IntPtr kCFAllocatorDefault = IntPtr.Zero;
-	public static readonly IntPtr DefaultAllocator = kCFAllocatorDefault;
-	public static readonly IntPtr rwRNRdrpVvrshIhyQyiNVMBHZdD = kCFAllocatorDefault;
 
 	// kCFRunLoopDefaultMode is an exported CFStringRef variable; the callback tables are exported structs.
 	public static IntPtr kCFRunLoopDefaultMode { get { return Marshal.ReadIntPtr(GetExport("kCFRunLoopDefaultMode")); } }
-	public static IntPtr DefaultRunLoopMode { get { return kCFRunLoopDefaultMode; } }
 	public static IntPtr kCFTypeArrayCallBacks { get { return GetExport("kCFTypeArrayCallBacks"); } }
 	public static IntPtr kCFTypeDictionaryKeyCallBacks { get { return GetExport("kCFTypeDictionaryKeyCallBacks"); } }
 	public static IntPtr kCFTypeDictionaryValueCallBacks { get { return GetExport("kCFTypeDictionaryValueCallBacks"); } }
@@ -47,6 +44,8 @@ internal static class CoreFoundationNative2
 	public static extern void CFArrayAppendValue(IntPtr theArray, IntPtr value);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern CoreFoundationIndex CFArrayGetCount(IntPtr theArray);
+	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	public static extern HidElementRef CFArrayGetTypeID();
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern IntPtr CFArrayGetValueAtIndex(IntPtr theArray, CoreFoundationIndex idx);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -92,16 +91,6 @@ internal static class CoreFoundationNative2
 	{
 		return (uint)CFNumberGetInt32(number);
 	}
-
-	public static int NobBxbwsyCenFFeJJhjATlhKxNir(IntPtr number)
-	{
-		return CFNumberGetInt32(number);
-	}
-
-	public static long OdwMlCXzEOkPXoiutouSTnlOBKm(IntPtr number)
-	{
-		return CFNumberGetInt64(number);
-	}
 }
 
 /// <summary>
@@ -136,11 +125,6 @@ internal sealed class CfStringKey : IDisposable
 		return key.handle;
 	}
 
-	public static int vnGKdbHAduRLDFllorbqbPNZMTB()
-	{
-		return (int)CFStringGetTypeID();
-	}
-
 	/// <summary>
 	/// The characters of a CFString; a NULL string gives an empty one.
 	/// </summary>
@@ -153,11 +137,6 @@ internal sealed class CfStringKey : IDisposable
 			CFStringGetCharacters(str, new CFRange(0, chars.Length), (IntPtr)buffer);
 		}
 		return new string(chars);
-	}
-
-	public static string JyFmKDIsmmhYhelmvxyyjKERtNYQ(IntPtr str)
-	{
-		return ToManagedString(str);
 	}
 
 	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -188,8 +167,6 @@ internal sealed class CfStringKey : IDisposable
 internal struct CoreFoundationIndex
 {
 	private long value;
-
-	public long nXbuBUslURygdAmZaQRKzSrbbDK { get { return value; } }
 
 	public static explicit operator CoreFoundationIndex(long value)
 	{
@@ -235,16 +212,4 @@ internal struct HidElementRef
 	{
 		return value.GetHashCode();
 	}
-}
-
-internal static class CoreFoundationTypeIds
-{
-	// The type id of CFArray, as an int.
-	public static int vnGKdbHAduRLDFllorbqbPNZMTB()
-	{
-		return (int)CFArrayGetTypeID();
-	}
-
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	private static extern HidElementRef CFArrayGetTypeID();
 }

@@ -65,8 +65,8 @@ internal static class HidDeviceInfo
                     dictionary.Add("IsRelative", IOKitHidApi.IOHIDElementIsRelative(intPtr));
                     dictionary.Add("IsWrapping", IOKitHidApi.IOHIDElementIsWrapping(intPtr));
                     dictionary.Add("ReportSize", IOKitHidApi.IOHIDElementGetReportSize(intPtr));
-                    dictionary.Add("Max", IOKitHidApi.IOHIDElementGetLogicalMax(intPtr).nXbuBUslURygdAmZaQRKzSrbbDK);
-                    dictionary.Add("Min", IOKitHidApi.IOHIDElementGetLogicalMin(intPtr).nXbuBUslURygdAmZaQRKzSrbbDK);
+                    dictionary.Add("Max", (long)IOKitHidApi.IOHIDElementGetLogicalMax(intPtr));
+                    dictionary.Add("Min", (long)IOKitHidApi.IOHIDElementGetLogicalMin(intPtr));
                     // Collection elements get an "Elements" list of their children. Each child
                     // has a parent, so the recursion passes true; each child array holds only
                     // direct children, so nothing is listed twice.
@@ -140,7 +140,7 @@ internal static class HidDeviceInfo
 
         // The property is a generic CF object, so its type is checked before it is read as a
         // string.
-        if ((int)CoreFoundationNative2.CFGetTypeID(property) != CfStringKey.vnGKdbHAduRLDFllorbqbPNZMTB())
+        if (CoreFoundationNative2.CFGetTypeID(property) != CfStringKey.CFStringGetTypeID())
         {
             if (allowEmpty)
             {
@@ -149,7 +149,7 @@ internal static class HidDeviceInfo
             return;
         }
 
-        dictionary.Add(key, CfStringKey.JyFmKDIsmmhYhelmvxyyjKERtNYQ(property));
+        dictionary.Add(key, CfStringKey.ToManagedString(property));
     }
 
     /// <summary>
@@ -214,7 +214,7 @@ internal static class HidDeviceInfo
         long num2 = 0L;
         if (num == 4L)
         {
-            num2 = CoreFoundationNative2.NobBxbwsyCenFFeJJhjATlhKxNir(property);
+            num2 = CoreFoundationNative2.CFNumberGetInt32(property);
         }
         else
         {
@@ -223,7 +223,7 @@ internal static class HidDeviceInfo
                 throw new Exception("Unexpected number of bytes in CFNumber: " + num);
             }
 
-            num2 = CoreFoundationNative2.OdwMlCXzEOkPXoiutouSTnlOBKm(property);
+            num2 = CoreFoundationNative2.CFNumberGetInt64(property);
         }
 
         dictionary.Add(key, num2);

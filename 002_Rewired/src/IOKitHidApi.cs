@@ -289,7 +289,7 @@ internal static class IOKitHidApi {
         // BitConverter uses the machine's byte order, which is the order CFNumberCreate reads from
         // the buffer.
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 4);
-        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.DefaultAllocator, 3, buffer);
+        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, 3, buffer);
         // CFNumberCreate copies the value out of the buffer, so the buffer can be freed before the
         // number is used.
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
@@ -307,7 +307,7 @@ internal static class IOKitHidApi {
     public static void SetLongProperty(System.IntPtr device, System.IntPtr key, long value) {
         System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 8);
-        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.DefaultAllocator, 4, buffer);
+        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, 4, buffer);
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
         if (number != System.IntPtr.Zero) {
             IOHIDDeviceSetProperty(device, key, number);

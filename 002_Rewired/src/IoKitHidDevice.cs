@@ -60,7 +60,7 @@ private const int DefaultMaxOutputReportSize = 512;
       // Recorded so Dispose only releases the service handle when this retain actually ran.
       this.serviceRetained = true; // IOObjectRetain was called on the serviceId handle
       // Create IOHIDDevice object for this device
-      this.deviceRef = IOKitHidApi.IOHIDDeviceCreate(CoreFoundationNative2.rwRNRdrpVvrshIhyQyiNVMBHZdD, deviceSvc);
+      this.deviceRef = IOKitHidApi.IOHIDDeviceCreate(CoreFoundationNative2.kCFAllocatorDefault, deviceSvc);
       // A null device ref cannot be used by any later IOKit call, so construction stops here.
       if(this.deviceRef == IntPtr.Zero) throw new Exception();
       // Get the common device properties we need from the device
@@ -499,7 +499,7 @@ if(this.Open(openOption) == false) {
 
 IntPtr[] elementRefs = null;
 IntPtr elements = IOKitHidApi.IOHIDDeviceCopyMatchingElements(this.deviceRef,  IntPtr.Zero, (uint)0); // kIOHIDOptionsTypeNone
-if(elements == IntPtr.Zero || (int)CoreFoundationNative2.CFGetTypeID(elements) != CoreFoundationTypeIds.vnGKdbHAduRLDFllorbqbPNZMTB()) {
+if(elements == IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(elements) != CoreFoundationNative2.CFArrayGetTypeID()) {
   throw new Exception("Error creating all device elements array!");
 }
 CoreFoundationIndex count = CoreFoundationNative2.CFArrayGetCount(elements);

@@ -297,7 +297,7 @@ internal sealed class HidQueue : IDisposable
             {
                 throw new ArgumentNullException("hidDeviceRef");
             }
-            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative2.DefaultAllocator, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
+            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative2.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
             if (queueRef != IntPtr.Zero)
             {
                 IOKitHidApi.SetElementProperty(hidDeviceRef, queueRef);
@@ -411,7 +411,7 @@ internal sealed class HidQueue : IDisposable
             // The context is the tracker id cast to int, and OnValueAvailable reads it back with
             // ToInt32, so the two casts must stay matched.
             IOKitHidApi.IOHIDQueueRegisterValueAvailableCallback(queueRef, Marshal.GetFunctionPointerForDelegate(nativeCallback), new IntPtr((int)instanceId));
-            IOKitHidApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative2.DefaultRunLoopMode);
+            IOKitHidApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
             IOKitHidApi.IOHIDQueueStart(queueRef);
         }
         catch
@@ -437,7 +437,7 @@ internal sealed class HidQueue : IDisposable
         // run loop that is being released.
         try
         {
-            IOKitHidApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative2.DefaultRunLoopMode);
+            IOKitHidApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
             IOKitHidApi.IOHIDQueueStop(queueRef);
             CoreFoundationNative2.CFRelease(runLoopRef);
         }
