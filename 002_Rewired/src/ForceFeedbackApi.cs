@@ -40,7 +40,7 @@ internal static class EffectGuid
 		get { return CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero, 0xE5, 0x59, 0xC4, 0x60, 0xC5, 0xCD, 0x11, 0xD6, 0x8A, 0x1C, 0x00, 0x03, 0x93, 0x53, 0xBD, 0x00); }
 	}
 
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	private static extern IntPtr CFUUIDGetConstantUUIDWithBytes(IntPtr alloc, byte byte0, byte byte1, byte byte2, byte byte3, byte byte4, byte byte5, byte byte6, byte byte7, byte byte8, byte byte9, byte byte10, byte byte11, byte byte12, byte byte13, byte byte14, byte byte15);
 }
 

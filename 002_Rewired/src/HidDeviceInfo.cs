@@ -45,7 +45,7 @@ internal static class HidDeviceInfo
         for (int i = 0; i < elementRefArray.Length; i++)
         {
             IntPtr intPtr = elementRefArray[i];
-            if (!(intPtr == System.IntPtr.Zero) && (int)CoreFoundationNative2.CFGetTypeID(intPtr) == (int)IOKitHidApi.IOHIDElementGetTypeID())
+            if (!(intPtr == System.IntPtr.Zero) && (int)CoreFoundationNative.CFGetTypeID(intPtr) == (int)IOKitHidApi.IOHIDElementGetTypeID())
             {
                 // An element with a parent is a child. With includeChildren false only top-level
                 // elements are listed, so nested elements are not listed twice.
@@ -140,7 +140,7 @@ internal static class HidDeviceInfo
 
         // The property is a generic CF object, so its type is checked before it is read as a
         // string.
-        if (CoreFoundationNative2.CFGetTypeID(property) != CfStringKey.CFStringGetTypeID())
+        if (CoreFoundationNative.CFGetTypeID(property) != CfStringKey.CFStringGetTypeID())
         {
             if (allowEmpty)
             {
@@ -198,7 +198,7 @@ internal static class HidDeviceInfo
             return;
         }
 
-        if ((int)CoreFoundationNative2.CFGetTypeID(property) != (int)CoreFoundationNative2.CFNumberGetTypeID())
+        if ((int)CoreFoundationNative.CFGetTypeID(property) != (int)CoreFoundationNative.CFNumberGetTypeID())
         {
             if (allowEmpty)
             {
@@ -210,11 +210,11 @@ internal static class HidDeviceInfo
 
         // Only 4- and 8-byte CFNumbers are read. A 4-byte value widens to long, so 0xFFFFFFFF as a
         // 32-bit signed value becomes -1L. Any other size throws instead of guessing a width.
-        long num = (long)CoreFoundationNative2.CFNumberGetByteSize(property);
+        long num = (long)CoreFoundationNative.CFNumberGetByteSize(property);
         long num2 = 0L;
         if (num == 4L)
         {
-            num2 = CoreFoundationNative2.CFNumberGetInt32(property);
+            num2 = CoreFoundationNative.CFNumberGetInt32(property);
         }
         else
         {
@@ -223,7 +223,7 @@ internal static class HidDeviceInfo
                 throw new Exception("Unexpected number of bytes in CFNumber: " + num);
             }
 
-            num2 = CoreFoundationNative2.CFNumberGetInt64(property);
+            num2 = CoreFoundationNative.CFNumberGetInt64(property);
         }
 
         dictionary.Add(key, num2);

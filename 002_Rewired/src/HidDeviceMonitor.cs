@@ -87,17 +87,17 @@ internal sealed class HidDeviceMonitor : IDisposable
         // Calling this again after a successful run does nothing.
         if (__initialized) return;
         nint multiple = IntPtr.Zero, dictionary = IntPtr.Zero;
-        __hidManager = IOKitHidApi.IOHIDManagerCreate(CoreFoundationNative2.kCFAllocatorDefault, 0u);
-        multiple = CoreFoundationNative2.CFArrayCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative2.kCFTypeArrayCallBacks);
+        __hidManager = IOKitHidApi.IOHIDManagerCreate(CoreFoundationNative.kCFAllocatorDefault, 0u);
+        multiple = CoreFoundationNative.CFArrayCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative.kCFTypeArrayCallBacks);
         if (multiple != IntPtr.Zero)
         {
             dictionary = __CreateHIDValueMatcherDictionary(1u, 4u);
             if (dictionary != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
+                CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
                 // The array was created with kCFTypeArrayCallBacks, so it retains the dictionary.
                 // This release drops only the local ownership from the create call.
-                CoreFoundationNative2.CFRelease(dictionary);
+                CoreFoundationNative.CFRelease(dictionary);
             }
             else
             {
@@ -106,8 +106,8 @@ internal sealed class HidDeviceMonitor : IDisposable
             dictionary = __CreateHIDValueMatcherDictionary(1u, 5u);
             if (dictionary != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
-                CoreFoundationNative2.CFRelease(dictionary);
+                CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
+                CoreFoundationNative.CFRelease(dictionary);
             }
             else
             {
@@ -116,8 +116,8 @@ internal sealed class HidDeviceMonitor : IDisposable
             dictionary = __CreateHIDValueMatcherDictionary(1u, 8u);
             if (dictionary != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFArrayAppendValue(multiple, dictionary);
-                CoreFoundationNative2.CFRelease(dictionary);
+                CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
+                CoreFoundationNative.CFRelease(dictionary);
             }
             else
             {
@@ -133,7 +133,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         // scheduled and opened.
         IOKitHidApi.IOHIDManagerSetDeviceMatchingMultiple(__hidManager, multiple);
         GC.KeepAlive(multiple);
-        CoreFoundationNative2.CFRelease(multiple);
+        CoreFoundationNative.CFRelease(multiple);
         // The delegates are kept in fields because native code keeps only the function pointers.
         // If they were locals, the GC could collect them and a later callback would jump into
         // freed code.
@@ -147,8 +147,8 @@ internal sealed class HidDeviceMonitor : IDisposable
         // The current thread's run loop is retained so the reference stays valid until it is
         // released in __DisposeCore. Callbacks arrive only on this thread, and only while its run
         // loop runs in the default mode.
-        __runLoop = CoreFoundationNative2.CFRetain(CoreFoundationNative2.CFRunLoopGetCurrent());
-        IOKitHidApi.IOHIDManagerScheduleWithRunLoop(__hidManager, __runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+        __runLoop = CoreFoundationNative.CFRetain(CoreFoundationNative.CFRunLoopGetCurrent());
+        IOKitHidApi.IOHIDManagerScheduleWithRunLoop(__hidManager, __runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
         IOKitHidApi.IOHIDManagerOpen(__hidManager, 0u);
         __initialized = true;
     }
@@ -160,9 +160,9 @@ internal sealed class HidDeviceMonitor : IDisposable
         IOKitHidApi.IOHIDManagerClose(__hidManager, 0u);
         IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
         IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
-        IOKitHidApi.IOHIDManagerUnscheduleFromRunLoop(__hidManager, __runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
-        CoreFoundationNative2.CFRelease(__runLoop);
-        CoreFoundationNative2.CFRelease(__hidManager);
+        IOKitHidApi.IOHIDManagerUnscheduleFromRunLoop(__hidManager, __runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
+        CoreFoundationNative.CFRelease(__runLoop);
+        CoreFoundationNative.CFRelease(__hidManager);
         __hidManager = IntPtr.Zero;
         // Resetting this flag makes a second __DisposeCore call a no-op.
         __initialized = false;
@@ -192,7 +192,7 @@ internal sealed class HidDeviceMonitor : IDisposable
     private nint __CreateHIDValueMatcherDictionary(uint usagePage, uint usage)
     {
         nint usagePageValue = IntPtr.Zero, usageValue = IntPtr.Zero;
-        nint ret = CoreFoundationNative2.CFDictionaryCreateMutable(CoreFoundationNative2.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative2.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative2.kCFTypeDictionaryValueCallBacks);
+        nint ret = CoreFoundationNative.CFDictionaryCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative.kCFTypeDictionaryValueCallBacks);
         var pinnedUsagePage = System.Runtime.InteropServices.GCHandle.Alloc(usagePage, System.Runtime.InteropServices.GCHandleType.Pinned);
         var pinnedUsage = System.Runtime.InteropServices.GCHandle.Alloc(usage, System.Runtime.InteropServices.GCHandleType.Pinned);
         nint usagePagePtr = pinnedUsagePage.AddrOfPinnedObject();
@@ -202,20 +202,20 @@ internal sealed class HidDeviceMonitor : IDisposable
             // A usage page of 0 leaves the dictionary empty. A usage of 0 gives a page-only match.
             if (usagePage > 0)
             {
-                usagePageValue = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, usagePagePtr);
+                usagePageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePagePtr);
                 if (usagePageValue != IntPtr.Zero)
                 {
-                    CoreFoundationNative2.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsagePage, usagePageValue);
+                    CoreFoundationNative.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsagePage, usagePageValue);
                     // The dictionary's value callbacks retain the number, so the create reference
                     // is released right away.
-                    CoreFoundationNative2.CFRelease(usagePageValue);
+                    CoreFoundationNative.CFRelease(usagePageValue);
                     if (usage > 0)
                     {
-                        usageValue = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, usagePtr);
+                        usageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePtr);
                         if (usageValue != IntPtr.Zero)
                         {
-                            CoreFoundationNative2.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsage, usageValue);
-                            CoreFoundationNative2.CFRelease(usageValue);
+                            CoreFoundationNative.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsage, usageValue);
+                            CoreFoundationNative.CFRelease(usageValue);
                         }
                         else
                         {

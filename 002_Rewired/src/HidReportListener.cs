@@ -40,16 +40,16 @@ internal sealed class HidReportListener : IDisposable
 		if (runLoop != IntPtr.Zero) return;
 		callback = OnReport;
 		IOKitHidApi.IOHIDDeviceRegisterInputReportCallback(deviceRef, reportBuffer, (CoreFoundationIndex)reportSize, callback, IntPtr.Zero);
-		runLoop = CoreFoundationNative2.CFRetain(CoreFoundationNative2.CFRunLoopGetCurrent());
-		IOKitHidApi.IOHIDDeviceScheduleWithRunLoop(deviceRef, runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
+		runLoop = CoreFoundationNative.CFRetain(CoreFoundationNative.CFRunLoopGetCurrent());
+		IOKitHidApi.IOHIDDeviceScheduleWithRunLoop(deviceRef, runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
 	}
 
 	// Stops receiving.
 	public void Stop()
 	{
 		if (runLoop == IntPtr.Zero) return;
-		IOKitHidApi.IOHIDDeviceUnscheduleFromRunLoop(deviceRef, runLoop, CoreFoundationNative2.kCFRunLoopDefaultMode);
-		CoreFoundationNative2.CFRelease(runLoop);
+		IOKitHidApi.IOHIDDeviceUnscheduleFromRunLoop(deviceRef, runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
+		CoreFoundationNative.CFRelease(runLoop);
 		runLoop = IntPtr.Zero;
 	}
 

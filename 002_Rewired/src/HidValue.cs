@@ -26,7 +26,7 @@ internal struct HidValue {
     public void Release() {
         if (element != IntPtr.Zero) {
             try {
-                CoreFoundationNative2.CFRelease(element);
+                CoreFoundationNative.CFRelease(element);
             } catch { }
             // Cleared after release so a second call does nothing.
             element = IntPtr.Zero;

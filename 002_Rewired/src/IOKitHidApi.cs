@@ -237,18 +237,18 @@ internal static class IOKitHidApi {
         if (device != System.IntPtr.Zero) {
             // Checking the CF type ID before the IOHID call keeps a non-device CF object from
             // being passed to IOHIDDeviceGetProperty.
-            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative2.CFGetTypeID(device)) return false;
+            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative.CFGetTypeID(device)) return false;
             // Get-rule result, so it is not released below.
             System.IntPtr property = IOHIDDeviceGetProperty(device, key);
             if (property != System.IntPtr.Zero) {
                 // Only CFNumber values are read; for a CFString or any other type, the method
                 // returns false.
-                if ((int)CoreFoundationNative2.CFNumberGetTypeID() == (int)CoreFoundationNative2.CFGetTypeID(property)) {
+                if ((int)CoreFoundationNative.CFNumberGetTypeID() == (int)CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
                     // CFNumberType 3 is kCFNumberSInt32Type. The bool reports whether the
                     // conversion was exact; value is still taken from the buffer either way, so
                     // callers should trust value only when true is returned.
-                    result = CoreFoundationNative2.CFNumberGetValue(property, 3, buffer);
+                    result = CoreFoundationNative.CFNumberGetValue(property, 3, buffer);
                     // The signed 32-bit read is reinterpreted as uint. For example, a stored -1
                     // comes back as 4294967295, which mirrors what SetUintProperty wrote.
                     value = (uint)System.Runtime.InteropServices.Marshal.ReadInt32(buffer);
@@ -266,13 +266,13 @@ internal static class IOKitHidApi {
         bool result = false;
         value = 0L;
         if (device != System.IntPtr.Zero) {
-            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative2.CFGetTypeID(device)) return false;
+            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative.CFGetTypeID(device)) return false;
             System.IntPtr property = IOHIDDeviceGetProperty(device, key);
             if (property != System.IntPtr.Zero) {
-                if ((int)CoreFoundationNative2.CFNumberGetTypeID() == (int)CoreFoundationNative2.CFGetTypeID(property)) {
+                if ((int)CoreFoundationNative.CFNumberGetTypeID() == (int)CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
                     // CFNumberType 4 is kCFNumberSInt64Type; the 8-byte buffer matches that width.
-                    result = CoreFoundationNative2.CFNumberGetValue(property, 4, buffer);
+                    result = CoreFoundationNative.CFNumberGetValue(property, 4, buffer);
                     value = System.Runtime.InteropServices.Marshal.ReadInt64(buffer);
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
                 }
@@ -289,7 +289,7 @@ internal static class IOKitHidApi {
         // BitConverter uses the machine's byte order, which is the order CFNumberCreate reads from
         // the buffer.
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 4);
-        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, 3, buffer);
+        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, 3, buffer);
         // CFNumberCreate copies the value out of the buffer, so the buffer can be freed before the
         // number is used.
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
@@ -298,7 +298,7 @@ internal static class IOKitHidApi {
             IOHIDDeviceSetProperty(device, key, number);
             // The number comes from a Create function, so this method owns it and must release its
             // reference after handing it to the device.
-            CoreFoundationNative2.CFRelease(number);
+            CoreFoundationNative.CFRelease(number);
         }
     }
     /// <summary>
@@ -307,11 +307,11 @@ internal static class IOKitHidApi {
     public static void SetLongProperty(System.IntPtr device, System.IntPtr key, long value) {
         System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 8);
-        System.IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, 4, buffer);
+        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, 4, buffer);
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
         if (number != System.IntPtr.Zero) {
             IOHIDDeviceSetProperty(device, key, number);
-            CoreFoundationNative2.CFRelease(number);
+            CoreFoundationNative.CFRelease(number);
         }
     }
     /// <summary>

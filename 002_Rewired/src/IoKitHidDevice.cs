@@ -60,7 +60,7 @@ private const int DefaultMaxOutputReportSize = 512;
       // Recorded so Dispose only releases the service handle when this retain actually ran.
       this.serviceRetained = true; // IOObjectRetain was called on the serviceId handle
       // Create IOHIDDevice object for this device
-      this.deviceRef = IOKitHidApi.IOHIDDeviceCreate(CoreFoundationNative2.kCFAllocatorDefault, deviceSvc);
+      this.deviceRef = IOKitHidApi.IOHIDDeviceCreate(CoreFoundationNative.kCFAllocatorDefault, deviceSvc);
       // A null device ref cannot be used by any later IOKit call, so construction stops here.
       if(this.deviceRef == IntPtr.Zero) throw new Exception();
       // Get the common device properties we need from the device
@@ -499,16 +499,16 @@ if(this.Open(openOption) == false) {
 
 IntPtr[] elementRefs = null;
 IntPtr elements = IOKitHidApi.IOHIDDeviceCopyMatchingElements(this.deviceRef,  IntPtr.Zero, (uint)0); // kIOHIDOptionsTypeNone
-if(elements == IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(elements) != CoreFoundationNative2.CFArrayGetTypeID()) {
+if(elements == IntPtr.Zero || CoreFoundationNative.CFGetTypeID(elements) != CoreFoundationNative.CFArrayGetTypeID()) {
   throw new Exception("Error creating all device elements array!");
 }
-CoreFoundationIndex count = CoreFoundationNative2.CFArrayGetCount(elements);
+CoreFoundationIndex count = CoreFoundationNative.CFArrayGetCount(elements);
 // The element refs are copied out before the array is released.
 elementRefs = new IntPtr[(int)count];
 for(int i = 0; i < (int)count; i++) {
-  elementRefs[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(elements, (CoreFoundationIndex)i);
+  elementRefs[i] = CoreFoundationNative.CFArrayGetValueAtIndex(elements, (CoreFoundationIndex)i);
 }
-CoreFoundationNative2.CFRelease(elements);
+CoreFoundationNative.CFRelease(elements);
 List<object> elementList = HidDeviceInfo.BuildElementList(elementRefs, false);
 if(elementList == null) {
   throw new Exception("No elements found in device.");
@@ -658,7 +658,7 @@ val = true;
     if(!this.isOpen) return;
     try {
       // IOHIDDeviceClose is only called when the ref still has the IOHIDDevice type.
-      if(IOKitHidApi.IOHIDDeviceGetTypeID() == CoreFoundationNative2.CFGetTypeID(this.deviceRef)) {
+      if(IOKitHidApi.IOHIDDeviceGetTypeID() == CoreFoundationNative.CFGetTypeID(this.deviceRef)) {
         IOKitHidApi.IOHIDDeviceClose(this.deviceRef, 0); // kIOHIDOptionsTypeNone
       }
     } catch {
@@ -747,7 +747,7 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
       this.StopListening();
 
       if(this.deviceRef != IntPtr.Zero) {
-        CoreFoundationNative2.CFRelease(this.deviceRef);
+        CoreFoundationNative.CFRelease(this.deviceRef);
         this.deviceRef = IntPtr.Zero;
       }
 
@@ -760,7 +760,7 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
       }
 
       if(this.ownedCfRef != IntPtr.Zero) {
-        CoreFoundationNative2.CFRelease(this.ownedCfRef);
+        CoreFoundationNative.CFRelease(this.ownedCfRef);
         this.ownedCfRef = IntPtr.Zero;
       }
 

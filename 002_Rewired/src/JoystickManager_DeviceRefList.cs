@@ -12,12 +12,12 @@ internal sealed partial class JoystickManager
 	{
 		IntPtr matching = IOKitApi.IOServiceMatching("IOHIDDevice");
 		if (matching == IntPtr.Zero) return new List<IoKitHidDevice>();
-		IntPtr number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usagePage));
-		CoreFoundationNative2.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsagePage, number);
-		CoreFoundationNative2.CFRelease(number);
-		number = CoreFoundationNative2.CFNumberCreate(CoreFoundationNative2.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usage));
-		CoreFoundationNative2.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsage, number);
-		CoreFoundationNative2.CFRelease(number);
+		IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usagePage));
+		CoreFoundationNative.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsagePage, number);
+		CoreFoundationNative.CFRelease(number);
+		number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usage));
+		CoreFoundationNative.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsage, number);
+		CoreFoundationNative.CFRelease(number);
 		// IOServiceGetMatchingServices takes over the dictionary.
 		return GetDeviceRefList(matching, usagePage, usage, requireLocationId);
 	}

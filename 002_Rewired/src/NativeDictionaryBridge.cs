@@ -15,7 +15,7 @@ internal static class NativeDictionaryBridge
 		// Presence is checked first so that an absent key never reaches the throwing Get* call.
 		// When absent, a default is stored only if allowMissingKeys is set; otherwise dict is left
 		// unchanged.
-		if (!CoreFoundationNative2.CFDictionaryContainsKey(dictRef, cfString))
+		if (!CoreFoundationNative.CFDictionaryContainsKey(dictRef, cfString))
 		{
 			if (allowMissingKeys)
 			{
@@ -33,7 +33,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		if (!CoreFoundationNative2.CFDictionaryContainsKey(dictRef, cfString))
+		if (!CoreFoundationNative.CFDictionaryContainsKey(dictRef, cfString))
 		{
 			if (allowMissingKeys)
 			{
@@ -49,7 +49,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		if (!CoreFoundationNative2.CFDictionaryContainsKey(dictRef, cfString))
+		if (!CoreFoundationNative.CFDictionaryContainsKey(dictRef, cfString))
 		{
 			if (allowMissingKeys)
 			{
@@ -65,7 +65,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		if (!CoreFoundationNative2.CFDictionaryContainsKey(dictRef, cfString))
+		if (!CoreFoundationNative.CFDictionaryContainsKey(dictRef, cfString))
 		{
 			if (allowMissingKeys)
 			{
@@ -81,7 +81,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		if (!CoreFoundationNative2.CFDictionaryContainsKey(dictRef, cfString))
+		if (!CoreFoundationNative.CFDictionaryContainsKey(dictRef, cfString))
 		{
 			if (allowMissingKeys)
 			{
@@ -97,12 +97,12 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		nint val = CoreFoundationNative2.CFDictionaryGetValue(dictRef, key);
+		nint val = CoreFoundationNative.CFDictionaryGetValue(dictRef, key);
 		if (val == System.IntPtr.Zero && errorIfNotFound)
 		{
 			throw new System.Exception("Dictionary key \"" + key.Value + "\" not found!");
 		}
-		return CoreFoundationNative2.CFNumberGetUInt32(val);
+		return CoreFoundationNative.CFNumberGetUInt32(val);
 	}
 	public static long GetInt64(nint dictRef, CfStringKey key, bool errorIfNotFound = true)
 	{
@@ -110,7 +110,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		nint val = CoreFoundationNative2.CFDictionaryGetValue(dictRef, key);
+		nint val = CoreFoundationNative.CFDictionaryGetValue(dictRef, key);
 		// A null value means the key was absent. With errorIfNotFound false this returns 0 rather
 		// than throwing.
 		if (val == System.IntPtr.Zero)
@@ -124,14 +124,14 @@ internal static class NativeDictionaryBridge
 			// throws.
 			return 0L;
 		}
-		long bytes = (long)CoreFoundationNative2.CFNumberGetByteSize(val);
+		long bytes = (long)CoreFoundationNative.CFNumberGetByteSize(val);
 		if (bytes == 8)
 		{
-			return CoreFoundationNative2.CFNumberGetInt64(val);
+			return CoreFoundationNative.CFNumberGetInt64(val);
 		}
 		if (bytes == 4)
 		{
-			return CoreFoundationNative2.CFNumberGetInt32(val);
+			return CoreFoundationNative.CFNumberGetInt32(val);
 		}
 		throw new System.Exception("Unexpected number of bytes in CFNumber: " + bytes);
 	}
@@ -141,7 +141,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		nint val = CoreFoundationNative2.CFDictionaryGetValue(dictRef, key);
+		nint val = CoreFoundationNative.CFDictionaryGetValue(dictRef, key);
 		// With errorIfNotFound false, an absent key reads as false.
 		if (val == System.IntPtr.Zero)
 		{
@@ -151,7 +151,7 @@ internal static class NativeDictionaryBridge
 			}
 			return false;
 		}
-		if (CoreFoundationNative2.CFBooleanGetValue(val))
+		if (CoreFoundationNative.CFBooleanGetValue(val))
 		{
 			return true;
 		}
@@ -163,7 +163,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		nint val = CoreFoundationNative2.CFDictionaryGetValue(dictRef, key);
+		nint val = CoreFoundationNative.CFDictionaryGetValue(dictRef, key);
 		if (val == System.IntPtr.Zero && errorIfNotFound)
 		{
 			throw new System.Exception("Dictionary key \"" + key.Value + "\" not found!");
@@ -176,7 +176,7 @@ internal static class NativeDictionaryBridge
 		{
 			throw new System.ArgumentNullException();
 		}
-		nint val = CoreFoundationNative2.CFDictionaryGetValue(dictRef, key);
+		nint val = CoreFoundationNative.CFDictionaryGetValue(dictRef, key);
 		if (val == System.IntPtr.Zero && errorIfNotFound)
 		{
 			throw new System.Exception("Dictionary key \"" + key.Value + "\" not found!");
@@ -187,29 +187,29 @@ internal static class NativeDictionaryBridge
 	{
 		// A null ref or a ref that is not a number gives 0 instead of an exception, so callers
 		// cannot tell that apart from a stored 0.
-		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(cfTypeRef) != CoreFoundationNative2.CFNumberGetTypeID())
+		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative.CFGetTypeID(cfTypeRef) != CoreFoundationNative.CFNumberGetTypeID())
 		{
 			return 0u;
 		}
-		return CoreFoundationNative2.CFNumberGetUInt32(cfTypeRef);
+		return CoreFoundationNative.CFNumberGetUInt32(cfTypeRef);
 	}
 	public static long ToInt64(nint cfTypeRef)
 	{
-		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(cfTypeRef) != CoreFoundationNative2.CFNumberGetTypeID())
+		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative.CFGetTypeID(cfTypeRef) != CoreFoundationNative.CFNumberGetTypeID())
 		{
 			return 0L;
 		}
-		return CoreFoundationNative2.CFNumberGetInt64(cfTypeRef);
+		return CoreFoundationNative.CFNumberGetInt64(cfTypeRef);
 	}
 	public static bool ToBool(nint cfTypeRef)
 	{
 		// Only a boolean type is accepted here; a number ref yields false rather than being
 		// converted.
-		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(cfTypeRef) != CoreFoundationNative2.CFBooleanGetTypeID())
+		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative.CFGetTypeID(cfTypeRef) != CoreFoundationNative.CFBooleanGetTypeID())
 		{
 			return false;
 		}
-		if (CoreFoundationNative2.CFBooleanGetValue(cfTypeRef))
+		if (CoreFoundationNative.CFBooleanGetValue(cfTypeRef))
 		{
 			return true;
 		}
@@ -219,7 +219,7 @@ internal static class NativeDictionaryBridge
 	{
 		// Non-string refs map to an empty string, matching the default used by AddString for
 		// missing keys.
-		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative2.CFGetTypeID(cfTypeRef) != CfStringKey.CFStringGetTypeID())
+		if (cfTypeRef == System.IntPtr.Zero || CoreFoundationNative.CFGetTypeID(cfTypeRef) != CfStringKey.CFStringGetTypeID())
 		{
 			return string.Empty;
 		}
@@ -234,11 +234,11 @@ internal static class NativeDictionaryBridge
 		}
 		// The native count is narrowed to int to size the array; elements are copied in index
 		// order.
-		nint[] retVal = new nint[(int)CoreFoundationNative2.CFArrayGetCount(arrayRef)];
+		nint[] retVal = new nint[(int)CoreFoundationNative.CFArrayGetCount(arrayRef)];
 		for (int i = 0; i < retVal.Length; i++)
 		{
 			// Only the raw handles are copied, so the elements are not retained here.
-			retVal[i] = CoreFoundationNative2.CFArrayGetValueAtIndex(arrayRef, (CoreFoundationIndex)i);
+			retVal[i] = CoreFoundationNative.CFArrayGetValueAtIndex(arrayRef, (CoreFoundationIndex)i);
 		}
 		return retVal;
 	}

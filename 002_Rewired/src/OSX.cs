@@ -297,7 +297,7 @@ internal sealed class HidQueue : IDisposable
             {
                 throw new ArgumentNullException("hidDeviceRef");
             }
-            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative2.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
+            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
             if (queueRef != IntPtr.Zero)
             {
                 IOKitHidApi.SetElementProperty(hidDeviceRef, queueRef);
@@ -377,7 +377,7 @@ internal sealed class HidQueue : IDisposable
     {
         try
         {
-            ScheduleOnRunLoop(CoreFoundationNative2.CFRunLoopGetCurrent());
+            ScheduleOnRunLoop(CoreFoundationNative.CFRunLoopGetCurrent());
         }
         catch
         {
@@ -396,7 +396,7 @@ internal sealed class HidQueue : IDisposable
         {
             // The run loop is retained so it stays valid until Stop releases it; every retain here
             // pairs with exactly one CFRelease.
-            runLoopRef = CoreFoundationNative2.CFRetain(runLoop);
+            runLoopRef = CoreFoundationNative.CFRetain(runLoop);
         }
         catch
         {
@@ -411,7 +411,7 @@ internal sealed class HidQueue : IDisposable
             // The context is the tracker id cast to int, and OnValueAvailable reads it back with
             // ToInt32, so the two casts must stay matched.
             IOKitHidApi.IOHIDQueueRegisterValueAvailableCallback(queueRef, Marshal.GetFunctionPointerForDelegate(nativeCallback), new IntPtr((int)instanceId));
-            IOKitHidApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            IOKitHidApi.IOHIDQueueScheduleWithRunLoop(queueRef, runLoopRef, CoreFoundationNative.kCFRunLoopDefaultMode);
             IOKitHidApi.IOHIDQueueStart(queueRef);
         }
         catch
@@ -420,7 +420,7 @@ internal sealed class HidQueue : IDisposable
             // a later call can try to schedule again.
             if (runLoopRef != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFRelease(runLoopRef);
+                CoreFoundationNative.CFRelease(runLoopRef);
             }
             return;
         }
@@ -437,9 +437,9 @@ internal sealed class HidQueue : IDisposable
         // run loop that is being released.
         try
         {
-            IOKitHidApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative2.kCFRunLoopDefaultMode);
+            IOKitHidApi.IOHIDQueueUnscheduleFromRunLoop(queueRef, runLoopRef, CoreFoundationNative.kCFRunLoopDefaultMode);
             IOKitHidApi.IOHIDQueueStop(queueRef);
-            CoreFoundationNative2.CFRelease(runLoopRef);
+            CoreFoundationNative.CFRelease(runLoopRef);
         }
         catch
         {
@@ -512,7 +512,7 @@ internal sealed class HidQueue : IDisposable
             Stop();
             if (queueRef != IntPtr.Zero)
             {
-                CoreFoundationNative2.CFRelease(queueRef);
+                CoreFoundationNative.CFRelease(queueRef);
                 queueRef = IntPtr.Zero;
             }
             ObjectInstanceTracker.Default.Unregister(instanceId);

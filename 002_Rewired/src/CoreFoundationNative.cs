@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// The CoreFoundation calls the plug-in makes, with the framework's data symbols. CFIndex is
 /// CoreFoundationIndex and CFTypeID is HidElementRef.
 /// </summary>
-internal static class CoreFoundationNative2
+internal static class CoreFoundationNative
 {
 	public const string CoreFoundationLibrary = "/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation";
 
@@ -27,7 +27,7 @@ internal static class CoreFoundationNative2
 	/// </summary>
 	private static IntPtr GetExport(string name)
 	{
-		return NativeLibrary.GetExport(NativeLibrary.Load(CoreFoundationLibrary, typeof(CoreFoundationNative2).Assembly, null), name);
+		return NativeLibrary.GetExport(NativeLibrary.Load(CoreFoundationLibrary, typeof(CoreFoundationNative).Assembly, null), name);
 	}
 
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -106,7 +106,7 @@ internal sealed class CfStringKey : IDisposable
 	public CfStringKey(string value)
 	{
 		this.value = value;
-		handle = CFStringCreateWithCString(CoreFoundationNative2.kCFAllocatorDefault, value, kCFStringEncodingUTF8);
+		handle = CFStringCreateWithCString(CoreFoundationNative.kCFAllocatorDefault, value, kCFStringEncodingUTF8);
 	}
 
 	public IntPtr Handle { get { return handle; } }
@@ -116,7 +116,7 @@ internal sealed class CfStringKey : IDisposable
 	public void Dispose()
 	{
 		if (handle == IntPtr.Zero) return;
-		CoreFoundationNative2.CFRelease(handle);
+		CoreFoundationNative.CFRelease(handle);
 		handle = IntPtr.Zero;
 	}
 
@@ -139,13 +139,13 @@ internal sealed class CfStringKey : IDisposable
 		return new string(chars);
 	}
 
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern HidElementRef CFStringGetTypeID();
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	private static extern IntPtr CFStringCreateWithCString(IntPtr allocator, [MarshalAs(UnmanagedType.LPUTF8Str)] string cStr, uint encoding);
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	private static extern CoreFoundationIndex CFStringGetLength(IntPtr theString);
-	[DllImport(CoreFoundationNative2.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
+	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	private static extern void CFStringGetCharacters(IntPtr theString, CFRange range, IntPtr buffer);
 
 	private struct CFRange
