@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The CoreFoundation calls the plug-in makes, with the framework's data symbols. CFIndex is
-/// CoreFoundationIndex and CFTypeID is HidElementRef.
+/// CoreFoundationIndex and CFTypeID is CoreFoundationTypeId.
 /// </summary>
 internal static class CoreFoundationNative
 {
@@ -31,7 +31,7 @@ internal static class CoreFoundationNative
 	}
 
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern HidElementRef CFGetTypeID(IntPtr cf);
+	public static extern CoreFoundationTypeId CFGetTypeID(IntPtr cf);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern IntPtr CFRetain(IntPtr cf);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -45,7 +45,7 @@ internal static class CoreFoundationNative
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern CoreFoundationIndex CFArrayGetCount(IntPtr theArray);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern HidElementRef CFArrayGetTypeID();
+	public static extern CoreFoundationTypeId CFArrayGetTypeID();
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern IntPtr CFArrayGetValueAtIndex(IntPtr theArray, CoreFoundationIndex idx);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -58,9 +58,9 @@ internal static class CoreFoundationNative
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static extern bool CFDictionaryContainsKey(IntPtr theDict, IntPtr key);
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern HidElementRef CFNumberGetTypeID();
+	public static extern CoreFoundationTypeId CFNumberGetTypeID();
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern HidElementRef CFBooleanGetTypeID();
+	public static extern CoreFoundationTypeId CFBooleanGetTypeID();
 	[DllImport(CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static extern bool CFBooleanGetValue(IntPtr boolean);
@@ -140,7 +140,7 @@ internal sealed class CfStringKey : IDisposable
 	}
 
 	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern HidElementRef CFStringGetTypeID();
+	public static extern CoreFoundationTypeId CFStringGetTypeID();
 	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
 	private static extern IntPtr CFStringCreateWithCString(IntPtr allocator, [MarshalAs(UnmanagedType.LPUTF8Str)] string cStr, uint encoding);
 	[DllImport(CoreFoundationNative.CoreFoundationLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -184,28 +184,28 @@ internal struct CoreFoundationIndex
 /// <summary>
 /// A CFTypeID, as CFGetTypeID and the ...GetTypeID functions return it.
 /// </summary>
-internal struct HidElementRef
+internal struct CoreFoundationTypeId
 {
 	private nuint value;
 
-	public static explicit operator int(HidElementRef typeId)
+	public static explicit operator int(CoreFoundationTypeId typeId)
 	{
 		return (int)typeId.value;
 	}
 
-	public static bool operator ==(HidElementRef a, HidElementRef b)
+	public static bool operator ==(CoreFoundationTypeId a, CoreFoundationTypeId b)
 	{
 		return a.value == b.value;
 	}
 
-	public static bool operator !=(HidElementRef a, HidElementRef b)
+	public static bool operator !=(CoreFoundationTypeId a, CoreFoundationTypeId b)
 	{
 		return a.value != b.value;
 	}
 
 	public override bool Equals(object obj)
 	{
-		return obj is HidElementRef && ((HidElementRef)obj).value == value;
+		return obj is CoreFoundationTypeId && ((CoreFoundationTypeId)obj).value == value;
 	}
 
 	public override int GetHashCode()

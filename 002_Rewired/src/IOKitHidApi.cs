@@ -21,7 +21,7 @@ internal static class IOKitHidApi {
     /// </summary>
     public const string QueueRefKey = "DeviceQueueRef";
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDDeviceGetTypeID", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
-    public static extern HidElementRef IOHIDDeviceGetTypeID();
+    public static extern CoreFoundationTypeId IOHIDDeviceGetTypeID();
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDDeviceCreate", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern System.IntPtr IOHIDDeviceCreate(System.IntPtr allocator, uint service);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDDeviceOpen", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
@@ -73,7 +73,7 @@ internal static class IOKitHidApi {
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDDeviceGetReportWithCallback", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern int IOHIDDeviceGetReportWithCallback(System.IntPtr device, HidDeviceKeys.ReportType reportType, CoreFoundationIndex reportID, System.IntPtr report, out CoreFoundationIndex pReportLength, double timeout, IOKitHidApi.ReportCallback callback, System.IntPtr context);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDElementGetTypeID", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
-    public static extern HidElementRef IOHIDElementGetTypeID();
+    public static extern CoreFoundationTypeId IOHIDElementGetTypeID();
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDElementCreateWithDictionary", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern System.IntPtr IOHIDElementCreateWithDictionary(System.IntPtr allocator, System.IntPtr dictionary);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDElementGetDevice", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
@@ -139,7 +139,7 @@ internal static class IOKitHidApi {
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDElementSetProperty", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern bool IOHIDElementSetProperty(System.IntPtr element, System.IntPtr key, System.IntPtr property);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDManagerGetTypeID", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
-    public static extern HidElementRef IOHIDManagerGetTypeID();
+    public static extern CoreFoundationTypeId IOHIDManagerGetTypeID();
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDManagerCreate", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern System.IntPtr IOHIDManagerCreate(System.IntPtr allocator, uint options);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDManagerSetDeviceMatching", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
@@ -161,7 +161,7 @@ internal static class IOKitHidApi {
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDManagerCopyDevices", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern System.IntPtr IOHIDManagerCopyDevices(System.IntPtr manager);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDQueueGetTypeID", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
-    public static extern HidElementRef IOHIDQueueGetTypeID();
+    public static extern CoreFoundationTypeId IOHIDQueueGetTypeID();
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDQueueCreate", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
     public static extern System.IntPtr IOHIDQueueCreate(System.IntPtr allocator, System.IntPtr device, CoreFoundationIndex depth, uint options);
     [DllImport(IOKitLibrary, EntryPoint = "IOHIDQueueRegisterValueAvailableCallback", CallingConvention = CallingConvention.Cdecl), CustomObfuscation(rename = false)]
