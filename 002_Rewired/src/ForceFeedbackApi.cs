@@ -15,11 +15,11 @@ internal static class ForceFeedbackApi
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern EffectResult FFReleaseDevice(IntPtr deviceReference);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern EffectResult FFDeviceGetForceFeedbackCapabilities(IntPtr deviceReference, out HidDeviceDescriptor pFFCapabilities);
+	public static extern EffectResult FFDeviceGetForceFeedbackCapabilities(IntPtr deviceReference, out ForceFeedbackCapabilities pFFCapabilities);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern EffectResult FFDeviceEscape(IntPtr deviceReference, IntPtr pFFEffectEscape);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern EffectResult FFDeviceCreateEffect(IntPtr deviceReference, IntPtr uuidRef, ref HidDeviceCaps pEffectDefinition, ref IntPtr pEffectReference);
+	public static extern EffectResult FFDeviceCreateEffect(IntPtr deviceReference, IntPtr uuidRef, ref ForceFeedbackEffect pEffectDefinition, ref IntPtr pEffectReference);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern EffectResult FFDeviceReleaseEffect(IntPtr deviceReference, IntPtr effectReference);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -58,16 +58,16 @@ internal enum ValueFlags : uint
 }
 
 /// <summary>
-/// FFCAPABILITIES. Count is numFfAxes, which the 360Controller driver sets to its motor count.
+/// FFCAPABILITIES. The 360Controller driver sets numFfAxes to its motor count.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal unsafe struct HidDeviceDescriptor
+internal unsafe struct ForceFeedbackCapabilities
 {
 	public uint ffSpecVer;
 	public uint supportedEffects;
 	public uint emulatedEffects;
 	public uint subType;
-	public uint Count;
+	public uint numFfAxes;
 	public fixed byte ffAxes[32];
 	public uint storageCapacity;
 	public uint playbackCapacity;
@@ -77,14 +77,14 @@ internal unsafe struct HidDeviceDescriptor
 }
 
 /// <summary>
-/// FFEFFECT. Flags is dwSize, Version is dwDuration and Reserved is lpvTypeSpecificParams.
+/// FFEFFECT.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal struct HidDeviceCaps
+internal struct ForceFeedbackEffect
 {
-	public uint Flags;
+	public uint dwSize;
 	public uint dwFlags;
-	public uint Version;
+	public uint dwDuration;
 	public uint dwSamplePeriod;
 	public uint dwGain;
 	public uint dwTriggerButton;
@@ -94,7 +94,7 @@ internal struct HidDeviceCaps
 	public IntPtr rglDirection;
 	public IntPtr lpEnvelope;
 	public uint cbTypeSpecificParams;
-	public IntPtr Reserved;
+	public IntPtr lpvTypeSpecificParams;
 	public uint dwStartDelay;
 }
 
@@ -122,7 +122,7 @@ internal struct EscapeRequest
 /// <summary>
 /// A device's vibration motors, updated once a frame.
 /// </summary>
-internal interface ForceFeedbackDevice2 : IDisposable
+internal interface IForceFeedbackDevice : IDisposable
 {
 	int Length { get; }
 	void Update();

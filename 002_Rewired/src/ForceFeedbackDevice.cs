@@ -4,7 +4,7 @@ using Rewired.Utils;
 
 internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
 {
-    public ForceFeedbackDevice(IntPtr deviceRef, HidDeviceDescriptor capabilities)
+    public ForceFeedbackDevice(IntPtr deviceRef, ForceFeedbackCapabilities capabilities)
         : base(deviceRef, capabilities)
     {
     }
@@ -51,20 +51,20 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
         // Must run before the create call, which overwrites effectRef and would otherwise lose the
         // old effect.
         ReleaseEffect();
-        var ffef = new HidDeviceCaps();
+        var ffef = new ForceFeedbackEffect();
         var ffed = new ConstantForce();
         {
-            ffef.Version = uint.MaxValue;
-            ffef.Flags = (uint)Marshal.SizeOf(ffef);
+            ffef.dwDuration = uint.MaxValue;
+            ffef.dwSize = (uint)Marshal.SizeOf(ffef);
             // Only the first motor drives the effect; intensity 0.5 gives magnitude 5000, clamped
             // to 0..10000.
             ffed.Magnitude = MathTools.Clamp((int)(motorValues[0] * 10000), 0, 10000);
             // Pinned so the native create call can read the constant-force data through the raw
-            // address stored in Reserved.
+            // address stored in lpvTypeSpecificParams.
             var constants = GCHandle.Alloc(ffed, GCHandleType.Pinned);
             try
             {
-                ffef.Reserved = constants.AddrOfPinnedObject();
+                ffef.lpvTypeSpecificParams = constants.AddrOfPinnedObject();
                 if (ForceFeedbackNative.FFDeviceCreateEffect(ffDeviceRef, EffectGuid.ConstantForce, ref ffef, ref effectRef) != 0 || effectRef == IntPtr.Zero) throw new Exception();
             }
             catch

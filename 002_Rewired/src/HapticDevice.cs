@@ -66,7 +66,7 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
 
     #region Constructors
 
-    public unsafe HapticDevice(IntPtr deviceRef, HidDeviceDescriptor capabilities) : base(deviceRef, capabilities) {
+    public unsafe HapticDevice(IntPtr deviceRef, ForceFeedbackCapabilities capabilities) : base(deviceRef, capabilities) {
         try {
             syncRoot = new object();
 

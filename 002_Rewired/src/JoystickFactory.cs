@@ -10,7 +10,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
     private List<HidElement> _buttonsList;
     private List<List<HidElement>> _joystickElements;
     private IElementChangeListener _updateDelegate;
-    private ForceFeedbackDevice2 _deviceFF;
+    private IForceFeedbackDevice _deviceFF;
     private bool _isDisposed;
 
     #region Constructors
@@ -569,7 +569,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
 
         // This sets up support for simple Xbox 360 gamepad vibration using the 360Controller driver.
 
-        HidDeviceDescriptor capabilities = default(HidDeviceDescriptor);
+        ForceFeedbackCapabilities capabilities = default(ForceFeedbackCapabilities);
         IntPtr ffRef = IntPtr.Zero;
         // True means setup failed or found nothing supported, and the cleanup below must run.
         bool result = false;
@@ -593,7 +593,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                             IOKitApi.IOObjectConformsTo(device.ServiceId, "Wireless360Controller")) { // Xbox 360 wired or wireless controller
                             // A zero count is reported through the log instead of creating a
                             // device with no motors.
-                            if(capabilities.Count == 0) {
+                            if(capabilities.numFfAxes == 0) {
                                 Rewired.Logger.LogWarning("Detected a force-feedback capable XBox-compatible gamepad with an invalid motor count. Vibration will be disabled. Make you have installed the latest version of 360Controller driver.");
                             } else {
                                 _deviceFF = new HapticDevice(ffRef, capabilities);

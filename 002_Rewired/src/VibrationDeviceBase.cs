@@ -1,8 +1,8 @@
 using System;
 
-abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
+abstract class VibrationDeviceBase : IDisposable, IForceFeedbackDevice {
     protected IntPtr DeviceHandle;
-    protected HidDeviceDescriptor Capabilities;
+    protected ForceFeedbackCapabilities Capabilities;
     protected IntPtr ffEffect;
     protected float[] Data;
     protected bool IsDirty;
@@ -14,7 +14,7 @@ abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
         get { return this.ffEffect != IntPtr.Zero; }
     }
     public int Length {
-        get { return (int)Capabilities.Count; }
+        get { return (int)Capabilities.numFfAxes; }
     }
     // ForceFeedbackDevice reads the members above under these names.
     protected int motorCount { get { return Length; } }
@@ -24,11 +24,11 @@ abstract class VibrationDeviceBase : IDisposable, ForceFeedbackDevice2 {
     protected ref IntPtr effectRef { get { return ref ffEffect; } }
     protected bool isForceFeedbackSupported { get { return HasDevice; } }
     protected bool isForceFeedbackDeviceOpen { get { return HasContext; } }
-    public VibrationDeviceBase(IntPtr deviceRef, HidDeviceDescriptor capabilities) {
+    public VibrationDeviceBase(IntPtr deviceRef, ForceFeedbackCapabilities capabilities) {
         this.DeviceHandle = deviceRef;
         this.Capabilities = capabilities;
         // One vibration level per motor, indexed by motor.
-        this.Data = new float[(int)capabilities.Count];
+        this.Data = new float[(int)capabilities.numFfAxes];
     }
     public virtual void Update() {
         // Commit runs only when a change is pending.
