@@ -23,7 +23,7 @@ internal static class ForceFeedbackApi
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern EffectResult FFDeviceReleaseEffect(IntPtr deviceReference, IntPtr effectReference);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
-	public static extern EffectResult FFEffectStart(IntPtr effectReference, uint iterations, ValueFlags flags);
+	public static extern EffectResult FFEffectStart(IntPtr effectReference, uint iterations, EffectStartFlags flags);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
 	public static extern EffectResult FFEffectStop(IntPtr effectReference);
 	[DllImport(ForceFeedbackLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -52,7 +52,7 @@ internal enum EffectResult
 }
 
 // FFEffectStartFlag.
-internal enum ValueFlags : uint
+internal enum EffectStartFlags : uint
 {
 	None = 0
 }

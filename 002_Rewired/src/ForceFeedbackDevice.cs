@@ -81,12 +81,12 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
             DownloadEffect();
         }
         // Starts the new effect once with no extra flags.
-        StartEffect(1, ValueFlags.None);
+        StartEffect(1, EffectStartFlags.None);
     }
-    private bool StartEffect(uint count, ValueFlags operation)
+    private bool StartEffect(uint iterations, EffectStartFlags flags)
     {
         if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
-        try { return ForceFeedbackNative.FFEffectStart(effectRef, count, operation) == EffectResult.Ok; } catch {}
+        try { return ForceFeedbackNative.FFEffectStart(effectRef, iterations, flags) == EffectResult.Ok; } catch {}
         return false;
     }
     private bool StopEffect()
