@@ -47,8 +47,7 @@ internal static class EffectGuid
 // HRESULT; FF_OK is 0.
 internal enum EffectResult
 {
-	Ok = 0,
-	NO_ERROR = Ok
+	Ok = 0
 }
 
 // FFEffectStartFlag.

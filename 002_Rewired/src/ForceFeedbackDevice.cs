@@ -24,19 +24,19 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
     /// </summary>
     public void SetVibration(int index, float intensity, bool stopOthers)
     {
-        if (index < 0 || index >= motorCount) return;
-        if (!isForceFeedbackSupported) return;
+        if (index < 0 || index >= Length) return;
+        if (!HasDevice) return;
         // With stopOthers every other motor is zeroed before this one is set, so only this motor
         // keeps a value.
-        if (stopOthers) Array.Clear(motorValues, 0, motorValues.Length);
-        motorValues[index] = MathTools.Clamp01(intensity);
-        isDirty = true;
+        if (stopOthers) Array.Clear(Data, 0, Data.Length);
+        Data[index] = MathTools.Clamp01(intensity);
+        IsDirty = true;
     }
     public void StopVibration()
     {
-        if (!isForceFeedbackSupported) return;
-        if (motorCount == 0) return;
-        Array.Clear(motorValues, 0, motorValues.Length);
+        if (!HasDevice) return;
+        if (Length == 0) return;
+        Array.Clear(Data, 0, Data.Length);
         StopEffect();
         ReleaseEffect();
     }
@@ -46,9 +46,9 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
     /// </summary>
     private void ApplyVibration()
     {
-        if (!isForceFeedbackSupported) return;
-        if (motorCount == 0) return;
-        // Must run before the create call, which overwrites effectRef and would otherwise lose the
+        if (!HasDevice) return;
+        if (Length == 0) return;
+        // Must run before the create call, which overwrites ffEffect and would otherwise lose the
         // old effect.
         ReleaseEffect();
         var ffef = new ForceFeedbackEffect();
@@ -58,14 +58,14 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
             ffef.dwSize = (uint)Marshal.SizeOf(ffef);
             // Only the first motor drives the effect; intensity 0.5 gives magnitude 5000, clamped
             // to 0..10000.
-            ffed.Magnitude = MathTools.Clamp((int)(motorValues[0] * 10000), 0, 10000);
+            ffed.Magnitude = MathTools.Clamp((int)(Data[0] * 10000), 0, 10000);
             // Pinned so the native create call can read the constant-force data through the raw
             // address stored in lpvTypeSpecificParams.
             var constants = GCHandle.Alloc(ffed, GCHandleType.Pinned);
             try
             {
                 ffef.lpvTypeSpecificParams = constants.AddrOfPinnedObject();
-                if (ForceFeedbackNative.FFDeviceCreateEffect(ffDeviceRef, EffectGuid.ConstantForce, ref ffef, ref effectRef) != 0 || effectRef == IntPtr.Zero) throw new Exception();
+                if (ForceFeedbackApi.FFDeviceCreateEffect(DeviceHandle, EffectGuid.ConstantForce, ref ffef, ref ffEffect) != 0 || ffEffect == IntPtr.Zero) throw new Exception();
             }
             catch
             {
@@ -85,39 +85,39 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
     }
     private bool StartEffect(uint iterations, EffectStartFlags flags)
     {
-        if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
-        try { return ForceFeedbackNative.FFEffectStart(effectRef, iterations, flags) == EffectResult.Ok; } catch {}
+        if (!HasDevice || !HasEffect) return false;
+        try { return ForceFeedbackApi.FFEffectStart(ffEffect, iterations, flags) == EffectResult.Ok; } catch {}
         return false;
     }
     private bool StopEffect()
     {
-        if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
-        try { return ForceFeedbackNative.FFEffectStop(effectRef) == EffectResult.Ok; } catch {}
+        if (!HasDevice || !HasEffect) return false;
+        try { return ForceFeedbackApi.FFEffectStop(ffEffect) == EffectResult.Ok; } catch {}
         return false;
     }
     private bool UnloadEffect()
     {
-        if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
-        try { return ForceFeedbackNative.FFEffectUnload(effectRef) == EffectResult.Ok; } catch {}
+        if (!HasDevice || !HasEffect) return false;
+        try { return ForceFeedbackApi.FFEffectUnload(ffEffect) == EffectResult.Ok; } catch {}
         return false;
     }
     private bool DownloadEffect()
     {
-        if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
-        try { return ForceFeedbackNative.FFEffectDownload(effectRef) == EffectResult.Ok; } catch {}
+        if (!HasDevice || !HasEffect) return false;
+        try { return ForceFeedbackApi.FFEffectDownload(ffEffect) == EffectResult.Ok; } catch {}
         return false;
     }
     private bool ReleaseEffect()
     {
-        if (!isForceFeedbackSupported || !isForceFeedbackDeviceOpen) return false;
+        if (!HasDevice || !HasEffect) return false;
         UnloadEffect();
-        try { return ForceFeedbackNative.FFDeviceReleaseEffect(ffDeviceRef, effectRef) == EffectResult.Ok; }
+        try { return ForceFeedbackApi.FFDeviceReleaseEffect(DeviceHandle, ffEffect) == EffectResult.Ok; }
         catch {}
         finally
         {
             // Cleared even when release throws or fails, so later calls never reuse a stale effect
             // handle.
-            effectRef = IntPtr.Zero;
+            ffEffect = IntPtr.Zero;
         }
         return false;
     }

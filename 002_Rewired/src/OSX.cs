@@ -6,14 +6,14 @@ using System.Runtime.InteropServices;
 using Rewired.Utils.Attributes;
 
 // Axis and hat switch elements of a HID device
-internal sealed class HidElementSet
+internal sealed class HidStick
 {
     HidElement xAxisElement;
     HidElement yAxisElement;
     List<HidElement> otherAxisElements;
     List<HidElement> povElements;
 
-    public HidElementSet()
+    public HidStick()
     {
         xAxisElement = null;
         yAxisElement = null;
@@ -21,7 +21,7 @@ internal sealed class HidElementSet
         povElements = new List<HidElement>();
     }
 
-    ~HidElementSet()
+    ~HidStick()
     {
         ReleaseElements();
     }

@@ -10,20 +10,12 @@ abstract class VibrationDeviceBase : IDisposable, IForceFeedbackDevice {
     protected bool HasDevice {
         get { return this.DeviceHandle != IntPtr.Zero; }
     }
-    protected bool HasContext {
+    protected bool HasEffect {
         get { return this.ffEffect != IntPtr.Zero; }
     }
     public int Length {
         get { return (int)Capabilities.numFfAxes; }
     }
-    // ForceFeedbackDevice reads the members above under these names.
-    protected int motorCount { get { return Length; } }
-    protected float[] motorValues { get { return Data; } }
-    protected bool isDirty { set { IsDirty = value; } }
-    protected IntPtr ffDeviceRef { get { return DeviceHandle; } }
-    protected ref IntPtr effectRef { get { return ref ffEffect; } }
-    protected bool isForceFeedbackSupported { get { return HasDevice; } }
-    protected bool isForceFeedbackDeviceOpen { get { return HasContext; } }
     public VibrationDeviceBase(IntPtr deviceRef, ForceFeedbackCapabilities capabilities) {
         this.DeviceHandle = deviceRef;
         this.Capabilities = capabilities;
@@ -39,7 +31,7 @@ abstract class VibrationDeviceBase : IDisposable, IForceFeedbackDevice {
     }
     protected virtual bool ReleaseFFDevice() {
         try {
-            return ForceFeedbackApi.FFReleaseDevice(this.DeviceHandle) == EffectResult.NO_ERROR;
+            return ForceFeedbackApi.FFReleaseDevice(this.DeviceHandle) == EffectResult.Ok;
         } 
         catch {
           // ignore
