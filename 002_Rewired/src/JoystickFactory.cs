@@ -214,7 +214,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
-            HidElement current = _sticksList[i].FirstElement;
+            HidElement current = _sticksList[i].XAxis;
             if(current == null) continue;
 
             if(current.Cookie == cookie) {
@@ -231,7 +231,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
-            HidElement current = _sticksList[i].SecondElement;
+            HidElement current = _sticksList[i].YAxis;
             if(current == null) continue;
 
             if(current.Cookie == cookie) {
@@ -250,8 +250,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
 
         for(int i = 0; i < _sticksList.Count; i++) {
             HidStick stick = _sticksList[i];
-            for(int j = 0; j < stick.ReportElementCount; j++) {
-                HidElement current = stick.GetReportElement(j);
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                HidElement current = stick.GetOtherAxis(j);
                 if(current == null) continue;
 
                 if(current.Cookie == cookie) {
@@ -272,8 +272,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
 
         for(int i = 0; i < _sticksList.Count; i++) {
             HidStick stick = _sticksList[i];
-            for(int j = 0; j < stick.AuxiliaryElementCount; j++) {
-                HidElement current = stick.GetAuxiliaryElement(j);
+            for(int j = 0; j < stick.PovCount; j++) {
+                HidElement current = stick.GetPov(j);
                 if(current == null) continue;
 
                 if(current.Cookie == cookie) {
@@ -395,26 +395,26 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             stick = _sticksList[i];
 
             // x-axis
-            if(stick.FirstElement != null) {
-                element = stick.FirstElement;
+            if(stick.XAxis != null) {
+                element = stick.XAxis;
                 _updateDelegate.ElementValueChanged_XAxis(this, i, GetCalibratedAxisValue(element, device.GetElementValue(element), false));
             }
 
             // y-axis
-            if(stick.SecondElement != null) {
-                element = stick.SecondElement;
+            if(stick.YAxis != null) {
+                element = stick.YAxis;
                 _updateDelegate.ElementValueChanged_YAxis(this, i, GetCalibratedAxisValue(element, device.GetElementValue(element), false));
             }
 
             // other axes
-            for(int j = 0; j < stick.ReportElementCount; j++) {
-                element = stick.GetReportElement(j);
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                element = stick.GetOtherAxis(j);
                 _updateDelegate.ElementValueChanged_OtherAxis(this, i, j, GetCalibratedAxisValue(element, device.GetElementValue(element), false));
             }
 
             // povs
-            for(int j = 0; j < stick.AuxiliaryElementCount; j++) {
-                element = stick.GetAuxiliaryElement(j);
+            for(int j = 0; j < stick.PovCount; j++) {
+                element = stick.GetPov(j);
                 _updateDelegate.ElementValueChanged_Pov(this, i, j, GetPovValue(element, device.GetElementValue(element)));
             }
         }
@@ -450,8 +450,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             for(int i = 0; i < StickCount; i++) {
                 var stick = _sticksList[i];
                 if(stick == null) continue;
-                // Counts every element a stick holds, not only the X and Y axes.
-                total += stick.ElementCount;
+                // Counts every axis a stick holds, not only the X and Y axes.
+                total += stick.AxisCount;
             }
             return total;
         }
@@ -463,7 +463,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             for(int i = 0; i < StickCount; i++) {
                 var stick = _sticksList[i];
                 if(stick == null) continue;
-                total += stick.AuxiliaryElementCount;
+                total += stick.PovCount;
             }
             return total;
         }

@@ -1805,10 +1805,10 @@ internal class JoystickInputManager : PlatformInputManager
             /// extra axes or no hats, the matching array stays null.
             /// </summary>
             public StickState(HidStick stick) {
-                HasXAxis = stick.FirstElement != null;
-                HasYAxis = stick.SecondElement != null;
-                xAxisCount = stick.ReportElementCount;
-                hatCount = stick.AuxiliaryElementCount;
+                HasXAxis = stick.XAxis != null;
+                HasYAxis = stick.YAxis != null;
+                xAxisCount = stick.OtherAxisCount;
+                hatCount = stick.PovCount;
                 if (xAxisCount > 0) {
                     axisSamples = new TimedValue[xAxisCount];
                 }

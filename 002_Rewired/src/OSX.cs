@@ -137,7 +137,7 @@ internal sealed class HidStick
         return ordered;
     }
 
-    public HidElement FirstElement
+    public HidElement XAxis
     {
         get
         {
@@ -145,7 +145,7 @@ internal sealed class HidStick
         }
     }
 
-    public HidElement SecondElement
+    public HidElement YAxis
     {
         get
         {
@@ -153,7 +153,7 @@ internal sealed class HidStick
         }
     }
 
-    public int ReportElementCount
+    public int OtherAxisCount
     {
         get
         {
@@ -161,15 +161,15 @@ internal sealed class HidStick
         }
     }
 
-    public HidElement GetReportElement(int index)
+    public HidElement GetOtherAxis(int index)
     {
         return otherAxisElements[index];
     }
 
     /// <summary>
-    /// Counts axes only; hat switches are reported through AuxiliaryElementCount.
+    /// Counts axes only; hat switches are reported through PovCount.
     /// </summary>
-    public int ElementCount
+    public int AxisCount
     {
         get
         {
@@ -178,7 +178,7 @@ internal sealed class HidStick
         }
     }
 
-    public int AuxiliaryElementCount
+    public int PovCount
     {
         get
         {
@@ -186,7 +186,7 @@ internal sealed class HidStick
         }
     }
 
-    public HidElement GetAuxiliaryElement(int index)
+    public HidElement GetPov(int index)
     {
         return povElements[index];
     }

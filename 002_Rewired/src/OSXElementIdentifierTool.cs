@@ -244,10 +244,10 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         {
             public StickState(HidStick stick)
             {
-                HasXAxis = (stick.FirstElement != null);
-                HasYAxis = (stick.SecondElement != null);
-                AxisCount = stick.ReportElementCount;
-                HatCount = stick.AuxiliaryElementCount;
+                HasXAxis = (stick.XAxis != null);
+                HasYAxis = (stick.YAxis != null);
+                AxisCount = stick.OtherAxisCount;
+                HatCount = stick.PovCount;
                 // The arrays are left null when their count is 0. Readers loop only up to the
                 // count, so they never touch them.
                 if (AxisCount > 0)
