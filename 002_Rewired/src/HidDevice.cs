@@ -16,9 +16,6 @@ internal abstract class HidDevice : IDisposable, IHidDevice, IJoystick
 		this.device = device;
 	}
 
-	// JoystickDriver reads the device under this name.
-	protected IoKitHidDevice hidDevice { get { return device; } }
-
 	public int Index { get { return device.LogicalDeviceIndex; } }
 	public string DisplayName { get { return device.Product; } }
 	public string ProductName { get { return device.Product; } }
@@ -28,7 +25,6 @@ internal abstract class HidDevice : IDisposable, IHidDevice, IJoystick
 	public int ProductId { get { return device.ProductId; } }
 	public long Version { get { return device.VersionNumber; } }
 	public long Flags { get { return (long)device.ControllerType; } }
-	public int LocalMotorCount { get { return PlayerId; } }
 	public Guid InstanceGuid { get { return device.InstanceGuid; } }
 	public Controller.Extension Extension { get { return device.ControllerExtension; } }
 
@@ -77,10 +73,9 @@ internal abstract class HidDevice : IDisposable, IHidDevice, IJoystick
 	public abstract int ButtonCount { get; }
 	public abstract int AxisCount { get; }
 	public abstract int PovCount { get; }
-	// True when the device can vibrate.
-	public abstract bool IsConnected { get; }
+	public abstract bool SupportsVibration { get; }
 	// The number of vibration motors.
-	public abstract int PlayerId { get; }
+	public abstract int LocalMotorCount { get; }
 	public abstract void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors);
 	public abstract void StopVibration();
 

@@ -63,19 +63,19 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
 
         // Counts are read once here. Every array and loop bound later depends on them, so the
         // driver's element arrays must be at least this long.
-        _buttonCount = hidDevice.Driver.ButtonCount;
+        _buttonCount = device.Driver.ButtonCount;
 
         int i, j;
 
-        _axisCount = hidDevice.Driver.AxisCount;
+        _axisCount = device.Driver.AxisCount;
 
-        _hatCount = hidDevice.Driver.HatCount;
+        _hatCount = device.Driver.HatCount;
 
-        _accelerometerCount = hidDevice.Driver.AccelerometerCount;
+        _accelerometerCount = device.Driver.AccelerometerCount;
 
-        _gyroscopeCount = hidDevice.Driver.GyroscopeCount;
+        _gyroscopeCount = device.Driver.GyroscopeCount;
 
-        _touchpadCount = hidDevice.Driver.TouchpadCount;
+        _touchpadCount = device.Driver.TouchpadCount;
 
         _hidButtons = new ButtonLoopSet(ReInput.configVars.updateLoop, _buttonCount);
 
@@ -89,20 +89,20 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         // for an out-of-range index.
         ArrayTools.Fill(_hidHats_rawValue, -1); // Default to unpressed state
 
-        _accelerometer = hidDevice.Driver.accelerometers;
+        _accelerometer = device.Driver.accelerometers;
 
-        _gyroscope = hidDevice.Driver.gyroscopes;
+        _gyroscope = device.Driver.gyroscopes;
 
-        _touchpad = hidDevice.Driver.touchpads;
+        _touchpad = device.Driver.touchpads;
 
         for (i = 0; i < _axisCount; i++) {
             // A null driver axis or hat becomes a null wrapped entry. Reports pass over it, so
             // the axis reads 0 and the hat -1.
-            _hidAxes_wrapped[i] = WrapHIDAxis(hidDevice.Driver.axes[i]);
+            _hidAxes_wrapped[i] = WrapHIDAxis(device.Driver.axes[i]);
         }
 
         for (j = 0; j < _hatCount; j++) {
-            _hidHats_wrapped[j] = WrapHIDHat(hidDevice.Driver.hats[j]);
+            _hidHats_wrapped[j] = WrapHIDHat(device.Driver.hats[j]);
         }
     }
 
@@ -112,7 +112,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         // Reports and the game's getters may run on different threads. Each array doubles as its
         // lock object, so getters must lock the same instance.
         lock (_hidButtons) {
-            HIDButton[] b = hidDevice.Driver.buttons;
+            HIDButton[] b = device.Driver.buttons;
             for (int i = 0; i < _buttonCount; i++) {
                 // Use the raw value from the button
                 _hidButtons.SetValue(i, b[i].rawValue, b[i].timestamp);
@@ -127,7 +127,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
                 if (_hidHats_wrapped[i] == null) continue;
                 // The hat's raw value has to be stored before Degrees is read, because Degrees is
                 // derived from it.
-                _hidHats_wrapped[i].CurrentValue = (uint)hidDevice.Driver.hats[i].rawValue;
+                _hidHats_wrapped[i].CurrentValue = (uint)device.Driver.hats[i].rawValue;
                 _hidHats_rawValue[i] = _hidHats_wrapped[i].Degrees;
             }
         }
@@ -138,7 +138,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         lock (_hidAxes_wrapped) {
             for (int i = 0; i < _axisCount; i++) {
                 if (_hidAxes_wrapped[i] == null) continue;
-                _hidAxes_wrapped[i].CurrentValue = (uint)hidDevice.Driver.axes[i].rawValue;
+                _hidAxes_wrapped[i].CurrentValue = (uint)device.Driver.axes[i].rawValue;
             }
         }
     }
@@ -250,12 +250,12 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
     /// </summary>
     public override bool IsAvailable { get { return base.IsAvailable && !_isDisposed; } }
 
-    public override bool Matches(HidDevice hidDeviceInfo, bool wasActive) {
-        if (!base.Matches(hidDeviceInfo, wasActive)) return false;
+    public override bool Matches(HidDevice other, bool strict) {
+        if (!base.Matches(other, strict)) return false;
         // Only another JoystickDriver can match; any other HidDevice type is rejected after the
         // base check.
-        JoystickDriver device = hidDeviceInfo as JoystickDriver;
-        if (device == null) return false;
+        JoystickDriver driver = other as JoystickDriver;
+        if (driver == null) return false;
 
         return true;
     }
@@ -318,15 +318,15 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         get { return _hatCount; }
     }
 
-    public override bool IsConnected {
-        get { return hidDevice.Driver.VibrationMotorCount > 0; }
+    public override bool SupportsVibration {
+        get { return device.Driver.VibrationMotorCount > 0; }
     }
 
-    public override int PlayerId {
-        get { return hidDevice.Driver.VibrationMotorCount; }
+    public override int LocalMotorCount {
+        get { return device.Driver.VibrationMotorCount; }
     }
 
-    public override void SetVibration(int motorIndex, float motorLevel, bool ignoreTimeScale) {
+    public override void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors) {
     }
 
     public override void StopVibration() {

@@ -360,8 +360,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         }
     }
 
-    public override bool Matches(HidDevice deviceRecord, bool skipDeviceSlotCheck) {
-        if(!base.Matches(deviceRecord, skipDeviceSlotCheck)) return false;
+    public override bool Matches(HidDevice deviceRecord, bool strict) {
+        if(!base.Matches(deviceRecord, strict)) return false;
         var other = deviceRecord as JoystickFactory;
         if(other == null) return false;
         // Base matching alone is not enough. Records with a different stick count are treated as
@@ -469,26 +469,26 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         }
     }
 
-    public override int PlayerId {
+    public override int LocalMotorCount {
         get {
             if(_deviceFF == null) return 0;
             return _deviceFF.Length;
         }
     }
 
-    public override bool IsConnected {
+    public override bool SupportsVibration {
         // True only when a vibration device was set up in SetupDeviceFF. Otherwise SetVibration
         // and StopVibration do nothing.
         get { return _deviceFF is IVibrationDevice; }
     }
 
-    public override void SetVibration(int motorIndex, float motorLevel, bool autoStop) {
-        if(!IsConnected) return; // not setup
-        (_deviceFF as IVibrationDevice).SetVibration(motorIndex, motorLevel, autoStop);
+    public override void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors) {
+        if(!SupportsVibration) return; // not setup
+        (_deviceFF as IVibrationDevice).SetVibration(motorIndex, motorLevel, stopOtherMotors);
     }
 
     public override void StopVibration() {
-        if(!IsConnected) return; // not setup
+        if(!SupportsVibration) return; // not setup
         (_deviceFF as IVibrationDevice).StopVibration();
     }
 

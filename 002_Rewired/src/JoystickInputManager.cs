@@ -836,7 +836,7 @@ internal class JoystickInputManager : PlatformInputManager
         public void SetVibration(float amount, int motorIndex) {
             if (!IsAvailable)
                 return;
-            if (platformJoystick == null || !platformJoystick.IsConnected)
+            if (platformJoystick == null || !platformJoystick.SupportsVibration)
                 return;
             platformJoystick.SetVibration(motorIndex, amount, false);
         }
@@ -845,7 +845,7 @@ internal class JoystickInputManager : PlatformInputManager
         public void StopVibration() {
             if (!IsAvailable)
                 return;
-            if (platformJoystick == null || !platformJoystick.IsConnected)
+            if (platformJoystick == null || !platformJoystick.SupportsVibration)
                 return;
             platformJoystick.StopVibration();
         }
@@ -1501,8 +1501,8 @@ internal class JoystickInputManager : PlatformInputManager
 
             info.hw_vendorId = platformJoystick.VendorId;
             info.hw_version = (int)platformJoystick.Version;
-            info.hw_supportsVibration = platformJoystick.IsConnected;
-            info.hw_localVibrationMotorCount = platformJoystick != null ? platformJoystick.PlayerId : 0;
+            info.hw_supportsVibration = platformJoystick.SupportsVibration;
+            info.hw_localVibrationMotorCount = platformJoystick != null ? platformJoystick.LocalMotorCount : 0;
         }
 
         private void FillBridgedController(BridgedController combo) {
