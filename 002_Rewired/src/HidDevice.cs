@@ -120,15 +120,12 @@ internal delegate void UpdateCallback();
 internal delegate void DetachedCallback();
 
 /// <summary>
-/// How a joystick reads its device: from its elements (Stick) or through a HID driver (Driver).
+/// How a joystick reads its device: from its elements (Native) or through a HID driver (Driver).
 /// </summary>
 internal enum ElementGroup
 {
-	Stick,
-	Native = Stick,
-	Joystick = Stick,
-	Driver,
-	Custom = Driver
+	Native,
+	Driver
 }
 
 /// <summary>

@@ -299,7 +299,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
     }
 
     public override ElementGroup Group {
-        get { return ElementGroup.Custom; }
+        get { return ElementGroup.Driver; }
     }
 
     public override InputSource Source {

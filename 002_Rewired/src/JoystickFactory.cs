@@ -433,7 +433,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
     }
 
     public override ElementGroup Group {
-        get { return ElementGroup.Joystick; }
+        get { return ElementGroup.Native; }
     }
 
     public override Rewired.InputSource Source {

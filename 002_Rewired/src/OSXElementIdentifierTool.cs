@@ -83,7 +83,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         outputText += "\n";
 
         // The stick count exists only on the Stick group, so the cast is made only for that group.
-        if (current.Joystick.Group == ElementGroup.Stick) {
+        if (current.Joystick.Group == ElementGroup.Native) {
             AddLine("Stick Count", ((JoystickFactory)current.Joystick).StickCount);
         }
         AddLine("Axis Count", current.Joystick.AxisCount);
@@ -91,7 +91,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         AddLine("Hat Count", current.Joystick.PovCount);
         outputText += "\n";
 
-        if (current.Joystick.Group == ElementGroup.Stick) {
+        if (current.Joystick.Group == ElementGroup.Native) {
             for (int j = 0; j < current.StickCount; j++) {
                 DeviceSnapshot.StickState stick = current.Sticks[j];
                 string prefix = "Stick " + j;
@@ -358,7 +358,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
             Joystick = joy;
             // Only Stick-group devices have sticks. For other groups StickCount is 0 and Sticks
             // stays null.
-            StickCount = (joy.Group == ElementGroup.Stick)?((JoystickFactory)joy).StickCount:0;
+            StickCount = (joy.Group == ElementGroup.Native)?((JoystickFactory)joy).StickCount:0;
             AxisCount = joy.AxisCount;
             HatCount = joy.PovCount;
             ButtonCount = joy.ButtonCount;
@@ -367,7 +367,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
             HatBitEnd = this.HatCount;
             CurrentIndex = -1;
             LastIndex = -1;
-            if (StickCount > 0 && joy.Group == ElementGroup.Stick)
+            if (StickCount > 0 && joy.Group == ElementGroup.Native)
             {
                 Sticks = new StickState[StickCount];
                 for(int i = 0; i < StickCount; i++)
