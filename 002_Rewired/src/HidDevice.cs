@@ -131,7 +131,7 @@ internal enum ElementGroup
 /// <summary>
 /// The kind of virtual pad a device is: none, or a "GamePad-n" or "StreamingGamePad-n" pad.
 /// </summary>
-internal enum CalibrationMode
+internal enum VirtualGamepadType
 {
 	Unset,
 	Primary,

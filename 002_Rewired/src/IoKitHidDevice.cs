@@ -43,7 +43,7 @@ private const int DefaultMaxOutputReportSize = 512;
   private global::Rewired.Controller.Extension controllerExtension;
   private HidReportListener reportListener;
   private global::Rewired.HID.HidOutputReportHandler outputReportHandler;
-  private CalibrationMode controllerType;
+  private VirtualGamepadType controllerType;
   private int steamControllerIndex = -1;
   private bool disposed;
 
@@ -82,18 +82,18 @@ private const int DefaultMaxOutputReportSize = 512;
     // Only a device with LocationID 0 and exactly these vendor ID, product ID and manufacturer is
     // checked for a virtual streaming gamepad; any other device keeps its own properties.
     if(this.LocationId == 0L && this.VendorId == 1118 && this.ProductId == 654 && string.Equals(this.Manufacturer, "Microsoft", StringComparison.OrdinalIgnoreCase)) {
-      CalibrationMode steamControllerType = CalibrationMode.Unset;
+      VirtualGamepadType steamControllerType = VirtualGamepadType.Unset;
       if(this.Product.StartsWith("GamePad-", StringComparison.OrdinalIgnoreCase)) {
-        steamControllerType = CalibrationMode.Primary;
+        steamControllerType = VirtualGamepadType.Primary;
       } else if(this.Product.StartsWith("StreamingGamePad-", StringComparison.OrdinalIgnoreCase)) {
-        steamControllerType = CalibrationMode.Secondary;
+        steamControllerType = VirtualGamepadType.Secondary;
       }
       // The prefix length follows the matched prefix, e.g. "StreamingGamePad-3" skips 17
       // characters and parses 3, and "GamePad-3" skips 8 and parses 3.
-      int prefixLength = steamControllerType == CalibrationMode.Secondary ? "StreamingGamePad-".Length : "GamePad-".Length;
+      int prefixLength = steamControllerType == VirtualGamepadType.Secondary ? "StreamingGamePad-".Length : "GamePad-".Length;
       // A name with no number after the prefix, or with neither prefix, fails here and the device
       // keeps its reported identity, ControllerType Unset and index -1.
-      if(steamControllerType != CalibrationMode.Unset && int.TryParse(this.Product.Substring(prefixLength), out deviceIndex)) {
+      if(steamControllerType != VirtualGamepadType.Unset && int.TryParse(this.Product.Substring(prefixLength), out deviceIndex)) {
         this.steamControllerIndex = deviceIndex;
 
         this.controllerType = steamControllerType;
@@ -233,7 +233,7 @@ private const int DefaultMaxOutputReportSize = 512;
     }
   }
 
-  public CalibrationMode ControllerType {
+  public VirtualGamepadType ControllerType {
     get {
       return this.controllerType;
     }
@@ -697,18 +697,18 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
   if(a.LogicalDeviceIndex < b.LogicalDeviceIndex) return -1;
   // Among virtual gamepads of the same type, parsed indexes sort in ascending order and unparsed
   // (-1) ones go last.
-  if(a.ControllerType != CalibrationMode.Unset) {
+  if(a.ControllerType != VirtualGamepadType.Unset) {
     if(a.ControllerType == b.ControllerType) {
       if(a.SteamControllerIndex < 0 && b.SteamControllerIndex >= 0) return 1;
       if(a.SteamControllerIndex >= 0 && b.SteamControllerIndex < 0) return -1;
       return a.SteamControllerIndex.CompareTo(b.SteamControllerIndex);
     } else {
-      if(b.ControllerType == CalibrationMode.Unset) return -1;
+      if(b.ControllerType == VirtualGamepadType.Unset) return -1;
       return a.ControllerType < b.ControllerType ? -1 : 1;
     }
   }
   // A device that is no virtual gamepad goes after one that is.
-  if(b.ControllerType != CalibrationMode.Unset) return 1;
+  if(b.ControllerType != VirtualGamepadType.Unset) return 1;
   return 0;
 }
 
