@@ -670,7 +670,7 @@ val = true;
   }
 
   private void OnQueueCallback(HidQueue a) {
-    if(this.DeviceRemoved != null) this.DeviceRemoved(a);
+    if(this.ValuesAvailable != null) this.ValuesAvailable(a);
   }
   private void OnInputReport(uint durationMicroseconds, IntPtr report, int index, double timestamp) {
     // parse input report if a driver is present
@@ -785,7 +785,7 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
 
   #region Events
 
-  public event Action<HidQueue> DeviceRemoved;
+  public event Action<HidQueue> ValuesAvailable;
   public event Action ReportReceived;
 
   #endregion

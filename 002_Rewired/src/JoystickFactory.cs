@@ -43,7 +43,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             device.SetOutputElements(GetAllElements());
 
             // Receive the input values reported by the device
-            device.DeviceRemoved += HandleInputValueCallback;
+            device.ValuesAvailable += HandleInputValueCallback;
 
         } catch {
             Rewired.Logger.LogWarning("Error creating HID joystick!");
@@ -498,7 +498,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         if(disposing) {
             // Unhooked before the lists are nulled, so the handler is not left attached to a
             // device whose lists are gone.
-            if(device != null) device.DeviceRemoved -= HandleInputValueCallback;
+            if(device != null) device.ValuesAvailable -= HandleInputValueCallback;
             _joystickElements = null;
             _sticksList = null;
             _buttonsList = null;
