@@ -57,7 +57,7 @@ internal static class HidDeviceInfo
                     Dictionary<string, object> dictionary = new Dictionary<string, object>();
                     dictionary.Add("UsagePage", usagePage);
                     dictionary.Add("Usage", usage);
-                    dictionary.Add("ElementCookie", IOKitHidApi.GetCookieWrapper(intPtr).Value);
+                    dictionary.Add("ElementCookie", IOKitHidApi.GetElementCookie(intPtr).Value);
                     dictionary.Add("ElementRefPtr", intPtr);
                     dictionary.Add("Name", NativeDictionaryBridge.ToManagedString(IOKitHidApi.IOHIDElementGetName(intPtr)));
                     dictionary.Add("HasNullState", IOKitHidApi.IOHIDElementHasNullState(intPtr));

@@ -18,7 +18,7 @@ internal struct HidValue {
         IntPtr ptr = this.ElementRef;
         if (ptr != IntPtr.Zero) {
             try {
-                cookie = (uint)IOKitHidApi.GetCookieWrapper(ptr);
+                cookie = (uint)IOKitHidApi.GetElementCookie(ptr);
             } catch { }
         }
     }

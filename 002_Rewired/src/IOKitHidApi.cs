@@ -15,7 +15,7 @@ internal static class IOKitHidApi {
     public const uint NoOptions = 0u;
     private const string IOKitLibrary = "/System/Library/Frameworks/IOKit.framework/IOKit";
     /// <summary>
-    /// Property key under which SetElementProperty stores a queue handle on a device and GetCookie
+    /// Property key under which AttachQueue stores a queue handle on a device and GetAttachedQueue
     /// reads it back. Both sides must use this same string, or the read finds nothing and yields
     /// IntPtr.Zero.
     /// </summary>
@@ -316,9 +316,9 @@ internal static class IOKitHidApi {
     }
     /// <summary>
     /// Stores a queue handle on the device under QueueRefKey, using the width of the current
-    /// process so that GetCookie can read it back with the matching width.
+    /// process so that GetAttachedQueue can read it back with the matching width.
     /// </summary>
-    public static void SetElementProperty(System.IntPtr device, System.IntPtr queue) {
+    public static void AttachQueue(System.IntPtr device, System.IntPtr queue) {
         CfStringKey key = new CfStringKey(QueueRefKey);
         // In a 64-bit process the full pointer is kept. For example, 0x00007F0012345678 is stored
         // as that same long.
@@ -342,14 +342,14 @@ internal static class IOKitHidApi {
     /// Picks which of the two IOHIDElementGetCookie bindings to call based on process bitness, and
     /// wraps the result.
     /// </summary>
-    public static HidElementCookie GetCookieWrapper(System.IntPtr element) {
+    public static HidElementCookie GetElementCookie(System.IntPtr element) {
         return HidDeviceMonitor.Is64BitProcess ? new HidElementCookie(IOHIDElementGetCookieUInt(element)) : new HidElementCookie(IOHIDElementGetCookiePtr(element));
     }
     /// <summary>
-    /// Reads back the handle written by SetElementProperty. If the property is missing or not a
+    /// Reads back the handle written by AttachQueue. If the property is missing or not a
     /// CFNumber, the Try call leaves value at 0, and the result is IntPtr.Zero.
     /// </summary>
-    public static System.IntPtr GetCookie(System.IntPtr device) {
+    public static System.IntPtr GetAttachedQueue(System.IntPtr device) {
         long value;
         CfStringKey key = new CfStringKey(QueueRefKey);
         if (HidDeviceMonitor.Is64BitProcess) {

@@ -300,7 +300,7 @@ internal sealed class HidQueue : IDisposable
             queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)(int)size, 0u);
             if (queueRef != IntPtr.Zero)
             {
-                IOKitHidApi.SetElementProperty(hidDeviceRef, queueRef);
+                IOKitHidApi.AttachQueue(hidDeviceRef, queueRef);
             }
         }
         catch
