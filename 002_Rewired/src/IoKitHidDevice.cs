@@ -180,8 +180,8 @@ private const int DefaultMaxOutputReportSize = 512;
     }
   }
 
-  public HidElement GetElementByCookie(uint a) {
-    return CollectionTools.GetDictionaryValueSafe<uint, HidElement>(this.elementsByCookie, a);
+  public HidElement GetElementByCookie(uint cookie) {
+    return CollectionTools.GetDictionaryValueSafe<uint, HidElement>(this.elementsByCookie, cookie);
   }
 
   public HidUsage Usage {
@@ -249,11 +249,11 @@ private const int DefaultMaxOutputReportSize = 512;
 
   #region Methods
 
-  public int GetElementValue(HidElement a) {
-    if(a == null) return 0;
+  public int GetElementValue(HidElement element) {
+    if(element == null) return 0;
     try {
       IntPtr value;
-      IOKitHidApi.IOHIDDeviceGetValue(this.deviceRef, a.ElementRef, out value);
+      IOKitHidApi.IOHIDDeviceGetValue(this.deviceRef, element.ElementRef, out value);
       // If the read throws, the caller gets 0, which looks the same as a real value of 0.
       return(int)IOKitHidApi.IOHIDValueGetIntegerValue(value);
     } catch {
@@ -261,8 +261,8 @@ private const int DefaultMaxOutputReportSize = 512;
     }
   }
 
-  public void SetOutputElements(List<HidElement> a) {
-    this.outputElements = a;
+  public void SetOutputElements(List<HidElement> elements) {
+    this.outputElements = elements;
   }
 
   public void RegisterValueElements() {
@@ -279,10 +279,10 @@ private const int DefaultMaxOutputReportSize = 512;
 
   #region Report Handler
 
-  public void AttachDriver(global::Rewired.HID.HidOutputReportHandler a, global::Rewired.HID.Drivers.HIDDeviceDriver b) {
-    this.outputReportHandler = a;
-    this.driver = b;
-    this.controllerExtension = b.CreateControllerExtension();
+  public void AttachDriver(global::Rewired.HID.HidOutputReportHandler handler, global::Rewired.HID.Drivers.HIDDeviceDriver driver) {
+    this.outputReportHandler = handler;
+    this.driver = driver;
+    this.controllerExtension = driver.CreateControllerExtension();
   }
 
   #endregion Report Handler
@@ -293,7 +293,7 @@ private const int DefaultMaxOutputReportSize = 512;
   /// Writes a report to the device.
   /// </summary>
   /// <returns><c>true</c>, if report was written or <c>false</c> if an error occurred.</returns>
-  public Boolean WriteOutputReport(global::Rewired.HID.OutputReport a) {
+  public Boolean WriteOutputReport(global::Rewired.HID.OutputReport report) {
     switch(this.mode) {
       case DeviceMode.OutputMode:
         // A device opened here just for this write is closed again after it, so the open state the
@@ -303,7 +303,7 @@ private const int DefaultMaxOutputReportSize = 512;
           if(!this.Open()) return false;
           _open = true;
         }
-        bool val = this.SetReport(ref a);
+        bool val = this.SetReport(ref report);
         if(_open) this.Close();
         return val;
       case DeviceMode.InputMode:
@@ -536,9 +536,9 @@ val = true;
     }
     return val;
   }
-  private void RegisterElementCookies(List<HidElement> a) {
-    for(int i = 0; i < a.Count; i++) {
-      HidElement element = a[i];
+  private void RegisterElementCookies(List<HidElement> elements) {
+    for(int i = 0; i < elements.Count; i++) {
+      HidElement element = elements[i];
       this.elementsByCookie[element.Cookie] = element;
       List<HidElement> children = element.Children;
       if(children != null) {
@@ -612,14 +612,14 @@ val = true;
     }
   }
 
-  private bool SetReport(ref global::Rewired.HID.OutputReport a) {
-    if(a.IsValid == false) return false;
+  private bool SetReport(ref global::Rewired.HID.OutputReport report) {
+    if(report.IsValid == false) return false;
     // Reports are only written in OutputMode on an open device; anything else returns false
     // without calling IOKit.
     if(this.mode != DeviceMode.OutputMode) return false; // can only write reports in output mode
     if(!this.isOpen) return false; // must be opened
     try {
-      int val = IOKitHidApi.IOHIDDeviceSetReport(this.deviceRef, HidDeviceKeys.ReportType.Output, (CoreFoundationIndex)a.reportId, a.buffer, (CoreFoundationIndex)a.reportLength);
+      int val = IOKitHidApi.IOHIDDeviceSetReport(this.deviceRef, HidDeviceKeys.ReportType.Output, (CoreFoundationIndex)report.reportId, report.buffer, (CoreFoundationIndex)report.reportLength);
       // IOKit returns 0 on success.
       return(val == 0);
     } catch {
@@ -642,11 +642,11 @@ val = true;
   private bool Open() {
     return this.Open(0); // kIOHIDOptionsTypeNone
   }
-  private bool Open(uint a) {
+  private bool Open(uint options) {
     // Repeated opens keep a single open state, and one Close ends it.
     if(this.isOpen) return true;
     try {
-      int val = IOKitHidApi.IOHIDDeviceOpen(this.deviceRef, a);
+      int val = IOKitHidApi.IOHIDDeviceOpen(this.deviceRef, options);
       if(val != 0) return false;
       this.isOpen = true;
       return true;
@@ -665,16 +665,16 @@ val = true;
     }
     this.isOpen = false;
   }
-  private HidQueue CreateQueue(uint a) {
-    return HidQueue.Create(this.deviceRef, a);
+  private HidQueue CreateQueue(uint depth) {
+    return HidQueue.Create(this.deviceRef, depth);
   }
 
-  private void OnQueueCallback(HidQueue a) {
-    if(this.ValuesAvailable != null) this.ValuesAvailable(a);
+  private void OnQueueCallback(HidQueue queue) {
+    if(this.ValuesAvailable != null) this.ValuesAvailable(queue);
   }
-  private void OnInputReport(uint durationMicroseconds, IntPtr report, int index, double timestamp) {
+  private void OnInputReport(uint reportId, IntPtr report, int length, double timestamp) {
     // parse input report if a driver is present
-    if(this.driver != null) this.driver.ParseInputReport(report, index, timestamp);
+    if(this.driver != null) this.driver.ParseInputReport(report, length, timestamp);
     if(this.ReportReceived != null) this.ReportReceived();
   }
 
@@ -724,12 +724,12 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
     this.Dispose(true);
     GC.SuppressFinalize(this);
   }
-  private void Dispose(bool a) {
+  private void Dispose(bool disposing) {
     // A second Dispose, or the finalizer after Dispose, does nothing.
     if(this.disposed) return;
     // Managed and native cleanup run only on explicit Dispose; the finalizer path only marks the
     // object as disposed.
-    if(a) {
+    if(disposing) {
 
       // The driver and output handler are disposed before listening stops and before the device
       // ref is released.
@@ -795,9 +795,9 @@ public static int CompareDevices(IoKitHidDevice a, IoKitHidDevice b) {
   /// <summary>
   /// Returns null instead of throwing when the device cannot be read or opened as a HID device.
   /// </summary>
-  public static IoKitHidDevice TryCreate(uint a, int b) {
+  public static IoKitHidDevice TryCreate(uint deviceSvc, int logicalDeviceIndex) {
     try {
-      return new IoKitHidDevice(a, b);
+      return new IoKitHidDevice(deviceSvc, logicalDeviceIndex);
     } catch {
       return null;
     }
