@@ -209,8 +209,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
     /// <summary>
     /// Linear search by cookie. The index returned is the stick's position in _sticksList.
     /// </summary>
-    private bool FindXAxisElement(out int result, out HidElement element, uint cookie) {
-        result = 0;
+    private bool FindXAxisElement(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
@@ -218,7 +218,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             if(current == null) continue;
 
             if(current.Cookie == cookie) {
-                result = i;
+                stickIndex = i;
                 element = current;
                 return true;
             }
@@ -226,8 +226,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         return false;
     }
 
-    private bool FindYAxisElement(out int result, out HidElement element, uint cookie) {
-        result = 0;
+    private bool FindYAxisElement(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
@@ -235,7 +235,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
             if(current == null) continue;
 
             if(current.Cookie == cookie) {
-                result = i;
+                stickIndex = i;
                 element = current;
                 return true;
             }
@@ -243,9 +243,9 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         return false;
     }
 
-    private bool FindOtherAxisElement(out int result, out int result2, out HidElement element, uint cookie) {
-        result = 0;
-        result2 = 0;
+    private bool FindOtherAxisElement(out int stickIndex, out int axisIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
+        axisIndex = 0;
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
@@ -255,8 +255,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                 if(current == null) continue;
 
                 if(current.Cookie == cookie) {
-                    result = i;
-                    result2 = j;
+                    stickIndex = i;
+                    axisIndex = j;
                     element = current;
                     return true;
                 }
@@ -265,9 +265,9 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         return false;
     }
 
-    private bool FindPovElement(out int result, out int result2, out HidElement element, uint cookie) {
-        result = 0;
-        result2 = 0;
+    private bool FindPovElement(out int stickIndex, out int povIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
+        povIndex = 0;
         element = null;
 
         for(int i = 0; i < _sticksList.Count; i++) {
@@ -277,8 +277,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                 if(current == null) continue;
 
                 if(current.Cookie == cookie) {
-                    result = i;
-                    result2 = j;
+                    stickIndex = i;
+                    povIndex = j;
                     element = current;
                     return true;
                 }
@@ -572,7 +572,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         ForceFeedbackCapabilities capabilities = default(ForceFeedbackCapabilities);
         IntPtr ffRef = IntPtr.Zero;
         // True means setup failed or found nothing supported, and the cleanup below must run.
-        bool result = false;
+        bool failed = false;
 
         try {
             // A zero return is success in this API. Devices that fail this test skip vibration
@@ -581,11 +581,11 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
 
                 // Attempt to create and initialize FF device
                 if((int)ForceFeedbackApi.FFCreateDevice(device.ServiceId, ref ffRef) != 0) {
-                    result = true;
+                    failed = true;
                 } else {
                     if(ffRef == IntPtr.Zero) throw new Exception("ffDeviceRef was null!");
                     if((int)ForceFeedbackApi.FFDeviceGetForceFeedbackCapabilities(ffRef, out capabilities) != 0) {
-                        result = true;
+                        failed = true;
                     } else {
                         // Only controllers conforming to these IOKit classes get a vibration
                         // device. Other force-feedback devices fall through to cleanup.
@@ -599,16 +599,16 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                                 _deviceFF = new HapticDevice(ffRef, capabilities);
                             }
                         }
-                        if(_deviceFF == null) result = true; // no supported force-feedback device
+                        if(_deviceFF == null) failed = true; // no supported force-feedback device
                     }
                 }
             }
         } catch(System.Exception) {
-            result = true;
+            failed = true;
         }
 
         // There was an error setting up force-feedback -- clean up
-        if(result) {
+        if(failed) {
             // When _deviceFF exists, it is disposed and the method returns without calling
             // FFReleaseDevice on ffRef, which was handed to _deviceFF.
             if(_deviceFF != null) {
