@@ -44,41 +44,41 @@ internal static class HidDeviceInfo
         List<object> list = new List<object>();
         for (int i = 0; i < elementRefArray.Length; i++)
         {
-            IntPtr intPtr = elementRefArray[i];
-            if (!(intPtr == System.IntPtr.Zero) && (int)CoreFoundationNative.CFGetTypeID(intPtr) == (int)IOKitHidApi.IOHIDElementGetTypeID())
+            IntPtr elementRef = elementRefArray[i];
+            if (!(elementRef == System.IntPtr.Zero) && (int)CoreFoundationNative.CFGetTypeID(elementRef) == (int)IOKitHidApi.IOHIDElementGetTypeID())
             {
                 // An element with a parent is a child. With includeChildren false only top-level
                 // elements are listed, so nested elements are not listed twice.
-                bool flag = IOKitHidApi.IOHIDElementGetParent(intPtr) != System.IntPtr.Zero;
-                if (includeChildren || !flag)
+                bool hasParent = IOKitHidApi.IOHIDElementGetParent(elementRef) != System.IntPtr.Zero;
+                if (includeChildren || !hasParent)
                 {
-                    uint usagePage = IOKitHidApi.IOHIDElementGetUsagePage(intPtr);
-                    uint usage = IOKitHidApi.IOHIDElementGetUsage(intPtr);
+                    uint usagePage = IOKitHidApi.IOHIDElementGetUsagePage(elementRef);
+                    uint usage = IOKitHidApi.IOHIDElementGetUsage(elementRef);
                     Dictionary<string, object> dictionary = new Dictionary<string, object>();
                     dictionary.Add("UsagePage", usagePage);
                     dictionary.Add("Usage", usage);
-                    dictionary.Add("ElementCookie", IOKitHidApi.GetElementCookie(intPtr).Value);
-                    dictionary.Add("ElementRefPtr", intPtr);
-                    dictionary.Add("Name", NativeDictionaryBridge.ToManagedString(IOKitHidApi.IOHIDElementGetName(intPtr)));
-                    dictionary.Add("HasNullState", IOKitHidApi.IOHIDElementHasNullState(intPtr));
-                    dictionary.Add("IsArray", IOKitHidApi.IOHIDElementIsArray(intPtr));
-                    dictionary.Add("IsRelative", IOKitHidApi.IOHIDElementIsRelative(intPtr));
-                    dictionary.Add("IsWrapping", IOKitHidApi.IOHIDElementIsWrapping(intPtr));
-                    dictionary.Add("ReportSize", IOKitHidApi.IOHIDElementGetReportSize(intPtr));
-                    dictionary.Add("Max", (long)IOKitHidApi.IOHIDElementGetLogicalMax(intPtr));
-                    dictionary.Add("Min", (long)IOKitHidApi.IOHIDElementGetLogicalMin(intPtr));
+                    dictionary.Add("ElementCookie", IOKitHidApi.GetElementCookie(elementRef).Value);
+                    dictionary.Add("ElementRefPtr", elementRef);
+                    dictionary.Add("Name", NativeDictionaryBridge.ToManagedString(IOKitHidApi.IOHIDElementGetName(elementRef)));
+                    dictionary.Add("HasNullState", IOKitHidApi.IOHIDElementHasNullState(elementRef));
+                    dictionary.Add("IsArray", IOKitHidApi.IOHIDElementIsArray(elementRef));
+                    dictionary.Add("IsRelative", IOKitHidApi.IOHIDElementIsRelative(elementRef));
+                    dictionary.Add("IsWrapping", IOKitHidApi.IOHIDElementIsWrapping(elementRef));
+                    dictionary.Add("ReportSize", IOKitHidApi.IOHIDElementGetReportSize(elementRef));
+                    dictionary.Add("Max", (long)IOKitHidApi.IOHIDElementGetLogicalMax(elementRef));
+                    dictionary.Add("Min", (long)IOKitHidApi.IOHIDElementGetLogicalMin(elementRef));
                     // Collection elements get an "Elements" list of their children. Each child
                     // has a parent, so the recursion passes true; each child array holds only
                     // direct children, so nothing is listed twice.
-                    if (IOKitHidApi.IOHIDElementGetType(intPtr) == HidDeviceKeys.ElementType.Collection)
+                    if (IOKitHidApi.IOHIDElementGetType(elementRef) == HidDeviceKeys.ElementType.Collection)
                     {
-                        IntPtr[] elementRefArray2 = NativeDictionaryBridge.ToPointerArray(IOKitHidApi.IOHIDElementGetChildren(intPtr));
-                        List<object> list2 = BuildElementList(elementRefArray2, true);
+                        IntPtr[] childRefs = NativeDictionaryBridge.ToPointerArray(IOKitHidApi.IOHIDElementGetChildren(elementRef));
+                        List<object> children = BuildElementList(childRefs, true);
                         // If the children array comes back null, the collection is still added,
                         // just without an "Elements" key.
-                        if (list2 != null)
+                        if (children != null)
                         {
-                            dictionary.Add("Elements", list2);
+                            dictionary.Add("Elements", children);
                             list.Add(dictionary);
                             continue;
                         }
@@ -95,7 +95,7 @@ internal static class HidDeviceInfo
     /// an empty string when allowEmpty is set, otherwise nothing. Dictionary.Add throws if key is
     /// already present.
     /// </summary>
-    public static void AddStringProperty(IntPtr device, Dictionary<string, object> dictionary, string key, CfStringKey cfTypeRef, bool allowEmpty = false)
+    public static void AddStringProperty(IntPtr device, Dictionary<string, object> dictionary, string key, CfStringKey propertyKey, bool allowEmpty = false)
     {
         if (device == System.IntPtr.Zero)
         {
@@ -118,17 +118,17 @@ internal static class HidDeviceInfo
             throw new System.ArgumentNullException();
         }
 
-        if (cfTypeRef == null)
+        if (propertyKey == null)
         {
             throw new System.ArgumentNullException();
         }
 
-        if ((nint)cfTypeRef == System.IntPtr.Zero)
+        if ((nint)propertyKey == System.IntPtr.Zero)
         {
             throw new System.ArgumentNullException();
         }
 
-        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)cfTypeRef);
+        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)propertyKey);
         if (property == System.IntPtr.Zero)
         {
             if (allowEmpty)
@@ -155,7 +155,7 @@ internal static class HidDeviceInfo
     /// <summary>
     /// Like AddStringProperty, but stores a long, with 0L as the empty value.
     /// </summary>
-    public static void AddNumberProperty(IntPtr device, Dictionary<string, object> dictionary, string key, CfStringKey cfTypeRef, bool allowEmpty = false)
+    public static void AddNumberProperty(IntPtr device, Dictionary<string, object> dictionary, string key, CfStringKey propertyKey, bool allowEmpty = false)
     {
         if (device == System.IntPtr.Zero)
         {
@@ -177,17 +177,17 @@ internal static class HidDeviceInfo
             throw new System.ArgumentNullException();
         }
 
-        if (cfTypeRef == null)
+        if (propertyKey == null)
         {
             throw new System.ArgumentNullException();
         }
 
-        if ((nint)cfTypeRef == System.IntPtr.Zero)
+        if ((nint)propertyKey == System.IntPtr.Zero)
         {
             throw new System.ArgumentNullException();
         }
 
-        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)cfTypeRef);
+        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)propertyKey);
         if (property == System.IntPtr.Zero)
         {
             if (allowEmpty)
@@ -210,22 +210,22 @@ internal static class HidDeviceInfo
 
         // Only 4- and 8-byte CFNumbers are read. A 4-byte value widens to long, so 0xFFFFFFFF as a
         // 32-bit signed value becomes -1L. Any other size throws instead of guessing a width.
-        long num = (long)CoreFoundationNative.CFNumberGetByteSize(property);
-        long num2 = 0L;
-        if (num == 4L)
+        long byteSize = (long)CoreFoundationNative.CFNumberGetByteSize(property);
+        long value = 0L;
+        if (byteSize == 4L)
         {
-            num2 = CoreFoundationNative.CFNumberGetInt32(property);
+            value = CoreFoundationNative.CFNumberGetInt32(property);
         }
         else
         {
-            if (num != 8L)
+            if (byteSize != 8L)
             {
-                throw new Exception("Unexpected number of bytes in CFNumber: " + num);
+                throw new Exception("Unexpected number of bytes in CFNumber: " + byteSize);
             }
 
-            num2 = CoreFoundationNative.CFNumberGetInt64(property);
+            value = CoreFoundationNative.CFNumberGetInt64(property);
         }
 
-        dictionary.Add(key, num2);
+        dictionary.Add(key, value);
     }
 }
