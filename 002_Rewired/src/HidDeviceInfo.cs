@@ -45,7 +45,7 @@ internal static class HidDeviceInfo
         for (int i = 0; i < elementRefArray.Length; i++)
         {
             IntPtr elementRef = elementRefArray[i];
-            if (!(elementRef == System.IntPtr.Zero) && (int)CoreFoundationNative.CFGetTypeID(elementRef) == (int)IOKitHidApi.IOHIDElementGetTypeID())
+            if (!(elementRef == System.IntPtr.Zero) && CoreFoundationNative.CFGetTypeID(elementRef) == IOKitHidApi.IOHIDElementGetTypeID())
             {
                 // An element with a parent is a child. With includeChildren false only top-level
                 // elements are listed, so nested elements are not listed twice.
@@ -123,12 +123,12 @@ internal static class HidDeviceInfo
             throw new System.ArgumentNullException();
         }
 
-        if ((nint)propertyKey == System.IntPtr.Zero)
+        if (propertyKey == System.IntPtr.Zero)
         {
             throw new System.ArgumentNullException();
         }
 
-        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)propertyKey);
+        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, propertyKey);
         if (property == System.IntPtr.Zero)
         {
             if (allowEmpty)
@@ -182,12 +182,12 @@ internal static class HidDeviceInfo
             throw new System.ArgumentNullException();
         }
 
-        if ((nint)propertyKey == System.IntPtr.Zero)
+        if (propertyKey == System.IntPtr.Zero)
         {
             throw new System.ArgumentNullException();
         }
 
-        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, (nint)propertyKey);
+        IntPtr property = IOKitHidApi.IOHIDDeviceGetProperty(device, propertyKey);
         if (property == System.IntPtr.Zero)
         {
             if (allowEmpty)
@@ -198,7 +198,7 @@ internal static class HidDeviceInfo
             return;
         }
 
-        if ((int)CoreFoundationNative.CFGetTypeID(property) != (int)CoreFoundationNative.CFNumberGetTypeID())
+        if (CoreFoundationNative.CFGetTypeID(property) != CoreFoundationNative.CFNumberGetTypeID())
         {
             if (allowEmpty)
             {

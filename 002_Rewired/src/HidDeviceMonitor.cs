@@ -205,7 +205,7 @@ internal sealed class HidDeviceMonitor : IDisposable
                 usagePageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePagePtr);
                 if (usagePageValue != IntPtr.Zero)
                 {
-                    CoreFoundationNative.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsagePage, usagePageValue);
+                    CoreFoundationNative.CFDictionarySetValue(ret, HidDeviceKeys.DeviceUsagePage, usagePageValue);
                     // The dictionary's value callbacks retain the number, so the create reference
                     // is released right away.
                     CoreFoundationNative.CFRelease(usagePageValue);
@@ -214,7 +214,7 @@ internal sealed class HidDeviceMonitor : IDisposable
                         usageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePtr);
                         if (usageValue != IntPtr.Zero)
                         {
-                            CoreFoundationNative.CFDictionarySetValue(ret, (nint)HidDeviceKeys.DeviceUsage, usageValue);
+                            CoreFoundationNative.CFDictionarySetValue(ret, HidDeviceKeys.DeviceUsage, usageValue);
                             CoreFoundationNative.CFRelease(usageValue);
                         }
                         else

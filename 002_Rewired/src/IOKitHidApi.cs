@@ -237,13 +237,13 @@ internal static class IOKitHidApi {
         if (device != System.IntPtr.Zero) {
             // Checking the CF type ID before the IOHID call keeps a non-device CF object from
             // being passed to IOHIDDeviceGetProperty.
-            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative.CFGetTypeID(device)) return false;
+            if (IOHIDDeviceGetTypeID() != CoreFoundationNative.CFGetTypeID(device)) return false;
             // Get-rule result, so it is not released below.
             System.IntPtr property = IOHIDDeviceGetProperty(device, key);
             if (property != System.IntPtr.Zero) {
                 // Only CFNumber values are read; for a CFString or any other type, the method
                 // returns false.
-                if ((int)CoreFoundationNative.CFNumberGetTypeID() == (int)CoreFoundationNative.CFGetTypeID(property)) {
+                if (CoreFoundationNative.CFNumberGetTypeID() == CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
                     // CFNumberType 3 is kCFNumberSInt32Type. The bool reports whether the
                     // conversion was exact; value is still taken from the buffer either way, so
@@ -266,10 +266,10 @@ internal static class IOKitHidApi {
         bool result = false;
         value = 0L;
         if (device != System.IntPtr.Zero) {
-            if ((int)IOHIDDeviceGetTypeID() != (int)CoreFoundationNative.CFGetTypeID(device)) return false;
+            if (IOHIDDeviceGetTypeID() != CoreFoundationNative.CFGetTypeID(device)) return false;
             System.IntPtr property = IOHIDDeviceGetProperty(device, key);
             if (property != System.IntPtr.Zero) {
-                if ((int)CoreFoundationNative.CFNumberGetTypeID() == (int)CoreFoundationNative.CFGetTypeID(property)) {
+                if (CoreFoundationNative.CFNumberGetTypeID() == CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
                     // CFNumberType 4 is kCFNumberSInt64Type; the 8-byte buffer matches that width.
                     result = CoreFoundationNative.CFNumberGetValue(property, 4, buffer);

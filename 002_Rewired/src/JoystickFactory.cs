@@ -577,14 +577,14 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         try {
             // A zero return is success in this API. Devices that fail this test skip vibration
             // entirely and need no cleanup.
-            if((int)ForceFeedbackApi.FFIsForceFeedback(device.ServiceId) == 0) {
+            if(ForceFeedbackApi.FFIsForceFeedback(device.ServiceId) == EffectResult.Ok) {
 
                 // Attempt to create and initialize FF device
-                if((int)ForceFeedbackApi.FFCreateDevice(device.ServiceId, ref ffRef) != 0) {
+                if(ForceFeedbackApi.FFCreateDevice(device.ServiceId, ref ffRef) != EffectResult.Ok) {
                     failed = true;
                 } else {
                     if(ffRef == IntPtr.Zero) throw new Exception("ffDeviceRef was null!");
-                    if((int)ForceFeedbackApi.FFDeviceGetForceFeedbackCapabilities(ffRef, out capabilities) != 0) {
+                    if(ForceFeedbackApi.FFDeviceGetForceFeedbackCapabilities(ffRef, out capabilities) != EffectResult.Ok) {
                         failed = true;
                     } else {
                         // Only controllers conforming to these IOKit classes get a vibration
