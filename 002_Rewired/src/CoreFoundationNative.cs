@@ -9,8 +9,8 @@ internal static class CoreFoundationNative
 {
 	public const string CoreFoundationLibrary = "/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation";
 
-	private const int kCFNumberSInt32Type = 3;
-	private const int kCFNumberSInt64Type = 4;
+	public const int kCFNumberSInt32Type = 3;
+	public const int kCFNumberSInt64Type = 4;
 
 	// The default allocator is NULL.
 	public static readonly IntPtr kCFAllocatorDefault = IntPtr.Zero;

@@ -87,7 +87,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         // Calling this again after a successful run does nothing.
         if (__initialized) return;
         nint multiple = IntPtr.Zero, dictionary = IntPtr.Zero;
-        __hidManager = IOKitHidApi.IOHIDManagerCreate(CoreFoundationNative.kCFAllocatorDefault, 0u);
+        __hidManager = IOKitHidApi.IOHIDManagerCreate(CoreFoundationNative.kCFAllocatorDefault, IOKitHidApi.NoOptions);
         multiple = CoreFoundationNative.CFArrayCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative.kCFTypeArrayCallBacks);
         if (multiple != IntPtr.Zero)
         {
@@ -149,7 +149,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         // loop runs in the default mode.
         __runLoop = CoreFoundationNative.CFRetain(CoreFoundationNative.CFRunLoopGetCurrent());
         IOKitHidApi.IOHIDManagerScheduleWithRunLoop(__hidManager, __runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);
-        IOKitHidApi.IOHIDManagerOpen(__hidManager, 0u);
+        IOKitHidApi.IOHIDManagerOpen(__hidManager, IOKitHidApi.NoOptions);
         __initialized = true;
     }
     private void __DisposeCore()
@@ -157,7 +157,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         if (!__initialized) return;
         // The manager is closed and both callbacks are cleared before unscheduling and releasing.
         // This way no callback arrives while the manager or data source is being torn down.
-        IOKitHidApi.IOHIDManagerClose(__hidManager, 0u);
+        IOKitHidApi.IOHIDManagerClose(__hidManager, IOKitHidApi.NoOptions);
         IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
         IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
         IOKitHidApi.IOHIDManagerUnscheduleFromRunLoop(__hidManager, __runLoop, CoreFoundationNative.kCFRunLoopDefaultMode);

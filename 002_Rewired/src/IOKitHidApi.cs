@@ -245,10 +245,10 @@ internal static class IOKitHidApi {
                 // returns false.
                 if (CoreFoundationNative.CFNumberGetTypeID() == CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
-                    // CFNumberType 3 is kCFNumberSInt32Type. The bool reports whether the
-                    // conversion was exact; value is still taken from the buffer either way, so
-                    // callers should trust value only when true is returned.
-                    result = CoreFoundationNative.CFNumberGetValue(property, 3, buffer);
+                    // The bool reports whether the conversion was exact; value is still taken
+                    // from the buffer either way, so callers should trust value only when true is
+                    // returned.
+                    result = CoreFoundationNative.CFNumberGetValue(property, CoreFoundationNative.kCFNumberSInt32Type, buffer);
                     // The signed 32-bit read is reinterpreted as uint. For example, a stored -1
                     // comes back as 4294967295, which mirrors what SetUintProperty wrote.
                     value = (uint)System.Runtime.InteropServices.Marshal.ReadInt32(buffer);
@@ -271,8 +271,8 @@ internal static class IOKitHidApi {
             if (property != System.IntPtr.Zero) {
                 if (CoreFoundationNative.CFNumberGetTypeID() == CoreFoundationNative.CFGetTypeID(property)) {
                     System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
-                    // CFNumberType 4 is kCFNumberSInt64Type; the 8-byte buffer matches that width.
-                    result = CoreFoundationNative.CFNumberGetValue(property, 4, buffer);
+                    // The 8-byte buffer matches the width of kCFNumberSInt64Type.
+                    result = CoreFoundationNative.CFNumberGetValue(property, CoreFoundationNative.kCFNumberSInt64Type, buffer);
                     value = System.Runtime.InteropServices.Marshal.ReadInt64(buffer);
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
                 }
@@ -289,7 +289,7 @@ internal static class IOKitHidApi {
         // BitConverter uses the machine's byte order, which is the order CFNumberCreate reads from
         // the buffer.
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 4);
-        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, 3, buffer);
+        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberSInt32Type, buffer);
         // CFNumberCreate copies the value out of the buffer, so the buffer can be freed before the
         // number is used.
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
@@ -302,12 +302,12 @@ internal static class IOKitHidApi {
         }
     }
     /// <summary>
-    /// 64-bit counterpart of SetUintProperty, using kCFNumberSInt64Type (4) and an 8-byte buffer.
+    /// 64-bit counterpart of SetUintProperty, using kCFNumberSInt64Type and an 8-byte buffer.
     /// </summary>
     public static void SetLongProperty(System.IntPtr device, System.IntPtr key, long value) {
         System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(8);
         System.Runtime.InteropServices.Marshal.Copy(System.BitConverter.GetBytes(value), 0, buffer, 8);
-        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, 4, buffer);
+        System.IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberSInt64Type, buffer);
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
         if (number != System.IntPtr.Zero) {
             IOHIDDeviceSetProperty(device, key, number);

@@ -452,10 +452,10 @@ if(this.reportListener != null) this.reportListener.Poll();
   
   public void StartListening() {
     if(this.isListening) return;
-    uint openOption = 0;
+    uint openOption = IOKitHidApi.NoOptions;
     // A disabled device asks for exclusive access, so other clients on the system stop getting its
     // input.
-    if(this.isDisabled) openOption = 1; // kIOHIDOptionsTypeSeizeDevice
+    if(this.isDisabled) openOption = (uint)IOKitHidApi.DeviceFlag.SeizeDevice;
 
 if(this.Open(openOption) == false) {
   Logger.LogError("Error opening HID device! This device will not function.");
@@ -498,7 +498,7 @@ if(this.Open(openOption) == false) {
       HidDeviceInfo.AddDeviceProperties(this.deviceRef, this.properties);
 
 IntPtr[] elementRefs = null;
-IntPtr elements = IOKitHidApi.IOHIDDeviceCopyMatchingElements(this.deviceRef,  IntPtr.Zero, (uint)0); // kIOHIDOptionsTypeNone
+IntPtr elements = IOKitHidApi.IOHIDDeviceCopyMatchingElements(this.deviceRef,  IntPtr.Zero, IOKitHidApi.NoOptions);
 if(elements == IntPtr.Zero || CoreFoundationNative.CFGetTypeID(elements) != CoreFoundationNative.CFArrayGetTypeID()) {
   throw new Exception("Error creating all device elements array!");
 }
@@ -640,7 +640,7 @@ val = true;
   }
 
   private bool Open() {
-    return this.Open(0); // kIOHIDOptionsTypeNone
+    return this.Open(IOKitHidApi.NoOptions);
   }
   private bool Open(uint options) {
     // Repeated opens keep a single open state, and one Close ends it.
@@ -659,7 +659,7 @@ val = true;
     try {
       // IOHIDDeviceClose is only called when the ref still has the IOHIDDevice type.
       if(IOKitHidApi.IOHIDDeviceGetTypeID() == CoreFoundationNative.CFGetTypeID(this.deviceRef)) {
-        IOKitHidApi.IOHIDDeviceClose(this.deviceRef, 0); // kIOHIDOptionsTypeNone
+        IOKitHidApi.IOHIDDeviceClose(this.deviceRef, IOKitHidApi.NoOptions);
       }
     } catch {
     }

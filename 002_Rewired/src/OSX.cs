@@ -297,7 +297,7 @@ internal sealed class HidQueue : IDisposable
             {
                 throw new ArgumentNullException("hidDeviceRef");
             }
-            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)size, 0u);
+            queueRef = IOKitHidApi.IOHIDQueueCreate(CoreFoundationNative.kCFAllocatorDefault, hidDeviceRef, (CoreFoundationIndex)size, IOKitHidApi.NoOptions);
             if (queueRef != IntPtr.Zero)
             {
                 IOKitHidApi.AttachQueue(hidDeviceRef, queueRef);
