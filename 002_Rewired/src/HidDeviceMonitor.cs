@@ -10,11 +10,11 @@ internal sealed class HidDeviceMonitor : IDisposable
     private const int kCFNumberIntType = 9;
     private static bool __s_updateAsync;
     private bool __initialized;
-    private JoystickManager __dataSource;
+    private JoystickManager __joystickManager;
     private bool __useCustomDrivers;
     private readonly uint __instanceId;
-    private DeviceMatchedCallback __inputValueMatchingCallback;
-    private DeviceRemovedCallback __inputValueRemovalCallback;
+    private DeviceMatchedCallback __deviceMatchingCallback;
+    private DeviceRemovedCallback __deviceRemovalCallback;
     private bool __isDisposed;
     public static bool AsyncUpdateEnabled { get { return __s_updateAsync; } }
     public static bool Is64BitProcess { get { return IntPtr.Size == 8; } }
@@ -27,7 +27,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         // This is static, so the most recently constructed monitor sets the mode for every
         // instance.
         __s_updateAsync = updateAsync;
-        __dataSource = new JoystickManager(__useCustomDrivers, elementChangedCallback, attachedCallback, detachedCallback);
+        __joystickManager = new JoystickManager(__useCustomDrivers, elementChangedCallback, attachedCallback, detachedCallback);
         __Initialize();
     }
     public void Dispose()
@@ -43,12 +43,12 @@ internal sealed class HidDeviceMonitor : IDisposable
         {
             Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.Unregister(__instanceId);
         }
-        // The data source is disposed before the native manager, and it is nulled so
+        // The joystick manager is disposed before the native manager, and it is nulled so
         // GetDeviceCount returns 0 afterwards.
-        if (__dataSource != null)
+        if (__joystickManager != null)
         {
-            __dataSource.Dispose();
-            __dataSource = null;
+            __joystickManager.Dispose();
+            __joystickManager = null;
         }
         __DisposeCore();
         __isDisposed = true;
@@ -59,18 +59,18 @@ internal sealed class HidDeviceMonitor : IDisposable
     }
     public int RefreshDeviceCount()
     {
-        __dataSource.RefreshJoysticks();
+        __joystickManager.RefreshJoysticks();
         return GetDeviceCount();
     }
     public int GetDeviceCount()
     {
-        if (__dataSource == null) return 0;
-        return __dataSource.JoystickCount;
+        if (__joystickManager == null) return 0;
+        return __joystickManager.JoystickCount;
     }
     public HidDevice[] GetDevices()
     {
         // Callers always receive an array; a null list becomes an empty one.
-        return __dataSource.Joysticks ?? new HidDevice[0];
+        return __joystickManager.Joysticks ?? new HidDevice[0];
     }
     public void PollDevices()
     {
@@ -80,7 +80,7 @@ internal sealed class HidDeviceMonitor : IDisposable
     }
     public void ForceRefresh()
     {
-        __dataSource.UpdateAllValues();
+        __joystickManager.UpdateAllValues();
     }
     private void __Initialize()
     {
@@ -91,7 +91,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         multiple = CoreFoundationNative.CFArrayCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative.kCFTypeArrayCallBacks);
         if (multiple != IntPtr.Zero)
         {
-            dictionary = __CreateHIDValueMatcherDictionary(1u, 4u);
+            dictionary = __CreateDeviceMatchingDictionary(1u, 4u);
             if (dictionary != IntPtr.Zero)
             {
                 CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
@@ -103,7 +103,7 @@ internal sealed class HidDeviceMonitor : IDisposable
             {
                 Rewired.Logger.LogError("Failed to create joystick dictionary.");
             }
-            dictionary = __CreateHIDValueMatcherDictionary(1u, 5u);
+            dictionary = __CreateDeviceMatchingDictionary(1u, 5u);
             if (dictionary != IntPtr.Zero)
             {
                 CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
@@ -113,7 +113,7 @@ internal sealed class HidDeviceMonitor : IDisposable
             {
                 Rewired.Logger.LogError("Failed to create gamepad dictionary.");
             }
-            dictionary = __CreateHIDValueMatcherDictionary(1u, 8u);
+            dictionary = __CreateDeviceMatchingDictionary(1u, 8u);
             if (dictionary != IntPtr.Zero)
             {
                 CoreFoundationNative.CFArrayAppendValue(multiple, dictionary);
@@ -137,13 +137,13 @@ internal sealed class HidDeviceMonitor : IDisposable
         // The delegates are kept in fields because native code keeps only the function pointers.
         // If they were locals, the GC could collect them and a later callback would jump into
         // freed code.
-        __inputValueMatchingCallback = __HandleInputValueMatchingCallback;
-        __inputValueRemovalCallback = __HandleInputValueRemovalCallback;
+        __deviceMatchingCallback = __HandleDeviceMatchingCallback;
+        __deviceRemovalCallback = __HandleDeviceRemovalCallback;
         // The context passed to native code is the tracker id, not a GC handle or object pointer.
         // The static callbacks use it to find this instance, so it must stay registered while
         // callbacks can fire.
-        IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__inputValueMatchingCallback), new IntPtr((int)__instanceId));
-        IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__inputValueRemovalCallback), new IntPtr((int)__instanceId));
+        IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__deviceMatchingCallback), new IntPtr((int)__instanceId));
+        IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(__deviceRemovalCallback), new IntPtr((int)__instanceId));
         // The current thread's run loop is retained so the reference stays valid until it is
         // released in __DisposeCore. Callbacks arrive only on this thread, and only while its run
         // loop runs in the default mode.
@@ -156,7 +156,7 @@ internal sealed class HidDeviceMonitor : IDisposable
     {
         if (!__initialized) return;
         // The manager is closed and both callbacks are cleared before unscheduling and releasing.
-        // This way no callback arrives while the manager or data source is being torn down.
+        // This way no callback arrives while the HID manager or joystick manager is being torn down.
         IOKitHidApi.IOHIDManagerClose(__hidManager, IOKitHidApi.NoOptions);
         IOKitHidApi.IOHIDManagerRegisterDeviceMatchingCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
         IOKitHidApi.IOHIDManagerRegisterDeviceRemovalCallback(__hidManager, IntPtr.Zero, IntPtr.Zero);
@@ -168,7 +168,7 @@ internal sealed class HidDeviceMonitor : IDisposable
         __initialized = false;
     }
     [MonoPInvokeCallback(typeof(DeviceMatchedCallback))]
-    private static void __HandleInputValueMatchingCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
+    private static void __HandleDeviceMatchingCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
     {
         HidDeviceMonitor instance;
         // An id that is no longer registered (for example after Dispose) makes the notification a
@@ -177,19 +177,19 @@ internal sealed class HidDeviceMonitor : IDisposable
         {
             return;
         }
-        instance.__dataSource.InvokeAttached();
+        instance.__joystickManager.InvokeAttached();
     }
     [MonoPInvokeCallback(typeof(DeviceRemovedCallback))]
-    private static void __HandleInputValueRemovalCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
+    private static void __HandleDeviceRemovalCallback(IntPtr inContext, int inResult, nint inSender, nint inIOHIDDeviceRef)
     {
         HidDeviceMonitor instance;
         if (!Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.TryGetInstance<HidDeviceMonitor>((uint)inContext.ToInt32(), out instance))
         {
             return;
         }
-        instance.__dataSource.InvokeDetached();
+        instance.__joystickManager.InvokeDetached();
     }
-    private nint __CreateHIDValueMatcherDictionary(uint usagePage, uint usage)
+    private nint __CreateDeviceMatchingDictionary(uint usagePage, uint usage)
     {
         nint usagePageValue = IntPtr.Zero, usageValue = IntPtr.Zero;
         nint ret = CoreFoundationNative.CFDictionaryCreateMutable(CoreFoundationNative.kCFAllocatorDefault, (CoreFoundationIndex)0, CoreFoundationNative.kCFTypeDictionaryKeyCallBacks, CoreFoundationNative.kCFTypeDictionaryValueCallBacks);
