@@ -116,7 +116,7 @@ internal interface IElementChangeListener
 }
 
 internal delegate void ElementValueChangedHandler(IJoystick joystick, int elementType, int stickIndex, int elementIndex, int value);
-internal delegate void UpdateCallback();
+internal delegate void AttachedCallback();
 internal delegate void DetachedCallback();
 
 /// <summary>

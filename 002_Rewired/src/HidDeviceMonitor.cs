@@ -20,7 +20,7 @@ internal sealed class HidDeviceMonitor : IDisposable
     public static bool Is64BitProcess { get { return IntPtr.Size == 8; } }
     private nint __hidManager = IntPtr.Zero;
     private nint __runLoop = IntPtr.Zero;
-    public HidDeviceMonitor(bool updateAsync, bool useCustomDrivers, ElementValueChangedHandler elementChangedCallback, UpdateCallback attachedCallback, DetachedCallback detachedCallback)
+    public HidDeviceMonitor(bool updateAsync, bool useCustomDrivers, ElementValueChangedHandler elementChangedCallback, AttachedCallback attachedCallback, DetachedCallback detachedCallback)
     {
         __instanceId = Rewired.Utils.Classes.Utility.ObjectInstanceTracker.Default.Register(this);
         __useCustomDrivers = useCustomDrivers;

@@ -98,7 +98,7 @@ internal class JoystickInputManager : PlatformInputManager
             true,
             configVars.GetPlatformVar_useEnhancedDeviceSupport(),
             new ElementValueChangedHandler(OnElementValueChanged),
-            new UpdateCallback(OnDeviceAdded),
+            new AttachedCallback(OnDeviceAdded),
             new DetachedCallback(OnDeviceRemoved)
         );
 

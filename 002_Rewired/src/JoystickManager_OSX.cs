@@ -29,14 +29,14 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
     private readonly bool _useCustomDrivers;
 
     private ElementValueChangedHandler elementValueChangedCallback;
-    private UpdateCallback joystickAttachedCallback;
+    private AttachedCallback joystickAttachedCallback;
     private DetachedCallback joystickDetachedCallback;
 
     public HidDevice[] Joysticks { get { return all; } }
 
     public int JoystickCount { get { return count; } }
 
-    public JoystickManager(bool useCustomDrivers, ElementValueChangedHandler joystickElementChangedCallback, UpdateCallback joystickAttachedCallback, DetachedCallback joystickDetachedCallback) {
+    public JoystickManager(bool useCustomDrivers, ElementValueChangedHandler joystickElementChangedCallback, AttachedCallback joystickAttachedCallback, DetachedCallback joystickDetachedCallback) {
         this._useCustomDrivers = useCustomDrivers;
         this.elementValueChangedCallback = joystickElementChangedCallback;
         this.joystickAttachedCallback = joystickAttachedCallback;
