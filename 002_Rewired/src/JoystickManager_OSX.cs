@@ -57,16 +57,16 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
 
             foreach(var j in newList) {
                 newJoysticks.Add(j);
-                bool js = false;
+                bool found = false;
                 foreach(var j0 in prevJoysticks) {
                     if(object.ReferenceEquals(j0, j)) {
-                        js = true;
+                        found = true;
                         break;
                     }
                 }
                 // Only instances absent from the previous list get the listener and
                 // StartListening. Reused ones are already listening and must not be started twice.
-                if(!js) {
+                if(!found) {
                     j.SetElementChangedDelegate(this);
                     j.StartListening();
                 }
@@ -76,14 +76,14 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
             for(int j0 = 0; j0 < prevJoysticks.Length; j0++) {
                 var item = prevJoysticks[j0];
                 if(item == null) continue;
-                bool js = false;
+                bool found = false;
                 foreach(var j in newJoysticks) {
                     if(object.ReferenceEquals(j, item)) {
-                        js = true;
+                        found = true;
                         break;
                     }
                 }
-                if(js) continue;
+                if(found) continue;
                 item.Dispose();
             }
 
@@ -116,26 +116,26 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
         if(joystickDetachedCallback != null) joystickDetachedCallback();
     }
 
-    public void ElementValueChanged_XAxis(IJoystick joystick, int axisElementIndex, int rawValue) {
+    public void ElementValueChanged_XAxis(IJoystick joystick, int stickIndex, int rawValue) {
         // Type codes passed to the handler are 0 X axis, 1 Y axis, 2 other axis, 3 POV and 4
         // button.
-        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 0, axisElementIndex, 0, rawValue);
+        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 0, stickIndex, 0, rawValue);
     }
 
-    public void ElementValueChanged_YAxis(IJoystick joystick, int axisElementIndex, int rawValue) {
-        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 1, axisElementIndex, 0, rawValue);
+    public void ElementValueChanged_YAxis(IJoystick joystick, int stickIndex, int rawValue) {
+        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 1, stickIndex, 0, rawValue);
     }
 
-    public void ElementValueChanged_OtherAxis(IJoystick joystick, int axisElementIndex, int axis, int rawValue) {
-        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 2, axisElementIndex, axis, rawValue);
+    public void ElementValueChanged_OtherAxis(IJoystick joystick, int stickIndex, int axisIndex, int rawValue) {
+        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 2, stickIndex, axisIndex, rawValue);
     }
 
-    public void ElementValueChanged_Pov(IJoystick joystick, int povElementIndex, int axis, int rawValue) {
-        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 3, povElementIndex, axis, rawValue);
+    public void ElementValueChanged_Pov(IJoystick joystick, int stickIndex, int povIndex, int value) {
+        if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 3, stickIndex, povIndex, value);
     }
 
     public void ElementValueChanged_Button(IJoystick joystick, int buttonIndex, int value) {
-        // For buttons the element index is 0 and the button index goes in the axis argument.
+        // For buttons the stick index is 0 and the button index goes in the element index.
         if(elementValueChangedCallback != null) elementValueChangedCallback(joystick, 4, 0, buttonIndex, value);
     }
 
@@ -270,8 +270,8 @@ internal sealed partial class JoystickManager : IDisposable, IElementChangeListe
         if(deviceRef == null) return;
 
         try {
-            // The location and ignore-list checks apply only when ControllerType is 0.
-            if(deviceRef.ControllerType == 0) {
+            // The location and ignore-list checks apply only to a device that is no virtual gamepad.
+            if(deviceRef.ControllerType == VirtualGamepadType.Unset) {
                 if(requireLocationId && deviceRef.LocationId == 0) return;
                 if(ControllerDeviceFilter.IsDeviceIgnored((ushort)deviceRef.VendorId, (ushort)deviceRef.ProductId)) return;
             }
