@@ -35,7 +35,6 @@ internal struct HidElementCookie {
     }
 
     public static bool operator ==(HidElementCookie a, HidElementCookie b) {
-        if(object.ReferenceEquals(a, b)) return true;
         return a.value == b.value;
     }
 
