@@ -298,13 +298,13 @@ private const int DefaultMaxOutputReportSize = 512;
       case DeviceMode.OutputMode:
         // A device opened here just for this write is closed again after it, so the open state the
         // caller had is kept.
-        bool _open = false;
+        bool openedHere = false;
         if(!this.isOpen) {
           if(!this.Open()) return false;
-          _open = true;
+          openedHere = true;
         }
         bool val = this.SetReport(ref report);
-        if(_open) this.Close();
+        if(openedHere) this.Close();
         return val;
       case DeviceMode.InputMode:
         Logger.LogWarning("Cannot write output report in the current device mode.");
@@ -343,8 +343,7 @@ private const int DefaultMaxOutputReportSize = 512;
 
   public String Product {
     get {
-      string val = CollectionTools.GetDictionaryValueSafe<string>(this.properties, "Product");
-      return StringTools.SanitizeDeviceString(val);
+      return StringTools.SanitizeDeviceString(CollectionTools.GetDictionaryValueSafe<string>(this.properties, "Product"));
     }
   }
 

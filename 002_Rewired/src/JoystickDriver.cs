@@ -112,10 +112,10 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
         // Reports and the game's getters may run on different threads. Each array doubles as its
         // lock object, so getters must lock the same instance.
         lock (_hidButtons) {
-            HIDButton[] b = device.Driver.buttons;
+            HIDButton[] buttons = device.Driver.buttons;
             for (int i = 0; i < _buttonCount; i++) {
                 // Use the raw value from the button
-                _hidButtons.SetValue(i, b[i].rawValue, b[i].timestamp);
+                _hidButtons.SetValue(i, buttons[i].rawValue, buttons[i].timestamp);
             }
         }
     }
