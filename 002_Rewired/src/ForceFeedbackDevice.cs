@@ -51,21 +51,21 @@ internal class ForceFeedbackDevice : VibrationDeviceBase,IVibrationDevice
         // Must run before the create call, which overwrites ffEffect and would otherwise lose the
         // old effect.
         ReleaseEffect();
-        var ffef = new ForceFeedbackEffect();
-        var ffed = new ConstantForce();
+        var effect = new ForceFeedbackEffect();
+        var constantForce = new ConstantForce();
         {
-            ffef.dwDuration = uint.MaxValue;
-            ffef.dwSize = (uint)Marshal.SizeOf(ffef);
+            effect.dwDuration = uint.MaxValue;
+            effect.dwSize = (uint)Marshal.SizeOf(effect);
             // Only the first motor drives the effect; intensity 0.5 gives magnitude 5000, clamped
             // to 0..10000.
-            ffed.Magnitude = MathTools.Clamp((int)(Data[0] * 10000), 0, 10000);
+            constantForce.Magnitude = MathTools.Clamp((int)(Data[0] * 10000), 0, 10000);
             // Pinned so the native create call can read the constant-force data through the raw
             // address stored in lpvTypeSpecificParams.
-            var constants = GCHandle.Alloc(ffed, GCHandleType.Pinned);
+            var constants = GCHandle.Alloc(constantForce, GCHandleType.Pinned);
             try
             {
-                ffef.lpvTypeSpecificParams = constants.AddrOfPinnedObject();
-                if (ForceFeedbackApi.FFDeviceCreateEffect(DeviceHandle, EffectGuid.ConstantForce, ref ffef, ref ffEffect) != 0 || ffEffect == IntPtr.Zero) throw new Exception();
+                effect.lpvTypeSpecificParams = constants.AddrOfPinnedObject();
+                if (ForceFeedbackApi.FFDeviceCreateEffect(DeviceHandle, EffectGuid.ConstantForce, ref effect, ref ffEffect) != EffectResult.Ok || ffEffect == IntPtr.Zero) throw new Exception();
             }
             catch
             {

@@ -336,9 +336,9 @@ internal class HapticDevice : VibrationDeviceBase, IVibrationDevice {
         public byte MotorLeft;
         public byte MotorRight;
 
-        public MotorFrame(byte byte1, byte byte2) {
-            this.MotorLeft = byte1;
-            this.MotorRight = byte2;
+        public MotorFrame(byte motorLeft, byte motorRight) {
+            this.MotorLeft = motorLeft;
+            this.MotorRight = motorRight;
         }
     }
     #endregion
