@@ -712,7 +712,7 @@ public class CutsceneTrigger : MonoBehaviour
                         if (actionType == "ACTION_LOAD_LEVEL")
                         {
                             // Format is "ACTION_LOAD_LEVEL <level> <White|Black> <f> <f> [bool]".
-                            // For example, "ACTION_LOAD_LEVEL L2 Black 1 2 true" gives isMonster
+                            // For example, "ACTION_LOAD_LEVEL L2 Black 1 2 true" gives fadeSound
                             // true.
                             string[] parameters = l.Split(' ');
                             try
@@ -731,16 +731,16 @@ public class CutsceneTrigger : MonoBehaviour
                                     Debug.LogError("Color in action " + l + " is incorrect or needs to be implemented.");
                                 }
 
-                                bool isMonster = false;
+                                bool fadeSound = false;
                                 // The sixth token is optional and defaults to false. bool.Parse
                                 // accepts "true" or "false" in any case. Other text throws
                                 // FormatException, which is logged as a float error.
                                 if (parameters.Length > 5)
                                 {
-                                    isMonster = bool.Parse(parameters[5]);
+                                    fadeSound = bool.Parse(parameters[5]);
                                 }
 
-                                GameMaster.LoadLevel(parameters[1], color, p2, p3, isMonster);
+                                GameMaster.LoadLevel(parameters[1], color, p2, p3, fadeSound);
                                 continue;
 
                             }
@@ -1475,16 +1475,16 @@ public class CutsceneTrigger : MonoBehaviour
 
                                 // Same optional sixth token as the text runner, defaulting to
                                 // false.
-                                bool isMonster = false;
+                                bool fadeSound = false;
                                 if (parameters.Length > 5)
                                 {
-                                    isMonster = bool.Parse(parameters[5]);
+                                    fadeSound = bool.Parse(parameters[5]);
                                 }
                                 cc.stringValue1 = parameters[1];
                                 cc.floatValue1 = p2;
                                 cc.floatValue2 = p3;
                                 cc.colorValue = color;
-                                cc.boolValue1 = isMonster;
+                                cc.boolValue1 = fadeSound;
 
                             }
                             catch (System.FormatException)
