@@ -1311,8 +1311,8 @@ public class CutsceneTrigger : MonoBehaviour
                             string[] parameters = l.Split(' ');
                             try
                             {
-                                int p0s = int.Parse(parameters[1]);
-                                cc.intValue1 = p0s;
+                                int pageNumber = int.Parse(parameters[1]);
+                                cc.intValue1 = pageNumber;
                             }
                             catch (System.FormatException)
                             {
