@@ -112,7 +112,7 @@ public class VoidPullDoorActivation : MonoBehaviour {
 
             // This holds the position before the move, used below to derive the real velocity
             // after collisions and the clamp.
-            Vector3 oldVelocity = transform.position;
+            Vector3 oldPosition = transform.position;
 
             controller.Move(velocity * Time.deltaTime);
 
@@ -138,7 +138,7 @@ public class VoidPullDoorActivation : MonoBehaviour {
 
             // This is the true velocity after the move and clamp. For example, 0.02 units over
             // 0.02 s gives 1 unit/s, so blocked movement reads as near zero.
-            velocity = (transform.position - oldVelocity) / Time.deltaTime;
+            velocity = (transform.position - oldPosition) / Time.deltaTime;
 
             if (activated) {
                 //This controlls the rotation and pair rocking loop sound
