@@ -104,20 +104,20 @@ public class RuinPullDoorActivation : MonoBehaviour
                 pushRock.volume = Mathf.Lerp(pushRock.volume, 0, .2f);
             }
 
-            Vector3 position = transform.position;
+            Vector3 oldPosition = transform.position;
             // The position is saved before the move so the velocity actually achieved can be
             // measured afterwards.
             controller.Move(velocity * Time.deltaTime);
 
-            Vector3 position2 = transform.parent.position;
+            Vector3 parentPosition = transform.parent.position;
             //Makes sure the rock don't actually go anywhere in the X axis
             if ( (direction == Direction.LEFT && transform.position.x > root.x) 
                 || direction == Direction.RIGHT && transform.position.x < root.x)
             {
-                position2.x = root.x;
+                parentPosition.x = root.x;
             }            
-            position2.z = 0;
-            transform.parent.position = position2;
+            parentPosition.z = 0;
+            transform.parent.position = parentPosition;
             ////This really shouldn't be this way, but i'm currently out of ideas. I blame the CharacterMovement and its input system
             if (activated)
             {
@@ -136,7 +136,7 @@ public class RuinPullDoorActivation : MonoBehaviour
             }
             // Velocity is rebuilt from the real displacement, so collisions and the clamp carry
             // into the next step's gravity.
-            velocity = (transform.position - position) / Time.deltaTime;
+            velocity = (transform.position - oldPosition) / Time.deltaTime;
             if (activated)
             {
                 if (velocity.x > 0.1f || velocity.x < -0.1f)
