@@ -172,16 +172,16 @@ public class MountainPullBlock : MonoBehaviour
 			{
                 // The player is held 1 unit to the side of the rock's center, on the side they
                 // grabbed.
-                Vector3 distanceToCover = GameMaster.player.transform.position;
+                Vector3 playerPos = GameMaster.player.transform.position;
 				if (GameMaster.player.transform.position.x < gameObject.transform.position.x + boxCollider.center.x)
 				{
-					distanceToCover.x = gameObject.transform.position.x + boxCollider.center.x - 1f;
+					playerPos.x = gameObject.transform.position.x + boxCollider.center.x - 1f;
 				}
 				else
 				{
-					distanceToCover.x = gameObject.transform.position.x + boxCollider.center.x + 1f;
+					playerPos.x = gameObject.transform.position.x + boxCollider.center.x + 1f;
 				}
-                GameMaster.player.transform.position = distanceToCover;
+                GameMaster.player.transform.position = playerPos;
 
 			}
 
