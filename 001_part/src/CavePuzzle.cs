@@ -53,28 +53,28 @@ public class CavePuzzle : MonoBehaviour
     /// </summary>
     void Awake()
     {        
-        foreach (CavePuzzlePiece puzzlePiece in puzzlePiece)
+        foreach (CavePuzzlePiece disc in puzzlePiece)
         {
             // Angle is 360 / positions * index, so with 12 positions, index 3 gives 90 degrees.
-            puzzlePiece.piece.transform.rotation = Quaternion.Euler(0, 0, (360f / puzzlePiece.numberOfPositions) * puzzlePiece.currentPosition);
+            disc.piece.transform.rotation = Quaternion.Euler(0, 0, (360f / disc.numberOfPositions) * disc.currentPosition);
         }
         sprites = new ArrayList();        
-        foreach (CavePuzzlePiece puzzlePiece in puzzlePiece)
+        foreach (CavePuzzlePiece disc in puzzlePiece)
         {
-            tk2dSprite sprite = puzzlePiece.piece.GetComponent<tk2dSprite>();
+            tk2dSprite sprite = disc.piece.GetComponent<tk2dSprite>();
             // Discs start at the dimmed colour; the static pieces and gear use the full colour.
             sprite.color = baseColor2;
             sprites.Add(sprite);
         }
-        foreach (GameObject rider in staticPieces)
+        foreach (GameObject staticPiece in staticPieces)
         {
-            tk2dSprite sprite = rider.GetComponent<tk2dSprite>();
+            tk2dSprite sprite = staticPiece.GetComponent<tk2dSprite>();
             sprite.color = baseColor;
             sprites.Add(sprite);
         }
-        tk2dSprite sprite2 = gear.GetComponent<tk2dSprite>();
-        sprite2.color = baseColor;
-        sprites.Add(sprite2);
+        tk2dSprite gearSprite = gear.GetComponent<tk2dSprite>();
+        gearSprite.color = baseColor;
+        sprites.Add(gearSprite);
         // The first disc is the starting selection (MONTHS_DISC), so it gets the bright base
         // colour instead of the dimmed one.
         puzzlePiece[0].piece.GetComponent<tk2dSprite>().color = baseColor;
@@ -245,9 +245,9 @@ public class CavePuzzle : MonoBehaviour
             AudioSource.PlayClipAtPoint(turnSound[Random.Range(0, turnSound.Length)], transform.position);
         }
         bool solution = true;
-        foreach (CavePuzzlePiece puzzPie in puzzlePiece)
+        foreach (CavePuzzlePiece disc in puzzlePiece)
         {
-            if (puzzPie.currentPosition != puzzPie.solutionPosition)
+            if (disc.currentPosition != disc.solutionPosition)
             {
                 solution = false;
                 break;
