@@ -36,7 +36,7 @@ public class CavePuzzle : MonoBehaviour
     public static Color selectedColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
     public static Color unSelectedColor = new Color(0.3f, 0.3f, 0.3f, 1f);
     private Color baseColor = new Color(selectedColor.r, selectedColor.g, selectedColor.b, 0f);
-    private Color baseColor2 = new Color(unSelectedColor.r, unSelectedColor.g, unSelectedColor.b, 0f);
+    private Color baseUnselectedColor = new Color(unSelectedColor.r, unSelectedColor.g, unSelectedColor.b, 0f);
 
     //Sound
     public AudioClip[] selectSound;
@@ -63,7 +63,7 @@ public class CavePuzzle : MonoBehaviour
         {
             tk2dSprite sprite = disc.piece.GetComponent<tk2dSprite>();
             // Discs start at the dimmed colour; the static pieces and gear use the full colour.
-            sprite.color = baseColor2;
+            sprite.color = baseUnselectedColor;
             sprites.Add(sprite);
         }
         foreach (GameObject staticPiece in staticPieces)
