@@ -50,9 +50,9 @@ public class GameVolume : MonoBehaviour
             gameSFXVolume = Mathf.Min(10, newVolume);
         }
 
-        foreach (AudioSource clip in SFXSources)
+        foreach (AudioSource source in SFXSources)
         {
-            clip.volume = (float)gameSFXVolume / 10f;
+            source.volume = (float)gameSFXVolume / 10f;
         }
     }
 
@@ -67,9 +67,9 @@ public class GameVolume : MonoBehaviour
             gameMusicVolume = Mathf.Min(10, newVolume);
         }
 
-        foreach (AudioSource clip in MusicSources)
+        foreach (AudioSource source in MusicSources)
         {
-            clip.volume = (float)gameMusicVolume / 10f;
+            source.volume = (float)gameMusicVolume / 10f;
         }
     }
 
