@@ -182,14 +182,14 @@ public class GameMaster : MonoBehaviour
             
             // Restyles every text mesh in the new scene with the chosen font, because scene
             // objects keep the font set on their asset.
-            tk2dTextMesh[] t=FindObjectsOfType< tk2dTextMesh> ();
+            tk2dTextMesh[] textMeshes=FindObjectsOfType< tk2dTextMesh> ();
 
-            if (t != null)
+            if (textMeshes != null)
             {
-                for (int i = 0; i < t.Length; i++)
+                for (int i = 0; i < textMeshes.Length; i++)
                 {
-                    t[i].font = currentFont;
-                    t[i].Spacing = fontSpacing;
+                    textMeshes[i].font = currentFont;
+                    textMeshes[i].Spacing = fontSpacing;
                 }
             }
         }
