@@ -165,11 +165,11 @@ public class InventoryMaster : MonoBehaviour {
     return returnString;
   }
 
-  public static void StringToInventory (string listOfObjects) {
+  public static void StringToInventory (string inventoryString) {
     // A string of length 0 or 1 is treated as an empty save.
-    if (listOfObjects.Length > 1) {
-      Debug.Log ("Inventory list on save:" + listOfObjects);
-      foreach (string s in listOfObjects.Split(',')) {
+    if (inventoryString.Length > 1) {
+      Debug.Log ("Inventory list on save:" + inventoryString);
+      foreach (string s in inventoryString.Split(',')) {
         // Skips the empty entry produced by the trailing comma.
         if (s.Length > 0) {
           GameObject item = GameObject.Find (s);
