@@ -887,35 +887,35 @@ public class TitleMenuControls : MonoBehaviour
 
                             resolutionIndex++;
                         }
-                        foreach (TitleMenuControls.TitleMenuItem resolutionItemAux in menuItems)
+                        foreach (TitleMenuControls.TitleMenuItem optionItemAux in menuItems)
                         {
-                            if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_VOLUME)
+                            if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_VOLUME)
                             {
-                                string bar = ""; for (int i = 0; i < GameMaster.gameVolume.gameMasterVolume; i++) { bar += "l"; } resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = bar;
+                                string bar = ""; for (int i = 0; i < GameMaster.gameVolume.gameMasterVolume; i++) { bar += "l"; } optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = bar;
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_BRIGHTNESS)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_BRIGHTNESS)
                             {
                                 // This bar is built from the master volume, the same way the
                                 // volume bar is.
-                                string bar = ""; for (int i = 0; i < GameMaster.gameVolume.gameMasterVolume; i++) { bar += "l";} resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = bar;
+                                string bar = ""; for (int i = 0; i < GameMaster.gameVolume.gameMasterVolume; i++) { bar += "l";} optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = bar;
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_SHADOWS)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_SHADOWS)
                             {                                
                                 if (QualitySettings.shadowDistance == 0)
                                 {
-                                    resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
+                                    optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
                                 }
-                                else resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
+                                else optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_VIBRATE)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_VIBRATE)
                             {                                
                                 if (InputMaster.vibrateIsOn == false)
                                 {
-                                    resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
+                                    optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
                                 }
-                                else resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
+                                else optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_FONT)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_FONT)
                             {                                
                                 
                                 // With no stored font preference, the label keeps whatever text it
@@ -924,20 +924,20 @@ public class TitleMenuControls : MonoBehaviour
                                 {
                                     if (PlayerPrefs.GetInt("font", 0) == 0)
                                     {
-                                        resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
+                                        optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string;
                                     }
-                                    else resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
+                                    else optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;
                                 }
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_RESOLUTION)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_RESOLUTION)
                             {
                                 // The label shows the running resolution, which the search above
                                 // matched to resolutionIndex.
-                                resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = string.Concat(Screen.currentResolution.width.ToString(), "x", Screen.currentResolution.height.ToString());                                
+                                optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = string.Concat(Screen.currentResolution.width.ToString(), "x", Screen.currentResolution.height.ToString());                                
                             }
-                            else if (resolutionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_LANGUAGE)
+                            else if (optionItemAux.implementation == TitleMenuControls.TitleMenuItem.Implementation.OPTIONS_LANGUAGE)
                             {
-                                resolutionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_languageValue"] as string;                                
+                                optionItemAux.pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_languageValue"] as string;                                
                             }
                         }
                     }
