@@ -296,7 +296,7 @@ public class TitleMenuControls : MonoBehaviour
         Debug.Log(PlayerPrefs.GetInt("Language"));
         // Language 2 forces font preference 0. The font item's right action refuses to turn the
         // font on while this language is set, so the two stay consistent.
-        if (PlayerPrefs.GetInt("Language") == 2)
+        if (PlayerPrefs.GetInt("Language") == (int)TextDisplay.Language.RUSSIAN)
         {
             PlayerPrefs.SetInt("font", 0);
         }
@@ -607,7 +607,7 @@ public class TitleMenuControls : MonoBehaviour
                 case Implementation.OPTIONS_FONT:
                 // Turning the font off is always allowed.
                 ActionLeft = delegate { PlayerPrefs.SetInt("font", 0); ChangeFont(); pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_off"] as string; };
-                ActionRight = delegate { if (!(PlayerPrefs.GetInt("Language") == 2)) {PlayerPrefs.SetInt("font", 1); ChangeFont(); pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;}; };
+                ActionRight = delegate { if (!(PlayerPrefs.GetInt("Language") == (int)TextDisplay.Language.RUSSIAN)) {PlayerPrefs.SetInt("font", 1); ChangeFont(); pairObject.GetComponent<tk2dTextMesh>().text = GameMaster.textDisplay.textDictionary["m_on"] as string;}; };
                 ActionReturn = delegate {};
                 break;
                 
