@@ -78,7 +78,7 @@ public class DemoRuins : DemoTemplate
 		{
 			AudioSource.PlayClipAtPoint(spikesSound[Random.Range(0, spikesSound.Length)], spikesRoot);
 		}
-		if ((bool)particles)
+		if (particles)
 		{
 			// The integer Range excludes its max, so particlesBurstMax itself is never emitted.
 			particles.Emit(Random.Range(particlesBurstMin, particlesBurstMax));
@@ -98,9 +98,9 @@ public class DemoRuins : DemoTemplate
 			newSpikes.transform.position = new Vector3(spikesRoot.x, spikesRoot.y + progress * 2f, spikesRoot.z);
 			yield return null;
 		}
-		character.SetBool("Hurt", value: true);
+		character.SetBool("Hurt", true);
 		yield return new WaitForSeconds(hurtDuration);
-		character.SetBool("Hurt", value: false);
+		character.SetBool("Hurt", false);
 		// Walking resumes here, but running stays true through the cooldown, so clicks are ignored
 		// until it ends.
 		actualWalkSpeed = walkSpeed;
