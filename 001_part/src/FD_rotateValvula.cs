@@ -7,7 +7,7 @@ public class FD_rotateValvula : Activable
     /// </summary>
     public override void Activate()
     {
-        base.GetComponent<Animation>().Play("rotateValvula");
+        GetComponent<Animation>().Play("rotateValvula");
     }
 
 }

@@ -14,9 +14,9 @@ public class InventoryTutorialCheck : MonoBehaviour
 	{
 		if (InputMaster.DownKeyInventory && isOnRange)
 		{
-			UnityEngine.Object.Destroy(invisWall);
+			Destroy(invisWall);
 			// The checker destroys itself too, so the wall removal happens only once.
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
