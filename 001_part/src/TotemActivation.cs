@@ -18,7 +18,7 @@ public class TotemActivation : Activable
     IEnumerator BreakTotem()
     {
         // Changed texture
-        foreach (Renderer renderer in transform.transform.GetComponentsInChildren<Renderer>())
+        foreach (Renderer renderer in transform.GetComponentsInChildren<Renderer>())
         {
             // Renderer.material makes a per-renderer instance, so shared materials on other totems
             // keep their texture.
