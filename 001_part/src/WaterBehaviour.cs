@@ -13,8 +13,7 @@ public class WaterBehaviour : MonoBehaviour
     {
         root = transform.position;
         // The integer overload excludes the max, so this yields 0 or 1, which is an even chance.
-        float randomNumber = Random.Range(0, 2);
-        isCounterClockwise = randomNumber == 1;
+        isCounterClockwise = Random.Range(0, 2) == 1;
         // Random.value is in [0,1], so the modulo gives a radius of 0.025 to 0.1, and speed below
         // gives 0.1 to 0.2 cycles per second.
         magnitudeX = Random.value % 0.075f + 0.025f;
