@@ -294,12 +294,8 @@ internal class JoystickInputManager : PlatformInputManager
             while (taskQueue.Count > 0) {
                 var input = taskQueue.Dequeue();
                 for (int i = 0; i < joystickCount; i++) {
-                    // ElementIndex, RawValue and SubIndex hold the stick index, element index and
-                    // raw value, in the order OnElementValueChanged passes them to
-                    // QueuedInput.Create. Reordering the fields in either place sends values to
-                    // the wrong stick.
                     if (joysticks[i].platformJoystick == input.platformController) {
-                        joysticks[i].SetStickAxis((StickElement)input.ElementType, input.ElementIndex, input.RawValue, input.SubIndex, input.Timestamp);
+                        joysticks[i].SetStickAxis((StickElement)input.ElementType, input.StickIndex, input.ElementIndex, input.Value, input.Timestamp);
                         break;
                     }
                 }
@@ -2204,9 +2200,9 @@ internal class JoystickInputManager : PlatformInputManager
         public IJoystick platformController;
 
         public int ElementType;
+        public int StickIndex;
         public int ElementIndex;
-        public int RawValue;
-        public int SubIndex;
+        public int Value;
 
         public double Timestamp;
 
@@ -2228,13 +2224,13 @@ internal class JoystickInputManager : PlatformInputManager
 
         #region Public Functions
 
-        public static QueuedInput Create (IJoystick controller, int elementType, int elementIndex, int rawValue, int subIndex, double timestamp) {
+        public static QueuedInput Create (IJoystick controller, int elementType, int stickIndex, int elementIndex, int value, double timestamp) {
             QueuedInput input = pool.Get();
             input.platformController = controller;
             input.ElementType = elementType;
+            input.StickIndex = stickIndex;
             input.ElementIndex = elementIndex;
-            input.RawValue = rawValue;
-            input.SubIndex = subIndex;
+            input.Value = value;
             input.Timestamp = timestamp;
             return input;
         }
