@@ -349,8 +349,7 @@ internal class JoystickInputManager : PlatformInputManager
             registry.AddRecord(joystick);
         }
 
-        // The final order is by inputManagerId, despite the comparer's name.
-        currentJoysticks.Sort(Joystick.CompareByRewiredId);
+        currentJoysticks.Sort(Joystick.CompareByInputManagerId);
     }
 
     private void ClearInputManagerId(List<Joystick> list, int skipIndex, int inputManagerId) {
@@ -1769,7 +1768,7 @@ internal class JoystickInputManager : PlatformInputManager
         /// <summary>
         /// Orders by inputManagerId.
         /// </summary>
-        public static int CompareByRewiredId(Joystick a, Joystick b) {
+        public static int CompareByInputManagerId(Joystick a, Joystick b) {
             if (a._inputManagerId < b._inputManagerId) return -1;
             else if (a._inputManagerId > b._inputManagerId) return 1;
             else return 0;
