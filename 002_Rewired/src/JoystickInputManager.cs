@@ -124,7 +124,7 @@ internal class JoystickInputManager : PlatformInputManager
         for (int i = 0; i < joystickCount; i++) {
             var joy = joysticks[i];
             if (joy == null) continue;
-            joy.SetUpdateLoop2(currentUpdateLoop);
+            joy.SetUpdateLoop(currentUpdateLoop);
         }
 
         ProcessQueuedInput();
@@ -918,7 +918,7 @@ internal class JoystickInputManager : PlatformInputManager
             hasInput = other.hasInput;
         }
 
-        public void SetUpdateLoop2(UpdateLoopType updateLoop) {
+        public void SetUpdateLoop(UpdateLoopType updateLoop) {
             if (!IsAvailable)
                 return;
             for (int i = 0; i < hardwareButtonCount; i++) {
@@ -1749,18 +1749,18 @@ internal class JoystickInputManager : PlatformInputManager
         }
 
         ~Joystick () {
-            Dispose2(false);
+            Dispose(false);
         }
 
         public void Dispose () {
-            Dispose2(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 
         /// <summary>
         /// Disposal only marks the joystick unavailable. It does not release the native device.
         /// </summary>
-        protected virtual void Dispose2 (bool disposing) {
+        protected virtual void Dispose (bool disposing) {
             if (disposed) return;
             disposed = true;
         }
