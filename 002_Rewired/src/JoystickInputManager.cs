@@ -456,18 +456,18 @@ internal class JoystickInputManager : PlatformInputManager
             var record = FindAvailableRecord(joystick, list, matchMode);
             if (record == null) continue;
 
-            int id = record.inputManagerId2;
+            int id = record.inputManagerId;
             if (id < 0) continue;
 
             // If a record's stored id is now held by another joystick, the record is moved to the
             // next free id so that it stays in sync with the joystick.
             if (!IsInputManagerIdFree(list, id)) {
                 id = GetNextFreeInputManagerId(list);
-                record.inputManagerId2 = id;
+                record.inputManagerId = id;
             }
 
             joystick.inputManagerId = id;
-            joystick.rewiredId = record.rewiredId2;
+            joystick.rewiredId = record.rewiredId;
             registry.Register(joystick);
         }
     }
@@ -480,9 +480,9 @@ internal class JoystickInputManager : PlatformInputManager
     private JoystickRegistry.JoystickRecord FindAvailableRecord(Joystick joystick, List<Joystick> list, JoystickRegistry.MatchMode matchMode) {
         var records = registry.records;
         for (int i = 0; i < records.Count; ++i) {
-            if (records[i].inputManagerId2 >= 0
+            if (records[i].inputManagerId >= 0
                 && records[i].MatchesJoystick(joystick, matchMode, false)
-                && !ContainsRewiredId(list, records[i].rewiredId2))
+                && !ContainsRewiredId(list, records[i].rewiredId))
             {
                 return records[i];
             }
@@ -2000,8 +2000,8 @@ internal class JoystickInputManager : PlatformInputManager
             for (int i = 0; i < count; ++i) {
                 if (!records[i].MatchesJoystick(joystick, MatchMode.Exact, true)) continue;
 
-                records[i].rewiredId2 = joystick.rewiredId;
-                records[i].inputManagerId2 = joystick.inputManagerId;
+                records[i].rewiredId = joystick.rewiredId;
+                records[i].inputManagerId = joystick.inputManagerId;
                 records[i].stickCount = joystick.stickCount;
                 records[i].axisCount = joystick.hardwareAxisCount;
                 records[i].buttonCount = joystick.hardwareButtonCount;
@@ -2022,8 +2022,8 @@ internal class JoystickInputManager : PlatformInputManager
 
         public void AddRecord(Joystick joystick) {
             JoystickRecord record = new JoystickRecord();
-            record.rewiredId2 = joystick.rewiredId;
-            record.inputManagerId2 = joystick.inputManagerId;
+            record.rewiredId = joystick.rewiredId;
+            record.inputManagerId = joystick.inputManagerId;
             record.stickCount = joystick.stickCount;
             record.axisCount = joystick.hardwareAxisCount;
             record.buttonCount = joystick.hardwareButtonCount;
@@ -2067,7 +2067,7 @@ internal class JoystickInputManager : PlatformInputManager
         private void RemoveDuplicates(int rewiredId, int keepIndex) {
             for (int i = records.Count - 1; i >= 0; --i) {
                 if (i == keepIndex) continue;
-                if (records[i].rewiredId2 != rewiredId) continue;
+                if (records[i].rewiredId != rewiredId) continue;
                 records.RemoveAt(i);
             }
         }
@@ -2080,8 +2080,8 @@ internal class JoystickInputManager : PlatformInputManager
         {
             #region Public Variables
 
-            public int rewiredId2;
-            public int inputManagerId2;
+            public int rewiredId;
+            public int inputManagerId;
             public int stickCount;
 
             public int axisCount;
@@ -2110,7 +2110,7 @@ internal class JoystickInputManager : PlatformInputManager
             /// identical model with another serial can take the id.
             /// </summary>
             public bool MatchesJoystick(Joystick joystick, MatchMode matchMode, bool idOnly) {
-                if (joystick.rewiredId == rewiredId2) {
+                if (joystick.rewiredId == rewiredId) {
                     return true;
                 }
                 if (idOnly) return false;
