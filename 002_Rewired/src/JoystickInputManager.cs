@@ -13,7 +13,7 @@ internal class JoystickInputManager : PlatformInputManager
 
     public const bool AllowDuplicateIds = true;
 
-    private const InputSource NativeInputSource = (InputSource)3;
+    private const InputSource NativeInputSource = InputSource.OSX;
 
     #endregion
 
@@ -623,18 +623,18 @@ internal class JoystickInputManager : PlatformInputManager
 
         private const float ValueChangeThreshold = 0.01f;
 
-        private const Rewired.InputPlatform OsxPlatform = (Rewired.InputPlatform)7;
+        private const Rewired.InputPlatform OsxPlatform = Rewired.InputPlatform.OSX;
         private const Rewired.InputPlatform InternalDriverPlatform = (Rewired.InputPlatform)34;
 
         private const ControlDeviceType JoystickDeviceType = (ControlDeviceType)2;
 
-        private const Rewired.Platforms.OSXAxis OsxAxisNone = (Rewired.Platforms.OSXAxis)0;
-        private const Rewired.Platforms.OSXAxis OsxAxisX = (Rewired.Platforms.OSXAxis)1;
-        private const Rewired.Platforms.OSXAxis OsxAxisY = (Rewired.Platforms.OSXAxis)2;
-        private const Rewired.Platforms.OSXAxis OsxAxisOther = (Rewired.Platforms.OSXAxis)3;
+        private const Rewired.Platforms.OSXAxis OsxAxisNone = Rewired.Platforms.OSXAxis.None;
+        private const Rewired.Platforms.OSXAxis OsxAxisX = Rewired.Platforms.OSXAxis.X;
+        private const Rewired.Platforms.OSXAxis OsxAxisY = Rewired.Platforms.OSXAxis.Y;
+        private const Rewired.Platforms.OSXAxis OsxAxisOther = Rewired.Platforms.OSXAxis.Other;
 
-        private const Rewired.Data.Mapping.AxisDirection AxisDirectionVertical = (Rewired.Data.Mapping.AxisDirection)0;
-        private const Rewired.Data.Mapping.AxisDirection AxisDirectionHorizontal = (Rewired.Data.Mapping.AxisDirection)1;
+        private const Rewired.Data.Mapping.AxisDirection AxisDirectionVertical = Rewired.Data.Mapping.AxisDirection.Vertical;
+        private const Rewired.Data.Mapping.AxisDirection AxisDirectionHorizontal = Rewired.Data.Mapping.AxisDirection.Horizontal;
 
         private const int CustomSourceButton = 0;
         private const int CustomSourceAxis = 1;
