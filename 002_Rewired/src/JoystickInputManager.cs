@@ -876,7 +876,7 @@ internal class JoystickInputManager : PlatformInputManager
                         throw new Exception("Stick " + stickIndex + " has no Y-Axis but a value was assigned to it!");
                     stick.YAxisSample = new TimedValue(value, timestamp);
                     return;
-                case StickElement.ZAxis:
+                case StickElement.OtherAxis:
                     stick.SetAxis(elementIndex, value, timestamp);
                     return;
                 case StickElement.Hat:
@@ -1217,7 +1217,7 @@ internal class JoystickInputManager : PlatformInputManager
                 case OsxAxisY:
                     return ConvertAxisValue(stick.YAxisSample.Value);
                 case OsxAxisOther:
-                    if (otherAxis < 0 || otherAxis >= stick.xAxisCount)
+                    if (otherAxis < 0 || otherAxis >= stick.otherAxisCount)
                         return 0f;
                     // Only the first 14 extra axes of a stick are read.
                     if (otherAxis >= 14)
@@ -1460,7 +1460,7 @@ internal class JoystickInputManager : PlatformInputManager
                         stick.YAxisSample = new TimedValue(centerValue, time);
                         break;
                     case OsxAxisOther:
-                        if (element.sourceOtherAxis >= 0 && element.sourceOtherAxis < stick.xAxisCount)
+                        if (element.sourceOtherAxis >= 0 && element.sourceOtherAxis < stick.otherAxisCount)
                             stick.axisSamples[element.sourceOtherAxis] = new TimedValue(centerValue, time);
                         break;
                 }
@@ -1788,7 +1788,7 @@ internal class JoystickInputManager : PlatformInputManager
         {
             public readonly bool HasXAxis;
             public readonly bool HasYAxis;
-            public readonly int xAxisCount;
+            public readonly int otherAxisCount;
             public readonly int hatCount;
             public TimedValue XAxisSample;
             public TimedValue YAxisSample;
@@ -1802,10 +1802,10 @@ internal class JoystickInputManager : PlatformInputManager
             public StickState(HidStick stick) {
                 HasXAxis = stick.XAxis != null;
                 HasYAxis = stick.YAxis != null;
-                xAxisCount = stick.OtherAxisCount;
+                otherAxisCount = stick.OtherAxisCount;
                 hatCount = stick.PovCount;
-                if (xAxisCount > 0) {
-                    axisSamples = new TimedValue[xAxisCount];
+                if (otherAxisCount > 0) {
+                    axisSamples = new TimedValue[otherAxisCount];
                 }
                 if (hatCount > 0) {
                     hatSamples = new HatValue[hatCount];
@@ -1816,7 +1816,7 @@ internal class JoystickInputManager : PlatformInputManager
             }
 
             public void SetAxis(int index, int value, double timestamp) {
-                if (index < 0 || index >= xAxisCount)
+                if (index < 0 || index >= otherAxisCount)
                     throw new ArgumentOutOfRangeException("index");
                 axisSamples[index].Value = value;
                 axisSamples[index].Timestamp = timestamp;
@@ -2246,7 +2246,7 @@ internal class JoystickInputManager : PlatformInputManager
     {
         XAxis = 0,
         YAxis = 1,
-        ZAxis = 2,
+        OtherAxis = 2,
         Hat = 3,
         Button = 4
     }
