@@ -231,11 +231,11 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
     }
 
     private enum ElementKind {
-        Unknown,
-        Axis,
-        Button,
+        XAxis,
+        YAxis,
+        OtherAxis,
         Hat,
-        Other
+        Button
     }
 
     private class DeviceSnapshot
@@ -392,9 +392,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         }
 
         /// <summary>
-        /// The kind names do not match the fields they write. Unknown sets AxisX, Axis sets AxisY,
-        /// Button sets an "other" axis, Hat sets a hat, and Other sets a button. Any kind outside
-        /// these throws.
+        /// Any kind outside ElementKind throws.
         /// </summary>
         public void ApplyElementValue(ElementKind kind, int stickIndex, int elementIndex, int value)
         {
@@ -405,12 +403,12 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
                 throw new ArgumentOutOfRangeException("stickIndex");
             }
             StickState stick = Sticks[stickIndex];
-            if(kind == ElementKind.Other)
+            if(kind == ElementKind.Button)
             {
                 SetButtonValue(elementIndex, value);
                 return;
             }
-            if (kind == ElementKind.Unknown)
+            if (kind == ElementKind.XAxis)
             {
                 if (!stick.HasXAxis)
                 {
@@ -419,7 +417,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
                 stick.AxisX = value;
                 return;
             }
-            if (kind == ElementKind.Axis)
+            if (kind == ElementKind.YAxis)
             {
                 if (!stick.HasYAxis)
                 {
@@ -428,7 +426,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
                 stick.AxisY = value;
                 return;
             }
-            if (kind == ElementKind.Button)
+            if (kind == ElementKind.OtherAxis)
             {
                 stick.SetAxisValue(elementIndex, value);
                 return;
