@@ -47,29 +47,29 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         }
 
         // A null list means no scan has run yet, and it counts as zero devices.
-        int num = ((this.devices == null) ? 0 : this.devices.Count);
+        int deviceCount = ((this.devices == null) ? 0 : this.devices.Count);
 
-        if (num == 0) {
+        if (deviceCount == 0) {
             return;
         }
 
         // The selection wraps around: below 0 it goes to the last device, and past the end it goes
         // back to the first.
         if (this.selectedIndex < 0) {
-            this.selectedIndex = num - 1;
-        } else if (this.selectedIndex >= num) {
+            this.selectedIndex = deviceCount - 1;
+        } else if (this.selectedIndex >= deviceCount) {
             this.selectedIndex = 0;
         }
 
-        if (num > 0) {
-            outputText = string.Concat(outputText, num, " connected devices:\n");
+        if (deviceCount > 0) {
+            outputText = string.Concat(outputText, deviceCount, " connected devices:\n");
         }
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < deviceCount; i++) {
             outputText = outputText + this.devices[i].Joystick.ProductName + "\n";
         }
         outputText += "\n";
 
-        // The index was wrapped into 0..num-1 just above, so this lookup stays in range.
+        // The index was wrapped into 0..deviceCount-1 just above, so this lookup stays in range.
         DeviceSnapshot current = this.devices[this.selectedIndex];
         outputText = this.outputText + 
                     "Current OSX device " + selectedIndex + ": " + current.Joystick.ProductName + "\n";
@@ -95,11 +95,11 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
             for (int j = 0; j < current.StickCount; j++) {
                 DeviceSnapshot.StickState stick = current.Sticks[j];
                 string prefix = "Stick " + j;
-                string prefix2 = prefix + " Axis ";
-                AddLine(prefix2 + "X:", stick.AxisX);
-                AddLine(prefix2 + "Y:", stick.AxisY);
+                string axisPrefix = prefix + " Axis ";
+                AddLine(axisPrefix + "X:", stick.AxisX);
+                AddLine(axisPrefix + "Y:", stick.AxisY);
                 for (int l = 0; l < stick.AxisCount; l++) {
-                    AddLine(prefix2 + "Other " + l, stick.AxisValues[l]);
+                    AddLine(axisPrefix + "Other " + l, stick.AxisValues[l]);
                 }
                 string hatPrefix = prefix + " Hat ";
                 for (int k = 0; k < stick.HatCount; k++) {
