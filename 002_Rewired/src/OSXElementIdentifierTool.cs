@@ -108,8 +108,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
             }
         } else if (current.Joystick.Group == ElementGroup.Driver) {
             for (int m = 0; m < current.Joystick.AxisCount; m++) {
-                string prefix3 = " Axis " + m + ":";
-                AddLine(prefix3, ((JoystickDriver)current.Joystick).GetAxisValue(m) + " (" + ((JoystickDriver)current.Joystick).GetAxisValueRaw(m) + ")");
+                AddLine(" Axis " + m + ":", ((JoystickDriver)current.Joystick).GetAxisValue(m) + " (" + ((JoystickDriver)current.Joystick).GetAxisValueRaw(m) + ")");
             }
             for (int n = 0; n < current.Joystick.PovCount; n++) {
                 AddLine(" Hat " + n + ":", ((JoystickDriver)current.Joystick).GetHatValue(n));
@@ -128,8 +127,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
                     pressedButtons += k + ": " + pressure.ToString("f2");
                 }
             } else {
-                bool pressed = current.Buttons[k].IsPressed;
-                if (pressed) {
+                if (current.Buttons[k].IsPressed) {
                     if (pressedButtons != "") pressedButtons += ", ";
                     pressedButtons += k;
                 }
@@ -327,7 +325,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
                             IsPressed = false;
                             return;
                         }
-                        Pressure = MathTools.Clamp((float)value/65536f, 0, 1);
+                        Pressure = MathTools.Clamp(value/65536f, 0, 1);
                         IsPressed = true;
                         return;
                     }
