@@ -23,21 +23,20 @@ internal class HidUsageMapper
   /// IsValidUsage, and the two sets do not overlap on any page. For example, page 1 usage 48 (X) is
   /// true here and false in IsValidUsage.
   /// </summary>
-  public static bool IsAxisUsage(ushort a, ushort b)
+  public static bool IsAxisUsage(ushort usagePage, ushort usage)
   {
-    ushort num = a;
-    switch (num)
+    switch (usagePage)
     {
       case 1:
-        return HidUsageMapper.GenericDesktop.IsAxis(b);
+        return HidUsageMapper.GenericDesktop.IsAxis(usage);
       case 2:
-        return HidUsageMapper.SimulationControls.IsSimulationAxis(b);
+        return HidUsageMapper.SimulationControls.IsSimulationAxis(usage);
       case 5:
-        return HidUsageMapper.GameControls.IsPadUsage(b);
+        return HidUsageMapper.GameControls.IsPadUsage(usage);
       // Always false, because IsConsumerAxis returns false for every usage. Consumer-page controls
       // therefore only ever surface as buttons.
       case 12:
-        return HidUsageMapper.ConsumerControls.IsConsumerAxis(b);
+        return HidUsageMapper.ConsumerControls.IsConsumerAxis(usage);
       default:
         return false;
     }
@@ -47,50 +46,49 @@ internal class HidUsageMapper
   /// Despite the name, this is the button-style check. A usage that is true in IsAxisUsage is false
   /// here on every page.
   /// </summary>
-  public static bool IsValidUsage(ushort a, ushort b)
+  public static bool IsValidUsage(ushort usagePage, ushort usage)
   {
-    ushort num = a;
-    switch (num)
+    switch (usagePage)
     {
       case 1:
-        return HidUsageMapper.GenericDesktop.IsButton(b);
+        return HidUsageMapper.GenericDesktop.IsButton(usage);
       case 2:
-        return HidUsageMapper.SimulationControls.IsSimulationControl(b);
+        return HidUsageMapper.SimulationControls.IsSimulationControl(usage);
       case 5:
-        return HidUsageMapper.GameControls.IsGameControlUsage(b);
+        return HidUsageMapper.GameControls.IsGameControlUsage(usage);
       // Every usage on the button page is accepted, because the usage itself is the button index.
       // No range check is made, so 0 and 65535 also return true.
       case 9:
         return true;
       case 12:
-        return HidUsageMapper.ConsumerControls.IsConsumerControl(b);
+        return HidUsageMapper.ConsumerControls.IsConsumerControl(usage);
       default:
         return false;
     }
   }
 
-  public static bool IsAxisPage(ushort a)
+  public static bool IsAxisPage(ushort usagePage)
   {
     // This covers pages 1, 2 and 5 only. Page 12 is left out, which matches IsConsumerAxis never
     // returning true.
-    return a == 1 || a == 2 || a == 5;
+    return usagePage == 1 || usagePage == 2 || usagePage == 5;
   }
 
-  public static bool IsSupportedPage(ushort a)
+  public static bool IsSupportedPage(ushort usagePage)
   {
     // Exactly pages 1, 9, 12, 2 and 5 pass, the pages that IsAxisPage and the usage checks
     // handle. Any other value returns false.
-    if (a != 1 && a != 9 && a != 12 && a != 2 && a != 5)
+    if (usagePage != 1 && usagePage != 9 && usagePage != 12 && usagePage != 2 && usagePage != 5)
       return false;
     return true;
   }
 
-  public static bool IsHatSwitch(ushort a, ushort b)
+  public static bool IsHatSwitch(ushort usagePage, ushort usage)
   {
     // A hat switch only counts on page 1. Usage 57 on any other page is not treated as a hat.
     // IsAxis stops at 56 and IsButton skips 57, so the hat never also shows up as an axis or a
     // button.
-    return a == 1 && b == 57;
+    return usagePage == 1 && usage == 57;
   }
 
 [CustomObfuscation(rename = false)]
@@ -103,8 +101,7 @@ internal class HidUsageMapper
     /// </summary>
     public static bool IsJoystick(ushort usage)
     {
-      ushort num = usage;
-      return num == 4 || num == 5 || num == 8;
+      return usage == 4 || usage == 5 || usage == 8;
     }
 
     public static bool IsAxis(ushort usage)
@@ -207,22 +204,22 @@ internal class HidUsageMapper
 
   public static class SimulationControls
   {
-    public static bool IsSimulationAxis(ushort a)
+    public static bool IsSimulationAxis(ushort usage)
     {
       // The simulation axes are 176–178, 181, 182, 184–187, 191 and 195–208. This set does not
       // overlap the control set in IsSimulationControl. For example, 185 (LandingGear) is an axis
       // here and false there.
-      if (a >= 176 && a <= 178 || a == 181 || a == 182 || a >= 184 && a <= 187 || a == 191 || a >= 195 && a <= 208)
+      if (usage >= 176 && usage <= 178 || usage == 181 || usage == 182 || usage >= 184 && usage <= 187 || usage == 191 || usage >= 195 && usage <= 208)
         return true;
       return false;
     }
 
-    public static bool IsSimulationControl(ushort a)
+    public static bool IsSimulationControl(ushort usage)
     {
       // The outer 179–194 bound is checked first, and the listed codes below it all fall within
       // it. The accepted codes are 179, 180, 183, 188–190 and 192–194. Together with
       // IsSimulationAxis, every code from 176 to 208 lands in exactly one of the two sets.
-      if (a >= 179 && a <= 194 && (a == 179 || a == 180 || a == 183 || a >= 188 && a <= 190 || a >= 192 && a <= 194))
+      if (usage >= 179 && usage <= 194 && (usage == 179 || usage == 180 || usage == 183 || usage >= 188 && usage <= 190 || usage >= 192 && usage <= 194))
         return true;
       return false;
     }
@@ -274,18 +271,18 @@ internal class HidUsageMapper
     /// <summary>
     /// Returns false for every usage, so no consumer control is read as an axis.
     /// </summary>
-    public static bool IsConsumerAxis(ushort a)
+    public static bool IsConsumerAxis(ushort usage)
     {
       return false;
     }
 
-    public static bool IsConsumerControl(ushort a)
+    public static bool IsConsumerControl(ushort usage)
     {
       // Only the codes listed here count, and the enum below is not consulted. Several enum values
       // fall outside the list and return false, for example 128 (ChannelIncrement), 134 (Once),
       // 186 (Exit), 241 (Copy) and 352–362. The largest accepted code is 572, so 65535 returns
       // false.
-      switch (a)
+      switch (usage)
       {
         case 32:
         case 33:
@@ -735,9 +732,9 @@ internal class HidUsageMapper
     /// Usages 33–41 are the game-control axes. They sit directly below the control range 42–54 in
     /// IsGameControlUsage, and the two ranges do not overlap.
     /// </summary>
-    public static bool IsPadUsage(ushort a)
+    public static bool IsPadUsage(ushort usage)
     {
-      switch (a)
+      switch (usage)
       {
         // Codes 1–3, 32, 55 and 57 exist in the enum but appear in neither game-control check, so
         // they are neither an axis nor a control.
@@ -760,10 +757,9 @@ internal class HidUsageMapper
     /// Usages 42–54 are accepted as controls. Anything from 55 upward, including 65535, returns
     /// false.
     /// </summary>
-    public static bool IsGameControlUsage(ushort a)
+    public static bool IsGameControlUsage(ushort usage)
     {
-      ushort num = a;
-      switch (num)
+      switch (usage)
       {
         case 42:
         case 43:
