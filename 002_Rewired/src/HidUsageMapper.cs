@@ -8,10 +8,6 @@ using System;
 /// </summary>
 internal class HidUsageMapper
 {
-  /// <summary>
-  /// The methods below switch on the literal numbers, not on these constants. Changing a constant
-  /// here does not change which page any method handles.
-  /// </summary>
   public const ushort PageGenericDesktop = 1;
   public const ushort PageSimulation = 2;
   public const ushort PageGameControls = 5;
@@ -27,15 +23,15 @@ internal class HidUsageMapper
   {
     switch (usagePage)
     {
-      case 1:
+      case PageGenericDesktop:
         return HidUsageMapper.GenericDesktop.IsAxis(usage);
-      case 2:
+      case PageSimulation:
         return HidUsageMapper.SimulationControls.IsSimulationAxis(usage);
-      case 5:
+      case PageGameControls:
         return HidUsageMapper.GameControls.IsPadUsage(usage);
       // Always false, because IsConsumerAxis returns false for every usage. Consumer-page controls
       // therefore only ever surface as buttons.
-      case 12:
+      case PageConsumer:
         return HidUsageMapper.ConsumerControls.IsConsumerAxis(usage);
       default:
         return false;
@@ -50,17 +46,17 @@ internal class HidUsageMapper
   {
     switch (usagePage)
     {
-      case 1:
+      case PageGenericDesktop:
         return HidUsageMapper.GenericDesktop.IsButton(usage);
-      case 2:
+      case PageSimulation:
         return HidUsageMapper.SimulationControls.IsSimulationControl(usage);
-      case 5:
+      case PageGameControls:
         return HidUsageMapper.GameControls.IsGameControlUsage(usage);
       // Every usage on the button page is accepted, because the usage itself is the button index.
       // No range check is made, so 0 and 65535 also return true.
-      case 9:
+      case PageButton:
         return true;
-      case 12:
+      case PageConsumer:
         return HidUsageMapper.ConsumerControls.IsConsumerControl(usage);
       default:
         return false;
@@ -71,14 +67,14 @@ internal class HidUsageMapper
   {
     // This covers pages 1, 2 and 5 only. Page 12 is left out, which matches IsConsumerAxis never
     // returning true.
-    return usagePage == 1 || usagePage == 2 || usagePage == 5;
+    return usagePage == PageGenericDesktop || usagePage == PageSimulation || usagePage == PageGameControls;
   }
 
   public static bool IsSupportedPage(ushort usagePage)
   {
     // Exactly pages 1, 9, 12, 2 and 5 pass, the pages that IsAxisPage and the usage checks
     // handle. Any other value returns false.
-    if (usagePage != 1 && usagePage != 9 && usagePage != 12 && usagePage != 2 && usagePage != 5)
+    if (usagePage != PageGenericDesktop && usagePage != PageButton && usagePage != PageConsumer && usagePage != PageSimulation && usagePage != PageGameControls)
       return false;
     return true;
   }
@@ -88,7 +84,7 @@ internal class HidUsageMapper
     // A hat switch only counts on page 1. Usage 57 on any other page is not treated as a hat.
     // IsAxis stops at 56 and IsButton skips 57, so the hat never also shows up as an axis or a
     // button.
-    return usagePage == 1 && usage == 57;
+    return usagePage == PageGenericDesktop && usage == 57;
   }
 
 [CustomObfuscation(rename = false)]
