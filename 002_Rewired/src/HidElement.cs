@@ -195,21 +195,21 @@ internal sealed class HidElement {
         return result;
     }
 
-    private bool IsAxisOrValidUsage(ushort usagePage, ushort usage, out bool isVendor) {
-        isVendor = false;
+    private bool IsAxisOrValidUsage(ushort usagePage, ushort usage, out bool isSentinel) {
+        isSentinel = false;
         if (HidUsageMapper.IsAxisUsage(usagePage, usage))
             return true;
-        return CheckValidUsage(usagePage, usage, out isVendor);
+        return CheckValidUsage(usagePage, usage, out isSentinel);
     }
 
-    private bool CheckValidUsage(ushort usagePage, ushort usage, out bool isVendor) {
-        isVendor = false;
+    private bool CheckValidUsage(ushort usagePage, ushort usage, out bool isSentinel) {
+        isSentinel = false;
         // Single-bit elements, such as buttons, never count as valid here, so they are never
         // normalized.
         if (_reportSize <= 1)
             return false;
-        isVendor = HidUsageMapper.IsValidUsage(Usage.UsagePage, Usage.UsageId);
-        return isVendor;
+        isSentinel = HidUsageMapper.IsValidUsage(Usage.UsagePage, Usage.UsageId);
+        return isSentinel;
     }
 
     private void NormalizeRange() {
