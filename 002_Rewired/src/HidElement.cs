@@ -116,8 +116,7 @@ internal sealed class HidElement {
         uint usage = CollectionTools.GetDictionaryValueSafe<uint>(_properties, "Usage");
         _usage = new HidUsage((ushort)usagePage, (ushort)usage);
         if (properties.ContainsKey(ElementRefPtrKey)) {
-            IntPtr ptr = (IntPtr)properties[ElementRefPtrKey];
-            _elementRef = ptr;
+            _elementRef = (IntPtr)properties[ElementRefPtrKey];
         }
         if (_properties.ContainsKey("Elements")) {
             var childArray = (List<object>)_properties["Elements"];
@@ -145,12 +144,10 @@ internal sealed class HidElement {
 
     public static List<HidElement> BuildChildren(List<object> childArray) {
         List<HidElement> childElements = new List<HidElement>();
-        HidElement childElement;
         int i = 0;
         while (i < childArray.Count) {
             var properties = (Dictionary<string, object>)childArray[i];
-            childElement = new HidElement(properties);
-            childElements.Add(childElement);
+            childElements.Add(new HidElement(properties));
             ++i;
         }
         return childElements;
