@@ -173,11 +173,11 @@ internal sealed class HidElement {
         return value;
     }
 
-    public string DescribeWithIndent(string str, string p) {
-        string result = str + ":\n" + p + "DDHidElement:\n" + p + "usagePage = " + Usage.UsagePage + "\n" + p + "usage = " + Usage.UsageName + "\n" + p + "cookie = " + Cookie + "\n" + p + "name = " + Name + "\n" + p + "hasNullState = " + HasNullState + "\n" + p + "hasPreferredState = " + HasPreferredState + "\n" + p + "isArray = " + IsArray + "\n" + p + "isRelative = " + IsRelative + "\n" + p + "isWrapping = " + IsWrapping + "\n" + p + "maxValue = " + MaxValue + "\n" + p + "minValue = " + MinValue + "\n" + p + "elementRef = " + ElementRef + "\n" + p + "bitSize = " + ReportSize + "\n" + p + "unsignedMax = " + _unsignedMax + "\n";
+    public string DescribeWithIndent(string label, string indent) {
+        string result = label + ":\n" + indent + "DDHidElement:\n" + indent + "usagePage = " + Usage.UsagePage + "\n" + indent + "usage = " + Usage.UsageName + "\n" + indent + "cookie = " + Cookie + "\n" + indent + "name = " + Name + "\n" + indent + "hasNullState = " + HasNullState + "\n" + indent + "hasPreferredState = " + HasPreferredState + "\n" + indent + "isArray = " + IsArray + "\n" + indent + "isRelative = " + IsRelative + "\n" + indent + "isWrapping = " + IsWrapping + "\n" + indent + "maxValue = " + MaxValue + "\n" + indent + "minValue = " + MinValue + "\n" + indent + "elementRef = " + ElementRef + "\n" + indent + "bitSize = " + ReportSize + "\n" + indent + "unsignedMax = " + _unsignedMax + "\n";
         for (int i = 0; i < Children.Count; ++i) {
             // Each nesting level adds four spaces to the prefix, and the child's index labels it.
-            result = result + Children[i].DescribeWithIndent(p + "Child element [" + i + "]", p + "    ");
+            result = result + Children[i].DescribeWithIndent(indent + "Child element [" + i + "]", indent + "    ");
         }
         return result;
     }
