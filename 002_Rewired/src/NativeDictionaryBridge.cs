@@ -53,7 +53,7 @@ internal static class NativeDictionaryBridge
 		{
 			if (allowMissingKeys)
 			{
-				dict.Add(key, (bool)false);
+				dict.Add(key, false);
 			}
 			return;
 		}
