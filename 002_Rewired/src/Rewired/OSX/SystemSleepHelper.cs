@@ -97,14 +97,14 @@ namespace Rewired.OSX
 
         private void UpdateLegacy()
         {
-            Double num = Rewired.Utils.Classes.Utility.Stopwatch.Global.elapsedSeconds;
+            Double now = Rewired.Utils.Classes.Utility.Stopwatch.Global.elapsedSeconds;
             // Pings the system at most once every 30 seconds, and only if input came after the
             // last ping. For example, input at 5 s with the last ping at 0 s sends nothing until
             // 30 s.
-            if (lastInputTime > lastActivityTime && num - lastActivityTime >= 30d)
+            if (lastInputTime > lastActivityTime && now - lastActivityTime >= 30d)
             {
                 UpdateSystemActivity(0);
-                lastActivityTime = num;
+                lastActivityTime = now;
             }
         }
 
