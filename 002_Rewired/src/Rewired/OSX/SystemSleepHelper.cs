@@ -156,7 +156,7 @@ namespace Rewired.OSX
             {
                 assertionActive = false;
                 lastActivityTime = Rewired.Utils.Classes.Utility.Stopwatch.Global.elapsedSeconds;
-                assertionId = 0;
+                assertionId = kIOPMNullAssertionID;
             }
         }
 
