@@ -5,15 +5,15 @@ using System;
 /// value, so Release on one copy does not clear the others.
 /// </summary>
 internal struct HidValue {
-    private IntPtr element;
+    private IntPtr valueRef;
 
     private UInt32 cookie;
 
-    public void SetElement(IntPtr elementRefPtr) {
-        element = elementRefPtr;
+    public void SetElement(IntPtr valueRef) {
+        this.valueRef = valueRef;
         // The cookie is reset first, so a null reference or a failed lookup leaves it 0.
         cookie = 0;
-        if (element == IntPtr.Zero)
+        if (valueRef == IntPtr.Zero)
             return;
         IntPtr ptr = this.ElementRef;
         if (ptr != IntPtr.Zero) {
@@ -24,12 +24,12 @@ internal struct HidValue {
     }
 
     public void Release() {
-        if (element != IntPtr.Zero) {
+        if (valueRef != IntPtr.Zero) {
             try {
-                CoreFoundationNative.CFRelease(element);
+                CoreFoundationNative.CFRelease(valueRef);
             } catch { }
             // Cleared after release so a second call does nothing.
-            element = IntPtr.Zero;
+            valueRef = IntPtr.Zero;
         }
     }
 
@@ -43,7 +43,7 @@ internal struct HidValue {
         get {
             try {
                 // A native failure yields 0, which looks the same as a real zero reading.
-                return (int)IOKitHidApi.IOHIDValueGetIntegerValue(element);
+                return (int)IOKitHidApi.IOHIDValueGetIntegerValue(valueRef);
             } catch {
                 return 0;
             }
@@ -53,7 +53,7 @@ internal struct HidValue {
     public IntPtr ElementRef {
         get {
             try {
-                return IOKitHidApi.IOHIDValueGetElement(element);
+                return IOKitHidApi.IOHIDValueGetElement(valueRef);
             } catch {
                 return IntPtr.Zero;
             }
