@@ -10,7 +10,7 @@ internal sealed class HidAxisItem
 
 	public uint CurrentValue;
 
-	public HidAxisItem(int reportId, ushort usagePage, ushort usage, int dataIndex, int bitSize, int logicalMin, int logicalMax, int physicalMin, int physicalMax, int units, int unitsExp, int flags, bool isValidUsage)
+	public HidAxisItem(int reportId, ushort usagePage, ushort usage, int dataIndex, int bitSize, int logicalMin, int logicalMax, int physicalMin, int physicalMax, int units, int unitsExp, int flags, bool isButtonUsage)
 	{
 		this.bitSize = bitSize;
 		this.logicalMin = logicalMin;

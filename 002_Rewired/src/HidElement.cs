@@ -123,17 +123,17 @@ internal sealed class HidElement {
             _children = HidElement.BuildChildren(childArray);
         } else
             _children = new List<HidElement>();
-        // This must be read before IsAxisOrValidUsage, because CheckValidUsage tests _reportSize.
+        // This must be read before IsAxisOrButtonUsage, because CheckButtonUsage tests _reportSize.
         _reportSize = this.ReportSize;
         // The bound keeps the shift from overflowing int. For example, size 8 gives 256. For size
         // 0 or 32 and up it stays 0, and then AdjustSignedValue adds nothing.
         if (_reportSize > 0 && _reportSize < 32)
             _unsignedMax = 1 << (int)_reportSize;
-        // Only axis usages and usages that pass CheckValidUsage get their range normalized. A
+        // Only axis usages and usages that pass CheckButtonUsage get their range normalized. A
         // sentinel keeps the normalized range but is not flagged as fixed. The flag is set after
         // NormalizeRange, which reads the table's range.
         bool isSentinel;
-        if (IsAxisOrValidUsage((ushort)usagePage, (ushort)usage, out isSentinel)) {
+        if (IsAxisOrButtonUsage((ushort)usagePage, (ushort)usage, out isSentinel)) {
             NormalizeRange();
             if (!isSentinel) {
                 _hasFixedRange = true;
@@ -192,20 +192,20 @@ internal sealed class HidElement {
         return result;
     }
 
-    private bool IsAxisOrValidUsage(ushort usagePage, ushort usage, out bool isSentinel) {
+    private bool IsAxisOrButtonUsage(ushort usagePage, ushort usage, out bool isSentinel) {
         isSentinel = false;
         if (HidUsageMapper.IsAxisUsage(usagePage, usage))
             return true;
-        return CheckValidUsage(usagePage, usage, out isSentinel);
+        return CheckButtonUsage(usagePage, usage, out isSentinel);
     }
 
-    private bool CheckValidUsage(ushort usagePage, ushort usage, out bool isSentinel) {
+    private bool CheckButtonUsage(ushort usagePage, ushort usage, out bool isSentinel) {
         isSentinel = false;
-        // Single-bit elements, such as buttons, never count as valid here, so they are never
+        // Single-bit elements, such as buttons, never count here, so they are never
         // normalized.
         if (_reportSize <= 1)
             return false;
-        isSentinel = HidUsageMapper.IsValidUsage(Usage.UsagePage, Usage.UsageId);
+        isSentinel = HidUsageMapper.IsButtonUsage(Usage.UsagePage, Usage.UsageId);
         return isSentinel;
     }
 

@@ -16,8 +16,8 @@ internal class HidUsageMapper
 
   /// <summary>
   /// Answers only whether a control reports a range of values. Buttons are asked through
-  /// IsValidUsage, and the two sets do not overlap on any page. For example, page 1 usage 48 (X) is
-  /// true here and false in IsValidUsage.
+  /// IsButtonUsage, and the two sets do not overlap on any page. For example, page 1 usage 48 (X) is
+  /// true here and false in IsButtonUsage.
   /// </summary>
   public static bool IsAxisUsage(ushort usagePage, ushort usage)
   {
@@ -28,7 +28,7 @@ internal class HidUsageMapper
       case PageSimulation:
         return HidUsageMapper.SimulationControls.IsSimulationAxis(usage);
       case PageGameControls:
-        return HidUsageMapper.GameControls.IsPadUsage(usage);
+        return HidUsageMapper.GameControls.IsGameControlAxis(usage);
       // Always false, because IsConsumerAxis returns false for every usage. Consumer-page controls
       // therefore only ever surface as buttons.
       case PageConsumer:
@@ -39,10 +39,9 @@ internal class HidUsageMapper
   }
 
   /// <summary>
-  /// Despite the name, this is the button-style check. A usage that is true in IsAxisUsage is false
-  /// here on every page.
+  /// The button-style check. A usage that is true in IsAxisUsage is false here on every page.
   /// </summary>
-  public static bool IsValidUsage(ushort usagePage, ushort usage)
+  public static bool IsButtonUsage(ushort usagePage, ushort usage)
   {
     switch (usagePage)
     {
@@ -728,7 +727,7 @@ internal class HidUsageMapper
     /// Usages 33–41 are the game-control axes. They sit directly below the control range 42–54 in
     /// IsGameControlUsage, and the two ranges do not overlap.
     /// </summary>
-    public static bool IsPadUsage(ushort usage)
+    public static bool IsGameControlAxis(ushort usage)
     {
       switch (usage)
       {

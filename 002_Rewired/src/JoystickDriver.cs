@@ -145,7 +145,7 @@ internal sealed class JoystickDriver : HidDevice, IDisposable, IHidDevice, IJoys
 
     private HidAxisItem WrapHIDAxis(HIDAxis hidAxis) {
         if (hidAxis == null) return null;
-        return new HidAxisItem(hidAxis.reportId, hidAxis.hidInfo.usagePage, hidAxis.hidInfo.usage, hidAxis.hidInfo.dataIndex, hidAxis.hidInfo.bitSize, hidAxis.hidInfo.logicalMin, hidAxis.hidInfo.logicalMax, hidAxis.hidInfo.physicalMin, hidAxis.hidInfo.physicalMax, hidAxis.hidInfo.units, hidAxis.hidInfo.unitsExp, 0, HidUsageMapper.IsValidUsage(hidAxis.hidInfo.usagePage, hidAxis.hidInfo.usage));
+        return new HidAxisItem(hidAxis.reportId, hidAxis.hidInfo.usagePage, hidAxis.hidInfo.usage, hidAxis.hidInfo.dataIndex, hidAxis.hidInfo.bitSize, hidAxis.hidInfo.logicalMin, hidAxis.hidInfo.logicalMax, hidAxis.hidInfo.physicalMin, hidAxis.hidInfo.physicalMax, hidAxis.hidInfo.units, hidAxis.hidInfo.unitsExp, 0, HidUsageMapper.IsButtonUsage(hidAxis.hidInfo.usagePage, hidAxis.hidInfo.usage));
     }
 
     private HidHatItem WrapHIDHat(HIDHat hidHat) {

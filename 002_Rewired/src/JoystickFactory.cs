@@ -163,8 +163,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                 continue;
             }
 
-            // If the usage is valid, add to button list.
-            if(HidUsageMapper.IsValidUsage((ushort)usagePage, (ushort)usage)) {
+            // If the usage is a button usage, add to button list.
+            if(HidUsageMapper.IsButtonUsage((ushort)usagePage, (ushort)usage)) {
                 // A leaf the stick rejects whose usage the mapper does not know is dropped.
                 _buttonsList.Add(element);
             }
