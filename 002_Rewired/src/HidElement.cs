@@ -14,7 +14,7 @@ internal sealed class HidElement {
     private List<HidElement> _children;
     private IntPtr _elementRef;
     private readonly bool _hasFixedRange;
-    private readonly bool _isSentinel;
+    private readonly bool _isPressureSensitive;
     private long _minValue;
     private long _maxValue;
     private bool _isSignedRange;
@@ -77,14 +77,14 @@ internal sealed class HidElement {
     public long MaxValue {
         get {
             // Once NormalizeRange has run, the stored range replaces the table's Min and Max.
-            if (_hasFixedRange || _isSentinel)
+            if (_hasFixedRange || _isPressureSensitive)
                 return _maxValue;
             return (long)_properties["Max"];
         }
     }
     public long MinValue {
         get {
-            if (_hasFixedRange || _isSentinel)
+            if (_hasFixedRange || _isPressureSensitive)
                 return _minValue;
             return (long)_properties["Min"];
         }
@@ -104,9 +104,9 @@ internal sealed class HidElement {
             return _hasFixedRange;
         }
     }
-    public bool IsSentinel {
+    public bool IsPressureSensitive {
         get {
-            return _isSentinel;
+            return _isPressureSensitive;
         }
     }
 
@@ -130,16 +130,16 @@ internal sealed class HidElement {
         if (_reportSize > 0 && _reportSize < 32)
             _unsignedMax = 1 << (int)_reportSize;
         // Only axis usages and usages that pass CheckButtonUsage get their range normalized. A
-        // sentinel keeps the normalized range but is not flagged as fixed. The flag is set after
-        // NormalizeRange, which reads the table's range.
-        bool isSentinel;
-        if (IsAxisOrButtonUsage((ushort)usagePage, (ushort)usage, out isSentinel)) {
+        // pressure-sensitive button keeps the normalized range but is not flagged as fixed. The
+        // flag is set after NormalizeRange, which reads the table's range.
+        bool isPressureSensitive;
+        if (IsAxisOrButtonUsage((ushort)usagePage, (ushort)usage, out isPressureSensitive)) {
             NormalizeRange();
-            if (!isSentinel) {
+            if (!isPressureSensitive) {
                 _hasFixedRange = true;
             }
         }
-        _isSentinel = isSentinel;
+        _isPressureSensitive = isPressureSensitive;
     }
 
     public static List<HidElement> BuildChildren(List<object> childArray) {
@@ -192,21 +192,21 @@ internal sealed class HidElement {
         return result;
     }
 
-    private bool IsAxisOrButtonUsage(ushort usagePage, ushort usage, out bool isSentinel) {
-        isSentinel = false;
+    private bool IsAxisOrButtonUsage(ushort usagePage, ushort usage, out bool isPressureSensitive) {
+        isPressureSensitive = false;
         if (HidUsageMapper.IsAxisUsage(usagePage, usage))
             return true;
-        return CheckButtonUsage(usagePage, usage, out isSentinel);
+        return CheckButtonUsage(usagePage, usage, out isPressureSensitive);
     }
 
-    private bool CheckButtonUsage(ushort usagePage, ushort usage, out bool isSentinel) {
-        isSentinel = false;
+    private bool CheckButtonUsage(ushort usagePage, ushort usage, out bool isPressureSensitive) {
+        isPressureSensitive = false;
         // Single-bit elements, such as buttons, never count here, so they are never
         // normalized.
         if (_reportSize <= 1)
             return false;
-        isSentinel = HidUsageMapper.IsButtonUsage(Usage.UsagePage, Usage.UsageId);
-        return isSentinel;
+        isPressureSensitive = HidUsageMapper.IsButtonUsage(Usage.UsagePage, Usage.UsageId);
+        return isPressureSensitive;
     }
 
     private void NormalizeRange() {

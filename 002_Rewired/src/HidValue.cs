@@ -9,16 +9,16 @@ internal struct HidValue {
 
     private UInt32 cookie;
 
-    public void SetElement(IntPtr valueRef) {
+    public void SetValueRef(IntPtr valueRef) {
         this.valueRef = valueRef;
         // The cookie is reset first, so a null reference or a failed lookup leaves it 0.
         cookie = 0;
         if (valueRef == IntPtr.Zero)
             return;
-        IntPtr ptr = this.ElementRef;
-        if (ptr != IntPtr.Zero) {
+        IntPtr elementRef = this.ElementRef;
+        if (elementRef != IntPtr.Zero) {
             try {
-                cookie = (uint)IOKitHidApi.GetElementCookie(ptr);
+                cookie = (uint)IOKitHidApi.GetElementCookie(elementRef);
             } catch { }
         }
     }

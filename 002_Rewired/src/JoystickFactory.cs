@@ -387,7 +387,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
         for(int i = 0; i < _buttonsList.Count; i++) {
             element = _buttonsList[i];
             value = device.GetElementValue(element);
-            _updateDelegate.ElementValueChanged_Button(this, i, element.IsSentinel ? GetCalibratedAxisValue(element, value, true) : (value > 0 ? 1 : 0));
+            _updateDelegate.ElementValueChanged_Button(this, i, element.IsPressureSensitive ? GetCalibratedAxisValue(element, value, true) : (value > 0 ? 1 : 0));
         }
 
         // go through the sticks
@@ -422,8 +422,8 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
 
     public override bool IsButtonPressureSensitive(int index) {
         if(index < 0 || index >= this.ButtonCount) return false;
-        // Sentinel buttons are the ones reported as scaled 0 to 65536 values instead of 0 or 1.
-        return Buttons[index].IsSentinel;
+        // Pressure-sensitive buttons are reported as scaled 0 to 65536 values instead of 0 or 1.
+        return Buttons[index].IsPressureSensitive;
     }
 
     public override void Update(Rewired.UpdateLoopType updateLoop) {
@@ -545,7 +545,7 @@ internal sealed class JoystickFactory : HidDevice, IDisposable, IHidDevice, IJoy
                 for(int j = 0; j < _buttonsList.Count; j++) {
                     element = _buttonsList[j];
                     if(cookie != element.Cookie) continue;
-                    if(element.IsSentinel) {
+                    if(element.IsPressureSensitive) {
                         // Pressure-sensitive buttons use the positive-only scale. All others are
                         // reduced to 0 or 1.
                         _updateDelegate.ElementValueChanged_Button(this, j, GetCalibratedAxisValue(element, dataValue, true));

@@ -468,7 +468,7 @@ internal sealed class HidQueue : IDisposable
         }
         // The copied value is handed to HidValue, which from then on holds the reference returned
         // by the copy call.
-        value.SetElement(valueRef);
+        value.SetValueRef(valueRef);
         return true;
     }
 
