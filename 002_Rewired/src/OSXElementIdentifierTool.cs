@@ -82,7 +82,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         AddLine("Serial Number", current.Joystick.SerialNumber);
         outputText += "\n";
 
-        // The stick count exists only on the Stick group, so the cast is made only for that group.
+        // The stick count exists only on the Native group, so the cast is made only for that group.
         if (current.Joystick.Group == ElementGroup.Native) {
             AddLine("Stick Count", ((JoystickFactory)current.Joystick).StickCount);
         }
@@ -354,7 +354,7 @@ internal sealed class OSXElementIdentifierTool : IElementIdentifierTool {
         public DeviceSnapshot(HidDevice joy)
         {
             Joystick = joy;
-            // Only Stick-group devices have sticks. For other groups StickCount is 0 and Sticks
+            // Only Native-group devices have sticks. For other groups StickCount is 0 and Sticks
             // stays null.
             StickCount = (joy.Group == ElementGroup.Native)?((JoystickFactory)joy).StickCount:0;
             AxisCount = joy.AxisCount;
