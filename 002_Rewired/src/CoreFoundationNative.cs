@@ -11,6 +11,7 @@ internal static class CoreFoundationNative
 
 	public const int kCFNumberSInt32Type = 3;
 	public const int kCFNumberSInt64Type = 4;
+	public const int kCFNumberIntType = 9;
 
 	// The default allocator is NULL.
 	public static readonly IntPtr kCFAllocatorDefault = IntPtr.Zero;

@@ -7,7 +7,6 @@ using System;
 /// </summary>
 internal sealed class HidDeviceMonitor : IDisposable
 {
-    private const int kCFNumberIntType = 9;
     private static bool __s_updateAsync;
     private bool __initialized;
     private JoystickManager __joystickManager;
@@ -202,7 +201,7 @@ internal sealed class HidDeviceMonitor : IDisposable
             // A usage page of 0 leaves the dictionary empty. A usage of 0 gives a page-only match.
             if (usagePage > 0)
             {
-                usagePageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePagePtr);
+                usagePageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberIntType, usagePagePtr);
                 if (usagePageValue != IntPtr.Zero)
                 {
                     CoreFoundationNative.CFDictionarySetValue(ret, HidDeviceKeys.DeviceUsagePage, usagePageValue);
@@ -211,7 +210,7 @@ internal sealed class HidDeviceMonitor : IDisposable
                     CoreFoundationNative.CFRelease(usagePageValue);
                     if (usage > 0)
                     {
-                        usageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, usagePtr);
+                        usageValue = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberIntType, usagePtr);
                         if (usageValue != IntPtr.Zero)
                         {
                             CoreFoundationNative.CFDictionarySetValue(ret, HidDeviceKeys.DeviceUsage, usageValue);

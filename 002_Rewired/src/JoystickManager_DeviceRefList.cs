@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 internal sealed partial class JoystickManager
 {
-	private const int kCFNumberIntType = 9;
-
 	/// <summary>
 	/// Gets the device refs of the connected IOHIDDevice services whose usage page and usage match.
 	/// </summary>
@@ -12,10 +10,10 @@ internal sealed partial class JoystickManager
 	{
 		IntPtr matching = IOKitApi.IOServiceMatching("IOHIDDevice");
 		if (matching == IntPtr.Zero) return new List<IoKitHidDevice>();
-		IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usagePage));
+		IntPtr number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberIntType, (IntPtr)(&usagePage));
 		CoreFoundationNative.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsagePage, number);
 		CoreFoundationNative.CFRelease(number);
-		number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, kCFNumberIntType, (IntPtr)(&usage));
+		number = CoreFoundationNative.CFNumberCreate(CoreFoundationNative.kCFAllocatorDefault, CoreFoundationNative.kCFNumberIntType, (IntPtr)(&usage));
 		CoreFoundationNative.CFDictionarySetValue(matching, HidDeviceKeys.DeviceUsage, number);
 		CoreFoundationNative.CFRelease(number);
 		// IOServiceGetMatchingServices takes over the dictionary.
